@@ -1,0 +1,59 @@
+using System;
+using Prism.Commands;
+using System.ComponentModel.Composition;
+using NationalInstruments.TestStand.Interop.UI;
+using Prism.Mef.Modularity;
+using RENDANOR.TUI.Shared.Interfaces;
+using BConfig = RENDANOR.TUI.Shared.Properties.Resources;
+using RENDANOR.TUI.Shared.Services.CommandService;
+using RENDANOR.TUI.Shared.Base;
+using BModules_Lang = RENDANOR.TUI.Modules.Properties.Resources;
+namespace RENDANOR.TUI.SequenceFileView
+{
+    [Export]
+    [ModuleExport(typeof(SequenceFileViewModel))]
+    public class SequenceFileViewModel : ModuleBase
+    {
+        #region Initialisation
+
+        public SequenceFileViewModel()
+        {
+            Title = BModules_Lang.SEQFILEVIEW_TXT_Title;
+
+            // The "SHOW_SEQUENCEFILE_VIEW" key must match the lookup in Initialize, and
+            // "SequenceFileView" must match the view's Export contract name.
+            AddMeToMainMenu("SHOW_SEQUENCEFILE_VIEW", Title, "SequenceFileView", null);
+
+            OpenSeqFileCmd = new UiCommand(
+                commandName: "SEQFILEVIEW_OPEN_FILE",
+                caption: BConfig.TC_TXT_OpenSequenceFile,
+                command: new DelegateCommand(() =>
+                            {
+                                OpenSequenceFile();
+                            }),
+                order: Int32.MaxValue / 2);
+        }
+        #endregion
+        #region Activation and Deactivation
+
+        public override void Initialize()
+        {
+            // Make this control visible automatically after initialization
+            CmdRegistry["SHOW_SEQUENCEFILE_VIEW"].Command.Execute(null);
+            base.Initialize();
+        }
+        #endregion
+
+        #region COMMANDS
+        public IUiCommand OpenSeqFileCmd { get; set; }
+#endregion
+
+        #region Handler
+              
+        private void OpenSequenceFile()
+        {
+            TestController.ApplicationManager.OpenSequenceFilesDialog();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,30 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Xpf.Grid;
+using RENDANOR.TUI.Models;
+
+namespace RENDANOR.TUI.StepResults {
+
+    [Export("StepResultsView")]
+    public partial class StepResultsView : UserControl {
+        
+        [Import(typeof(AppSettings))]
+        private AppSettings Settings { get; set; }
+
+        public StepResultsView() {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// When auto scroll is checked, the grid is brought into view after the view model moves
+        /// the current row to the newest result.
+        /// </summary>
+        private void StepResultsGrid_CurrentItemChanged(object sender, CurrentItemChangedEventArgs e) {
+            
+            if (chkAutoScroll.IsChecked.Value) {
+                this.StepResultsGrid.View.BringIntoView();
+            }
+        }
+    }
+}

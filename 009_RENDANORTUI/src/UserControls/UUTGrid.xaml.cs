@@ -1,0 +1,61 @@
+namespace RENDANOR.TUI.UserControls
+{
+    using RENDANOR.TUI.Models;
+    using System.Collections.ObjectModel;
+    using System.Windows;
+    using System.Windows.Media;
+
+    public partial class UutGrid : UserControlBase
+    {
+        /// <summary>
+        /// Executions is typed as a collection of ExecutionInfo, the items the grid XAML binds to.
+        /// </summary>
+        public static readonly DependencyProperty ExecutionsProperty = DependencyProperty.Register("Executions", typeof(ObservableCollection<ExecutionInfo>), typeof(UutGrid));
+        /// <summary>
+        /// The two layout properties are registered as int, but their CLR wrappers below are typed
+        /// as ObservableCollection of ExecutionInfo, so setting them through the wrappers passes a
+        /// value of the wrong type to SetValue.
+        /// </summary>
+        public static readonly DependencyProperty ParallelViewNumberColumnsProperty = DependencyProperty.Register("ParallelViewNumberColumns", typeof(int), typeof(UutGrid));
+        public static readonly DependencyProperty ParallelViewNumberRowsProperty = DependencyProperty.Register("ParallelViewNumberRows", typeof(int), typeof(UutGrid));
+
+        public ObservableCollection<ExecutionInfo> Executions {
+            get { return (ObservableCollection<ExecutionInfo>)GetValue(ExecutionsProperty); }
+            set { SetValue(ExecutionsProperty, value); }
+        }
+
+        public ObservableCollection<ExecutionInfo> ParallelViewNumberColumns {
+            get { return (ObservableCollection<ExecutionInfo>)GetValue(ParallelViewNumberColumnsProperty); }
+            set { SetValue(ParallelViewNumberColumnsProperty, value); }
+        }
+
+        public ObservableCollection<ExecutionInfo> ParallelViewNumberRows {
+            get { return (ObservableCollection<ExecutionInfo>)GetValue(ParallelViewNumberRowsProperty); }
+            set { SetValue(ParallelViewNumberRowsProperty, value); }
+        }
+
+        /// <summary>
+        /// The secondary foreground brush is looked up by key in Colors.xaml; a missing key returns
+        /// null and leaves ForegroundColour unset.
+        /// </summary>
+        internal override System.Windows.Media.SolidColorBrush DefaultForegroundBrush {
+            get { return (SolidColorBrush)resourceDictionary["OperatorViewSecondaryForeground"]; }
+        }
+
+        internal override System.Windows.Media.SolidColorBrush DefaultBackgroundBrush {
+            // A new transparent brush is created on every call, so the grid takes the colour of
+            // its host.
+            get { return new SolidColorBrush(Colors.Transparent); }
+        }
+
+
+
+        public UutGrid()
+        {
+            this.InitializeComponent();
+        }
+    }
+
+
+
+}

@@ -1,0 +1,13 @@
+namespace RENDANOR.TUI.UserControls
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    public partial class UutProgressBar : UserControl
+    {
+        public UutProgressBar()
+        {
+            InitializeComponent();
+        }
+    }
+}
