@@ -23,6 +23,6 @@ namespace RENDANOR.LTT.Config.VariableResolver
     {
         string ID { get; }
 
-        string GetMessage(VariableResolver.IVariableResolverData data);
+        string GetMessage(IVariableResolverData data);
     }
 }

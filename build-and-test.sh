@@ -1,0 +1,23 @@
+#!/usr/bin/env bash
+# Builds the whole solution and runs every test under Mono (the README's one command).
+# Needs: dotnet, mono, xvfb-run; MariaDB tests start the project's own server through tools/mariadb.sh.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+dotnet build RENDANOR.sln -nologo -clp:ErrorsOnly
+
+if [ -x tools/mariadb.sh ]; then tools/mariadb.sh start; fi
+
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
+runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+mapfile -t assemblies < <(ls tests/*/bin/Debug/*.Tests.dll)
+
+log=$(mktemp)
+status=0
+MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "${assemblies[@]}" -parallel none 2>&1 | tee "$log" || status=$?
+
+# One closing line with the totals of every test assembly.
+awk -F'[:,]' '/Total: [0-9]+, Errors:/ { t += $2; e += $4; f += $6; s += $8 }
+     END { printf "%d passed, %d failed, %d skipped\n", t - e - f - s, f + e, s }' "$log"
+rm -f "$log"
+exit $status
