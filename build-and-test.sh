@@ -17,7 +17,7 @@ status=0
 MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "${assemblies[@]}" -parallel none 2>&1 | tee "$log" || status=$?
 
 # One closing line with the totals of every test assembly.
-awk -F'[:,]' '/Total: [0-9]+, Errors:/ { t += $2; e += $4; f += $6; s += $8 }
+awk -F'[:,]' '/Total: +[0-9]+, Errors:/ { t += $2; e += $4; f += $6; s += $8 }
      END { printf "%d passed, %d failed, %d skipped\n", t - e - f - s, f + e, s }' "$log"
 rm -f "$log"
 exit $status
