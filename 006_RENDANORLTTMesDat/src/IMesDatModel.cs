@@ -15,6 +15,8 @@ namespace RENDANOR.LTT.MesDat
         READ = 0x01,
         WRITE = 0x02,
         BOTH = READ | WRITE,
+        Import = READ,
+        Export = WRITE,
     }
 
     /// <summary>

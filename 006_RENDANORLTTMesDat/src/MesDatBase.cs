@@ -354,23 +354,23 @@ namespace RENDANOR.LTT.MesDat
                             var cyclesStep = (uint)numRecordsPerMeas / 5;
                             
                             var r = new MeasurementRecordSet(
-                                timeStamp: DateTime.Now,
-                                measId: measId,
+                                time: DateTime.Now,
+                                measID: measId,
                                 measName: meas,
                                 measVal: measLimitMin,
                                 status: true,
-                                measLimitMin: measLimitMin - 5,
-                                measLimitMax: measLimitMin + 5,
+                                limitMin: measLimitMin - 5,
+                                limitMax: measLimitMin + 5,
                                 unit: "Volt",
                                 voltage: 12 + rand.NextDouble() * rand.NextDouble(),
                                 temperature: 35 + rand.NextDouble() * 3 - rand.NextDouble() * 3,
                                 humidity: rand.Next(20, 80),
                                 runtime: recordCounter * 10 + (uint)measLimitMin,
                                 electricRuntime: recordCounter * 10 + (uint)measLimitMin,
-                                operationMode: stations[runtime % stations.Length],
+                                opMode: stations[runtime % stations.Length],
                                 cycles: (cyclesStep > 0 && recordCounter / cyclesStep > 0 ? cyclesStep : 1u),
                                 station: 1,
-                                extendedAttributes: new Dictionary<string, string> { { "TempMax", "31.2" }, { "TempMin", "11.2" } }
+                                dynAttributes: new Dictionary<string, string> { { "TempMax", "31.2" }, { "TempMin", "11.2" } }
                             );
 
                             WriteMeasurement(cont, r);
@@ -443,6 +443,20 @@ namespace RENDANOR.LTT.MesDat
         protected virtual void OnExportProgress(int totalItems, int processedItems, bool isMarquee = false)
         {
             ExportProgress?.Invoke(this, new ProgressEventArgs(totalItems, processedItems, description: null, isMarquee: isMarquee));
+        }
+
+        /// <summary>
+        /// DataAggregationOptions.MaxSamples applies where the filter sets no
+        /// MaxSamplesPerMeasurement of its own.
+        /// </summary>
+        protected static MeasurementFilter ApplyMaxSamples(MeasurementFilter filter, DataAggregationOptions options)
+        {
+            if (options != null && options.MaxSamples > 0 && (filter == null || filter.MaxSamplesPerMeasurement == 0))
+            {
+                filter = filter ?? new MeasurementFilter();
+                filter.MaxSamplesPerMeasurement = options.MaxSamples;
+            }
+            return filter;
         }
 
         public virtual List<DutContainer> FilterDuts(TestContainer container, MeasurementFilter filter)

@@ -238,6 +238,7 @@ namespace RENDANOR.LTT.MesDat
         {          
             if (container == null) { return new List<DutContainer>(); }
 
+            filter = ApplyMaxSamples(filter, options);
             IReadOnlyList<DutContainer> duts = FilterDuts(container, filter);
 
             PerformanceValue = 0.0;
@@ -426,6 +427,10 @@ namespace RENDANOR.LTT.MesDat
                 {
                     filtered = singleResults.Where(x => filter.MeasIDs.Contains(x.MeasID)).ToList();
                 }
+                if (filter != null)
+                {
+                    filtered = filtered.Where(x => x.TimeStamp >= filter.FromTime && x.TimeStamp <= filter.ToTime).ToList();
+                }
 
                 result.AddRange(filtered);
                 OnExportProgress(totalItems, ++readProgress, file.Name, true);
@@ -514,11 +519,11 @@ namespace RENDANOR.LTT.MesDat
             // same order. Any other header goes through the dictionary-based mapping.
             if (_defaultColumns.SequenceEqual(colNames))
             {
-                result = CreateMeasurementRecordsDefault(content);
+                result = CreateMeasurementRecordsDefault(content, GetReadNumberFormat());
             }
             else
             {
-                result = CreateMeasurementRecordsDynamic(colNames, content);
+                result = CreateMeasurementRecordsDynamic(colNames, content, GetReadNumberFormat());
             }
             fileReadStopwatch.Stop();
             Logger.Info("Mapping file '" + Path.GetFileName(filePath) + "' took " + fileReadStopwatch.ElapsedMilliseconds + " ms");
@@ -565,7 +570,7 @@ namespace RENDANOR.LTT.MesDat
             return indices.ToArray();
         }
         #region create records methods
-        static List<MeasurementRecordSet> CreateMeasurementRecordsDynamic(List<string> colNames, string[] lines)
+        static List<MeasurementRecordSet> CreateMeasurementRecordsDynamic(List<string> colNames, string[] lines, NumberFormatInfo format)
         {
             var records = new List<MeasurementRecordSet>();
             for (int i = 1; i < lines.Count(); i++)
@@ -594,12 +599,12 @@ namespace RENDANOR.LTT.MesDat
                             }
                         }
                     }
-                    records.Add(new MeasurementRecordSet(defAttr, dynAttr));
+                    records.Add(new MeasurementRecordSet(defAttr, dynAttr, format));
                 }
             }
             return records;
         }
-        static List<MeasurementRecordSet> CreateMeasurementRecordsDefault(string[] lines)
+        static List<MeasurementRecordSet> CreateMeasurementRecordsDefault(string[] lines, NumberFormatInfo format)
         {
             var records = new List<MeasurementRecordSet>();
             for (int i = 1; i < lines.Count(); i++)
@@ -621,14 +626,14 @@ namespace RENDANOR.LTT.MesDat
                         time,
                         uint.Parse(tokens[1]),
                         tokens[2],
-                        double.Parse(tokens[3], CultureInfo.InvariantCulture),
+                        double.Parse(tokens[3], NumberStyles.Float, format),
                         tokens[4] == "P" ? true : false,
-                        double.Parse(tokens[5], CultureInfo.InvariantCulture),
-                        double.Parse(tokens[6], CultureInfo.InvariantCulture),
+                        double.Parse(tokens[5], NumberStyles.Float, format),
+                        double.Parse(tokens[6], NumberStyles.Float, format),
                         tokens[7],
-                        double.Parse(tokens[8], CultureInfo.InvariantCulture),
-                        double.Parse(tokens[9], CultureInfo.InvariantCulture),
-                        double.Parse(tokens[10], CultureInfo.InvariantCulture),
+                        double.Parse(tokens[8], NumberStyles.Float, format),
+                        double.Parse(tokens[9], NumberStyles.Float, format),
+                        double.Parse(tokens[10], NumberStyles.Float, format),
                         uint.Parse(tokens[11], CultureInfo.InvariantCulture),
                         uint.Parse(tokens[12], CultureInfo.InvariantCulture),
                         tokens[13],
@@ -773,6 +778,15 @@ namespace RENDANOR.LTT.MesDat
                 // occurrence in the path is replaced.
                 File.Move(file, file.Replace(".csv", suffix + ".csv.back"));
             }
+        }
+        /// <summary>
+        /// Numbers are read with the DecimalSeparator they were written with (see DoubleConverter).
+        /// </summary>
+        NumberFormatInfo GetReadNumberFormat()
+        {
+            var format = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
+            format.NumberDecimalSeparator = DecimalSeparator;
+            return format;
         }
         CsvConfiguration GetCsvConfiguration()
         {

@@ -38,6 +38,14 @@ namespace RENDANOR.LTT.MesDat
 
         protected abstract MeasurementRecordSet MapMeasRecordSet(IDataRecord record);
 
+        /// <summary>
+        /// Values of the parameters that GetSingleMeasQuerySQL names; null when it names none.
+        /// </summary>
+        protected virtual IDictionary<string, object> GetSingleMeasQueryParameters(TestContainerSpec spec, MeasurementFilter filter)
+        {
+            return null;
+        }
+
         public override void Initialize(string location, RENDANOR.LTT.MesDat.ModelDirection direction)
         {
             Stopwatch sw = new Stopwatch();
@@ -105,6 +113,7 @@ namespace RENDANOR.LTT.MesDat
                 return new List<DutContainer>();
             }
 
+            filter = ApplyMaxSamples(filter, options);
             IReadOnlyList<DutContainer> selectedDuts = FilterDuts(container, filter);
 
             PerformanceValue = 0;
@@ -166,7 +175,11 @@ namespace RENDANOR.LTT.MesDat
                         filter.MeasID = m.ID;
                     }
 
-                    m.OriginalValues = ReadSingleMeasurement(dut.ContainerSpec, filter);
+                    IList<MeasurementRecordSet> values = ReadSingleMeasurement(dut.ContainerSpec, filter);
+                    // Only the newest MaxSamplesPerMeasurement records are kept.
+                    int maxSamples = filter.MaxSamplesPerMeasurement;
+                    m.DataIsTrimmed = maxSamples > 0 && values.Count > maxSamples;
+                    m.OriginalValues = m.DataIsTrimmed ? values.Skip(values.Count - maxSamples).ToList() : values;
                     
                     // update progress triggering gui
                     OnExportProgress(items, ++count, string.Format("Reading [{0}] {1} ...", m.ID, m.Name), true);
@@ -467,7 +480,7 @@ namespace RENDANOR.LTT.MesDat
                 Logger.Debug(sql);
 
                 singleQueryStopwatch.Restart();
-                queryResult = dbService.ExecuteQuery<MeasurementRecordSet>(sql, MapMeasRecordSet, MesDatBase.QueryTimeout);
+                queryResult = dbService.ExecuteQuery<MeasurementRecordSet>(sql, GetSingleMeasQueryParameters(spec, filter), MapMeasRecordSet, MesDatBase.QueryTimeout);
                 singleQueryStopwatch.Stop();
 
                 // Summed only here; ReadMeasurements resets it and turns it into an average.

@@ -158,15 +158,20 @@ namespace RENDANOR.LTT.MesDat
 
                 if (matchInfo.Success)
                 {
-                    // A successful vz group has always captured "-", so either test alone yields
-                    // -1 for the first limit.
-                    sign = Regex.IsMatch(matchInfo.Groups["vz"].Value, "-") || matchInfo.Groups["vz"].Success ? -1 : 1;
+                    // Each "-" captured by vz belongs to the number on its side of the comparison,
+                    // so "x < -5 V" gives a negative second limit.
+                    sign = 1;
                     signSecond = 1;
-                    // A second vz capture exists only when both numbers carry a minus; it sets the
-                    // sign of secondLimit.
-                    if (matchInfo.Groups["vz"].Captures.Count > 1)
+                    foreach (Capture vz in matchInfo.Groups["vz"].Captures)
                     {
-                        signSecond = Regex.IsMatch(matchInfo.Groups["vz"].Captures[1].ToString(), "-") ? -1 : 1;
+                        if (vz.Index < matchInfo.Groups["minormax"].Index)
+                        {
+                            sign = -1;
+                        }
+                        else
+                        {
+                            signSecond = -1;
+                        }
                     }
 
                     firstLimit = matchInfo.Groups["firstLimit"].Success && matchInfo.Groups["firstLimit"].Length > 0 ? sign * Convert.ToDouble(matchInfo.Groups["firstLimit"].Value, nfi) : double.NaN;

@@ -105,7 +105,7 @@ namespace RENDANOR.LTT.MesDat
                         xlws.Column(1).Style.Numberformat.Format = "yyyy-mm-dd hh:mm:ss";
                         xlws.Column(1).Width = 20;
                         //Adjust the cycles column
-                        xlws.Column(3).Style.Numberformat.Format = "0";
+                        xlws.Column(13).Style.Numberformat.Format = "0";
 
                         //Write the column names
                         int c = 1;

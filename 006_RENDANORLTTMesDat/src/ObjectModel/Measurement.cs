@@ -227,7 +227,7 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
                         if (measurement.TimeStamp.Ticks - blockStartTimeStampTicks < this.aggregationOptions.Parameter * blockIntervallTicks)
                         {
                             // calculate block averge and max values
-                            maxVal = Math.Max(maxVal, measurement.MeasVal);
+                            maxVal = (numInBlock == 1) ? measurement.MeasVal : Math.Max(maxVal, measurement.MeasVal);
                             minVal = (numInBlock == 1) ? measurement.MeasVal : Math.Min(minVal, measurement.MeasVal);
                             // Running mean with post-increment: values 2 then 4 give 2/1 = 2, then
                             // (2*1 + 4)/2 = 3, leaving numInBlock at 3.

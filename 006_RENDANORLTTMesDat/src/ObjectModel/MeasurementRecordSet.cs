@@ -160,25 +160,27 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
         /// Builds a record from text fields keyed by property name. Missing required keys throw
         /// KeyNotFoundException; Humidity and ElectricRuntime are optional and stay 0.
         /// </summary>
-        public MeasurementRecordSet(Dictionary<string,string> data, Dictionary<string,string>dynAttributes = null)
+        public MeasurementRecordSet(Dictionary<string,string> data, Dictionary<string,string>dynAttributes = null, IFormatProvider numberFormat = null)
         {
+            numberFormat = numberFormat ?? System.Globalization.CultureInfo.InvariantCulture.NumberFormat;
+            var numberStyle = System.Globalization.NumberStyles.Float;
             // Accepts day-first 24-hour stamps with comma or dot before exactly three fractional
             // digits, or month-first 12-hour stamps with AM/PM; any other shape throws
             // FormatException.
             this.TimeStamp = DateTime.ParseExact(data["TimeStamp"], new string[] { "dd.MM.yyyy HH:mm:ss,fff", "dd.MM.yyyy HH:mm:ss.fff", "MM/dd/yyyy hh:mm:ss.fff tt", "MM/dd/yyyy hh:mm:ss,fff tt" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
-            // Integer fields parse with the current culture; double fields below use the invariant
-            // culture, so "3.5" reads as 3.5 on every machine.
+            // Integer fields parse with the current culture; double fields below use numberFormat
+            // (invariant by default), so "3.5" reads as 3.5 on every machine.
             this.MeasID = Convert.ToUInt32(data["MeasID"]);
             this.MeasName = data["MeasName"];
-            this.MeasVal = Convert.ToDouble(data["MeasVal"], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+            this.MeasVal = double.Parse(data["MeasVal"], numberStyle, numberFormat);
             // Case-sensitive: only "P" yields true; "F" and any other text yield false.
             this.Status = data["Status"].Equals("P"); // test result state (possible values: "P" and "F")
-            this.LimitMin = Convert.ToDouble(data["LimitMin"], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-            this.LimitMax = Convert.ToDouble(data["LimitMax"], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+            this.LimitMin = double.Parse(data["LimitMin"], numberStyle, numberFormat);
+            this.LimitMax = double.Parse(data["LimitMax"], numberStyle, numberFormat);
             this.Unit = data["Unit"];
-            this.Voltage = Convert.ToDouble(data["Voltage"], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-            this.Temperature = Convert.ToDouble(data["Temperature"], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-            if (data.ContainsKey("Humidity")) this.Humidity = Convert.ToDouble(data["Humidity"], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+            this.Voltage = double.Parse(data["Voltage"], numberStyle, numberFormat);
+            this.Temperature = double.Parse(data["Temperature"], numberStyle, numberFormat);
+            if (data.ContainsKey("Humidity")) this.Humidity = double.Parse(data["Humidity"], numberStyle, numberFormat);
             this.Runtime = Convert.ToUInt32(data["Runtime"]);
             if (data.ContainsKey("ElectricRuntime")) this.ElectricRuntime = Convert.ToUInt32(data["ElectricRuntime"]);
             this.OpMode = data["OpMode"];

@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using RENDANOR.LTT.MesDat.ObjectModel;
+using Xunit;
+
+namespace RENDANOR.LTT.MesDat.Tests
+{
+    [Collection("MesDat")]
+    public class CsvModelTests
+    {
+        private static string WriteCsvFolder(string decimalSeparator)
+        {
+            var dir = TestEnvironment.NewFolder("csv");
+            using (var writer = new MesDatCsvModel() { DecimalSeparator = decimalSeparator })
+            {
+                writer.Initialize(dir, ModelDirection.WRITE);
+                TestEnvironment.WriteTestData(writer);
+            }
+            return dir;
+        }
+
+        [Fact]
+        public void CsvFolder_ListsContainersAndReadsWithTimeFilterAndAveraging()
+        {
+            var dir = WriteCsvFolder(".");
+            var model = new MesDatCsvModel();
+            model.Initialize(dir, ModelDirection.Import);
+
+            var container = Assert.Single(model.TestContainerList);
+            Assert.Equal("P1/O1", container.DisplayName);
+            Assert.Equal(new[] { "D1", "D2" }, container.Duts.Select(x => x.Name).OrderBy(x => x));
+            Assert.Equal(new[] { "Volt", "Curr" }, container.Duts[0].Measurements.Select(x => x.Name));
+
+            model.GetFirstAndLastDateOfMeasurements(container.ContainerSpec);
+            Assert.Equal(TestEnvironment.T0, container.MinDate);
+            Assert.Equal(TestEnvironment.T0.AddSeconds(9), container.MaxDate);
+
+            var filter = new MeasurementFilter(TestEnvironment.T0.AddSeconds(2), TestEnvironment.T0.AddSeconds(6)) { MeasIDs = new uint[] { 1 } };
+            var duts = model.ReadMeasurements(container, filter);
+            var volt = Assert.Single(duts[0].CurrentQuery);
+            Assert.Equal(new double[] { 3, 4, 5, 6, 7 }, volt.Values.Select(x => x.MeasVal));
+
+            var options = new DataAggregationOptions();
+            options.EnableAveraging(3000, true);
+            duts = model.ReadMeasurements(container, null, options);
+            volt = duts[0].CurrentQuery.First(x => x.ID == 1);
+            Assert.Equal(3, volt.Count);
+            Assert.Equal(2.5, volt.Values[0].MeasValAverage, 6);
+        }
+
+        [Fact]
+        public void CsvFolder_CommaDecimalSeparatorAndMaxSamples()
+        {
+            // Written with "," as decimal separator, read back with the same setting.
+            var dir = WriteCsvFolder(",");
+            var model = new MesDatCsvModel() { DecimalSeparator = "," };
+            model.Initialize(dir, ModelDirection.Import);
+            var container = model.TestContainerList.Single();
+
+            var duts = model.ReadMeasurements(container, new MeasurementFilter { MeasIDs = new uint[] { 1 } });
+            var volt = duts[0].CurrentQuery.Single();
+            Assert.Equal(12.5, volt.Values[0].Voltage);
+            Assert.Equal(25.5, volt.Values[0].Temperature);
+            Assert.Empty(model.InitSummary.Rows);
+
+            // MesVis hands "show only the last N" over as DataAggregationOptions.MaxSamples.
+            duts = model.ReadMeasurements(container, null, new DataAggregationOptions { MaxSamples = 3 });
+            volt = duts[0].CurrentQuery.First(x => x.ID == 1);
+            Assert.Equal(new double[] { 8, 9, 10 }, volt.Values.Select(x => x.MeasVal));
+            Assert.True(volt.DataIsTrimmed);
+        }
+    }
+}
