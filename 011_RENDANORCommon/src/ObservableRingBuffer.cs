@@ -30,6 +30,30 @@ namespace RENDANOR.Common
         {
             get { return false; }
         }
+
+        /// <summary>
+        /// Maximum number of items; lowering it drops the oldest items at once.
+        /// </summary>
+        public int Capacity
+        {
+            get { return capacity; }
+            set
+            {
+                if (value <= 0)
+                    throw new ArgumentException("Must be greater than zero", "value");
+
+                capacity = value;
+                if (queue.Count > capacity)
+                {
+                    while (queue.Count > capacity)
+                        queue.Dequeue();
+
+                    OnPropertyChanged(CountProperty);
+                    OnPropertyChanged(IndexerProperty);
+                    OnCollectionReset();
+                }
+            }
+        }
         public ObservableRingBuffer(int capacity)
         {
             if (capacity <= 0)

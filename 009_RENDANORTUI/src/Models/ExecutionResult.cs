@@ -45,9 +45,8 @@ namespace RENDANOR.TUI.Models
         /// <param name="path"></param>
         public void AddReport(string path)
         {
-            // Trimming first means " a.xml" and "a.xml" count as the same entry; a null path
-            // throws here before the empty check is reached.
-            path = path.Trim();
+            // Trimming first means " a.xml" and "a.xml" count as the same entry.
+            path = path?.Trim();
             if (string.IsNullOrEmpty(path))
             {
                 return;
@@ -276,8 +275,15 @@ namespace RENDANOR.TUI.Models
             set
             {
                 SetProperty(ref hasReportFile, value, nameof(HasReportFile));
+                OnPropertyChanged(nameof(ReportFile));
             }
         }
+
+        /// <summary>
+        /// The first report file, which the views open; null without one.
+        /// </summary>
+        [XmlIgnore]
+        public string ReportFile => reportfiles.FirstOrDefault();
 
         /// <summary>
         /// Labels come from localized resources, so this text changes with the UI language.

@@ -63,10 +63,8 @@ namespace RENDANOR.TUI.Models
             }
             set
             {
-                // Trimming runs against the old limit before the new value is stored, so a smaller
-                // limit only takes effect on the next AddResult.
-                ClearOldestProducts();
                 SetProperty(ref numProducts, value);
+                ClearOldestProducts();
             }
         }
 
@@ -94,6 +92,48 @@ namespace RENDANOR.TUI.Models
             ClearOldestProducts();
 
             item.AddResult(execResult);
+            DetectRepeatedErrors(item, execResult);
+        }
+
+        /// <summary>
+        /// Limits of the repeated-error detection (the settings of the same names; 0 turns a check off).
+        /// </summary>
+        public int MaxRepeatedErrors { get; set; }
+
+        public int MaxErrorsInWindow { get; set; }
+
+        public ErrorDisplayFormat ErrorDisplay { get; set; }
+
+        /// <summary>
+        /// Repeated-error detection of the product's history: MaxRepeatedErrors successive results with
+        /// the same error code, or MaxErrorsInWindow errors among the last HistorySize results,
+        /// publishes ErrorDetectionAlertEvent.
+        /// </summary>
+        private void DetectRepeatedErrors(ErrorStatisticsItem item, ExecutionResult result)
+        {
+            if (item.ResultCountingDisabled || string.IsNullOrEmpty(result.ErrorCode))
+                return;
+
+            item.RepeatedErrorCount = item.History.Reverse().TakeWhile(r => r.ErrorCode == result.ErrorCode).Count();
+            int errorsInWindow = item.History.Count(r => !string.IsNullOrEmpty(r.ErrorCode));
+
+            int count = 0;
+            if (MaxRepeatedErrors > 0 && item.RepeatedErrorCount >= MaxRepeatedErrors)
+                count = item.RepeatedErrorCount;
+            else if (MaxErrorsInWindow > 0 && errorsInWindow >= MaxErrorsInWindow)
+                count = errorsInWindow;
+            if (count == 0)
+                return;
+
+            string source = ErrorDisplay == ErrorDisplayFormat.ErrorCode ? result.ErrorCode
+                : ErrorDisplay == ErrorDisplayFormat.StepName ? result.FailureStepInfo?.StepName
+                : $"{result.ErrorCode} {result.FailureStepInfo?.StepName}";
+            SharedEvents.GetEvent<Events.ErrorDetectionAlertEvent>().Publish(new Events.ErrorDetectionAlertEventArgs
+            {
+                Count = count,
+                Message = $"{Shared.Properties.Resources.CORE_TXT_RepeatedErrorsDetected} ({count}x): {source}",
+                Result = result
+            });
         }
 
         private void ClearOldestProducts() {

@@ -37,7 +37,7 @@ namespace RENDANOR.TUI.Models
       {
         // Placeholder indexes follow the args array order, not the order printed; StepGroup is
         // shown in brackets after StepNr and StepGUID is printed as TsStepId.
-        var format = "StepName: {3}\nStepNr: {4}[{0}], StepID: {1}, TsStepId: {2}\nStepType: {5}\nSequence: {6} ('{7}')\nReportText: {8}";
+        var format = "StepName: {3}\nStepNr: {0}[{4}], StepID: {1}, TsStepId: {2}\nStepType: {5}\nSequence: {6} ('{7}')\nReportText: {8}";
         var args = new[]{StepNr.ToString(),
                             StepId,
                             StepGUID,

@@ -1,3 +1,4 @@
+using RENDANOR.Common;
 using RENDANOR.TUI.Events;
 using RENDANOR.TUI.Shared.Base;
 using RENDANOR.TUI.Shared.Common;
@@ -11,7 +12,7 @@ using System.ComponentModel.Composition;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace RENDANOR.TUI.Models
 {
@@ -147,9 +148,9 @@ namespace RENDANOR.TUI.Models
             SharedEvents.GetEvent<SystemStatusMessageEvent>().Publish(new NewSystemStatusMessageEventArgs() { Msg = msg });
         }
 
-        public void RaiseNewSystemStatusMessage(string message, SystemMessageType type, string source)
+        public void RaiseNewSystemStatusMessage(string message, SystemMessageType type, string ownerId)
         {
-            this.RaiseNewSystemStatusMessage(new SystemStatusMessage() { Message = message, MsgType = type, Source = source, Timestamp = DateTime.Now });
+            this.RaiseNewSystemStatusMessage(new SystemStatusMessage() { Message = message, MsgType = type, Source = ownerId, Timestamp = DateTime.Now });
         }
 
         public void RaiseClearApplicationWarning(string key)
@@ -335,7 +336,7 @@ namespace RENDANOR.TUI.Models
             // Variables are matched by group and name together. A set on an existing pair only
             // overwrites its value and keeps the stored instance.
             var x = (from entry in envvars where entry.Group == e.Data.Group && entry.Name == e.Data.Name select entry).FirstOrDefault();
-            if (e.Action == EnvVarAction.set)
+            if (e.Action == EnvVarAction.update)
             {
                 if (x == null)
                 {
@@ -346,17 +347,18 @@ namespace RENDANOR.TUI.Models
                     x.Value = e.Data.Value;
                 }
             }
-            else if (e.Action == EnvVarAction.delete && x != null)
+            else if (e.Action == EnvVarAction.delete && (x != null || string.IsNullOrEmpty(e.Data.Name)))
             {
                 // Deleting a variable with an empty group clears every variable. Otherwise the
-                // whole group is cleared, not just the named entry.
-                if (string.IsNullOrEmpty(x.Group))
+                // whole group is cleared, not just the named entry (an empty name clears the group
+                // whether or not it holds such an entry).
+                if (string.IsNullOrEmpty(e.Data.Group))
                 {
                     this.EnvVars.Clear();
                 }
                 else
                 {
-                    this.EnvVars.ClearGroup(x.Group);
+                    this.EnvVars.ClearGroup(e.Data.Group);
                 }
             }
         }

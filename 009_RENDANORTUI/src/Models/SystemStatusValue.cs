@@ -3,7 +3,7 @@ using RENDANOR.TUI.Shared.Common;
 namespace RENDANOR.TUI.Models
 {
     /// <summary>
-    /// Idle is pinned to 0 with an explicit key; the others follow as 1 to 6.
+    /// Idle is pinned to 0 with an explicit key; the others follow as 1 to 8.
     /// </summary>
     public enum SystemStatusValue
     {
@@ -26,6 +26,18 @@ namespace RENDANOR.TUI.Models
         Shutdown,
 
         [LocalizedDescription(typeof(SystemStatusValue))]
-        Stopping
+        Stopping,
+
+        /// <summary>
+        /// The engine or a test (model state) is being initialized.
+        /// </summary>
+        [LocalizedDescription(typeof(SystemStatusValue))]
+        Initializing,
+
+        /// <summary>
+        /// Prepared and ready to test: the engine has started or a project was loaded.
+        /// </summary>
+        [LocalizedDescription(typeof(SystemStatusValue))]
+        Ready
     }
 }

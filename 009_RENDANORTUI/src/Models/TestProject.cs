@@ -221,7 +221,7 @@ namespace RENDANOR.TUI.Models
         LocalizedDisplayName("TestStand Sequence File"),
         LocalizedCategory("Paths"),
         Editor(typeof(UIFilenameEditor), typeof(System.Drawing.Design.UITypeEditor))]
-        [FileDialogFilter("Sequence Files|(*.seq)|All files (*.*)|*.*")]
+        [FileDialogFilter("Sequence Files (*.seq)|*.seq|All files (*.*)|*.*")]
         [FileDialogPathRelativeToProperty("FileInfo")]
         [Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string TsSequenceFile
@@ -278,7 +278,7 @@ If no model is specified, this value defines a sequence name in 'TS Sequence fil
         [LocalizedDisplayName("Project Helpfile URL")]
         [LocalizedCategory("Paths")]
         [Editor(typeof(UIFilenameEditor), typeof(System.Drawing.Design.UITypeEditor))]
-        [FileDialogFilter("Project Help File Files|(*.txt;*.pdf;*.htm*;*.doc*;*.rtf)|All files (*.*)|*.*")]
+        [FileDialogFilter("Project Help File Files (*.txt;*.pdf;*.htm*;*.doc*;*.rtf)|*.txt;*.pdf;*.htm*;*.doc*;*.rtf|All files (*.*)|*.*")]
         [FileDialogPathRelativeToProperty("FileInfo")]
 
         public string ProjectHelpURL

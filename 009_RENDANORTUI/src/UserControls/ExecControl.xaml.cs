@@ -1,4 +1,3 @@
-using RENDANOR.TUI.Common;
 using RENDANOR.TUI.Shared.Services.CommandService;
 using System.Windows;
 using System.Windows.Controls;

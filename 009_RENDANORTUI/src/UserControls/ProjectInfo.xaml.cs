@@ -1,4 +1,3 @@
-using RENDANOR.TUI.Common;
 using RENDANOR.TUI.Models;
 using RENDANOR.TUI.Shared.Interfaces;
 using RENDANOR.TUI.Shared.Services.CommandService;

@@ -1,4 +1,3 @@
-using RENDANOR.TUI.Common;
 using RENDANOR.TUI.Models;
 using RENDANOR.TUI.Shared.Common;
 using Prism.Commands;

@@ -7,7 +7,6 @@ namespace RENDANOR.TUI.UserControls
 
     using RENDANOR.TUI.Shared;
     using RENDANOR.TUI.Shared.Interfaces;
-    using RENDANOR.TUI.Views;
     using RENDANOR.TUI.Models;
     using NationalInstruments.TestStand.Interop.API;
     using NLog;

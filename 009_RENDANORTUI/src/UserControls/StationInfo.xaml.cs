@@ -1,4 +1,3 @@
-using RENDANOR.TUI.Common;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;

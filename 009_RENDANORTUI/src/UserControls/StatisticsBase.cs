@@ -1,7 +1,7 @@
-using RENDANOR.TUI.Common;
+using RENDANOR.Common;
 using RENDANOR.TUI.Models;
 using RENDANOR.TUI.Shared.Common;
-using RENDANOR.TUI.Shared.Models.StatisticsInfo;
+using RENDANOR.TUI.Shared.Models;
 using System.Windows;
 using System.Windows.Media;
 using static System.Net.Mime.MediaTypeNames;
@@ -16,11 +16,11 @@ namespace RENDANOR.TUI.UserControls {
         /// Slices for the pie chart. It is null until the owner assigns a collection.
         /// </summary>
         public static readonly DependencyProperty StatisticsSessionProperty =
-            DependencyProperty.Register("StatisticsSession", typeof(ExtendedObservableCollection<StatisticsVisualInfo>), typeof(StatisticsBase));
+            DependencyProperty.Register("StatisticsSession", typeof(ObservableRangeCollection<StatisticsVisualInfo>), typeof(StatisticsBase));
 
 
-        public ExtendedObservableCollection<StatisticsVisualInfo> StatisticsSession {
-            get { return (ExtendedObservableCollection<StatisticsVisualInfo>)GetValue(StatisticsSessionProperty); }
+        public ObservableRangeCollection<StatisticsVisualInfo> StatisticsSession {
+            get { return (ObservableRangeCollection<StatisticsVisualInfo>)GetValue(StatisticsSessionProperty); }
             set { SetValue(StatisticsSessionProperty, value); }
         }
 

@@ -24,13 +24,13 @@ namespace RENDANOR.TUI.UserControls
             set { SetValue(ExecutionsProperty, value); }
         }
 
-        public ObservableCollection<ExecutionInfo> ParallelViewNumberColumns {
-            get { return (ObservableCollection<ExecutionInfo>)GetValue(ParallelViewNumberColumnsProperty); }
+        public int ParallelViewNumberColumns {
+            get { return (int)GetValue(ParallelViewNumberColumnsProperty); }
             set { SetValue(ParallelViewNumberColumnsProperty, value); }
         }
 
-        public ObservableCollection<ExecutionInfo> ParallelViewNumberRows {
-            get { return (ObservableCollection<ExecutionInfo>)GetValue(ParallelViewNumberRowsProperty); }
+        public int ParallelViewNumberRows {
+            get { return (int)GetValue(ParallelViewNumberRowsProperty); }
             set { SetValue(ParallelViewNumberRowsProperty, value); }
         }
 

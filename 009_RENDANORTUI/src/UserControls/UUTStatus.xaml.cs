@@ -8,7 +8,6 @@ namespace RENDANOR.TUI.UserControls
 
     using RENDANOR.TUI.Shared.Interfaces;
     using RENDANOR.TUI.Shared;
-    using RENDANOR.TUI.Views;
 
     using NLog;
     using RENDANOR.TUI.Models;

@@ -1,7 +1,5 @@
 namespace RENDANOR.TUI.UserControls
 {
-    using RENDANOR.TUI.Collections;
-    using RENDANOR.TUI.Extensions;
     using RENDANOR.TUI.Shared;
     using RENDANOR.TUI.Shared.Interfaces;
     using Models;
@@ -16,7 +14,6 @@ namespace RENDANOR.TUI.UserControls
     using System.Windows;
     using System.Windows.Controls;
 
-    using Extensions;
     using RENDANOR.TUI.Shared.Base;
     using TS = Shared.Models;
 

@@ -4,8 +4,6 @@ namespace RENDANOR.TUI.UserControls
     using System.Windows;
     using System.Windows.Media;
 
-    using RENDANOR.TUI.Shared.Extensions;
-
 	/// <summary>
 	/// Base for the themed controls: the constructor seeds both colour properties from the
 	/// overridable default brushes, so subclasses change defaults by overriding those getters
@@ -14,14 +12,14 @@ namespace RENDANOR.TUI.UserControls
 	public class UserControlBase : System.Windows.Controls.UserControl
 	{
 		public static readonly DependencyProperty BackgroundColourProperty =
-			DependencyProperty.Register("BackgroundColour", typeof(SolidColorBrush), typeof(EnvVarView));
+			DependencyProperty.Register("BackgroundColour", typeof(SolidColorBrush), typeof(UserControlBase));
 		public System.Windows.Media.SolidColorBrush BackgroundColour {
 			get { return (SolidColorBrush)GetValue(BackgroundColourProperty); }
 			set { SetValue(BackgroundColourProperty, value); }
 		}
 
 		public static readonly DependencyProperty ForegroundColourProperty =
-			DependencyProperty.Register("ForegroundColour", typeof(SolidColorBrush), typeof(EnvVarView));
+			DependencyProperty.Register("ForegroundColour", typeof(SolidColorBrush), typeof(UserControlBase));
 		public System.Windows.Media.SolidColorBrush ForegroundColour {
 			get { return (SolidColorBrush)GetValue(ForegroundColourProperty); }
 			set { SetValue(ForegroundColourProperty, value); }

@@ -1,6 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Events;
 using RENDANOR.TUI.Shared.Interfaces;
 using RENDANOR.TUI.Models;
@@ -18,7 +18,7 @@ namespace RENDANOR.TUI.Shared.Base
     {
         private AppSettings settings;
 
-        public IServiceLocator ServiceLocator => Microsoft.Practices.ServiceLocation.ServiceLocator.Current;
+        public IServiceLocator ServiceLocator => CommonServiceLocator.ServiceLocator.Current;
 
         public ICommandRegistry CmdRegistry => ServiceLocator.GetInstance<ICommandRegistry>();
 

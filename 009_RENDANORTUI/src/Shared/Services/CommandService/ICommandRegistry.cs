@@ -1,6 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Windows;
-using System.Windows.Input;
 
 namespace RENDANOR.TUI.Shared.Services.CommandService
 {
@@ -15,7 +13,11 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
     ReadOnlyObservableCollection<IUiCommand> Commands { get; }
     ReadOnlyObservableCollection<IUiCommand> ToolBarCommands { get; }
     ReadOnlyObservableCollection<MenuItem> MenuCommands { get; }
-    ReadOnlyObservableCollection<InputBinding> InputBindings { get; }
+    /// <summary>
+    /// The key bindings of the commands with a key gesture (WPF InputBinding objects, typed object
+    /// so the registry loads where WPF is absent).
+    /// </summary>
+    ReadOnlyObservableCollection<object> InputBindings { get; }
     /// <summary>
     /// Indexer form of Get, with the same command ID key.
     /// </summary>
@@ -43,7 +45,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
     /// <summary>
     /// The menu identified by menuID must already have been created with AddMenu or AddSubMenu.
     /// </summary>
-    void AddCommandsToMenu(string menuID, string[] commandIDs);
+    void AddCommandsToMenu(string menuID, params string[] commandIDs);
     void Clear();
     /// <summary>
     /// Call this after a state change such as login or the start of an execution, so that command

@@ -74,6 +74,25 @@ namespace RENDANOR.TUI.Shared.Services.DialogService
             return ShowDialog(viewModel, typeof(T), isModal);
         }
 
+        /// <summary>
+        /// Shows the Window named after the view model by convention (XxxViewModel → XxxView, looked
+        /// up in the view model's assembly).
+        /// </summary>
+        public bool? ShowDialog(DialogBase viewModel, bool isModal = true)
+        {
+            if (viewModel == null)
+                throw new ArgumentNullException(nameof(viewModel));
+
+            var vmType = viewModel.GetType();
+            var viewName = vmType.FullName.EndsWith("ViewModel") ? vmType.FullName.Substring(0, vmType.FullName.Length - "Model".Length) : vmType.FullName + "View";
+            var viewType = vmType.Assembly.GetType(viewName);
+            if (viewType == null || !typeof(Window).IsAssignableFrom(viewType))
+                throw new InvalidOperationException($"No dialog window '{viewName}' found for '{vmType.FullName}'");
+
+            SplashScreenManager.CloseAll();
+            return ShowDialog(viewModel, viewType, isModal);
+        }
+
         public bool? ShowDialog(Window dialog)
         {
             SplashScreenManager.CloseAll();
@@ -164,7 +183,6 @@ namespace RENDANOR.TUI.Shared.Services.DialogService
 
             Window dialog = (Window)Activator.CreateInstance(viewType);
             dialog.Owner = GetMainWindow();
-            dialog.DataContext = viewModel;
 
             if (viewModel != null)
             {
@@ -182,6 +200,9 @@ namespace RENDANOR.TUI.Shared.Services.DialogService
                     }
                 });
             }
+
+            // Set after DialogCloseCommand, so a binding to ApplyCommand gets the close command.
+            dialog.DataContext = viewModel;
 
             bool? result = null;
             // The non-modal path returns null at once, without waiting for the window.

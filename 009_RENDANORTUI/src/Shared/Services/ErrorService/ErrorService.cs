@@ -8,7 +8,7 @@ using RENDANOR.TUI.Shared.Common;
 using RENDANOR.TUI.Shared.Properties;
 using RENDANOR.TUI.Shared.Services.DialogService;
 using RENDANOR.TUI.Shared.Services.DialogService.FrameworkDialogs;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using NLog;
 using NLog.Targets;
 
@@ -40,7 +40,7 @@ namespace RENDANOR.TUI.Shared.Services.ErrorService
         /// </summary>
         public void ErrorHandler(Exception ex)
         {
-            var csException = ex as CustomException;
+            var csException = ex as RENDANOR.Common.CustomException;
             if (csException != null)
             {
                 if (csException.ShowUiMessage)

@@ -14,6 +14,8 @@ namespace RENDANOR.TUI.Shared.Services.DialogService.FrameworkDialogs
             this.concreteFileDialog = new System.Windows.Forms.SaveFileDialog
             {
                 AddExtension = saveFileDialog.AddExtension,
+                OverwritePrompt = saveFileDialog.OverwritePrompt,
+                CreatePrompt = saveFileDialog.CreatePrompt,
                 CheckFileExists = saveFileDialog.CheckFileExists,
                 CheckPathExists = saveFileDialog.CheckPathExists,
                 DefaultExt = saveFileDialog.DefaultExt,
