@@ -73,6 +73,12 @@ namespace RENDANOR.TUI.SequenceFileView
 
             this.Loaded += SequenceFileView_Loaded;
         }
+
+        [ImportingConstructor]
+        public SequenceFileView(SequenceFileViewModel viewModel) : this()
+        {
+            DataContext = viewModel;
+        }
         #endregion
         #region ADDED METHOD TO IMPLEMENT IHasWindowsFormsHost INTERFACE
         /// <summary>

@@ -25,13 +25,17 @@ namespace RENDANOR.TUI.SequenceFileView
             AddMeToMainMenu("SHOW_SEQUENCEFILE_VIEW", Title, "SequenceFileView", null);
 
             OpenSeqFileCmd = new UiCommand(
-                commandName: "SEQFILEVIEW_OPEN_FILE",
-                caption: BConfig.TC_TXT_OpenSequenceFile,
-                command: new DelegateCommand(() =>
+                "SEQFILEVIEW_OPEN_FILE",
+                BConfig.TC_TXT_OpenSequenceFile,
+                new DelegateCommand(() =>
                             {
                                 OpenSequenceFile();
                             }),
-                order: Int32.MaxValue / 2);
+                Int32.MaxValue / 2);
+            // Registered like the view's own entry, so the open dialog is reachable from the file
+            // menu.
+            CmdRegistry.Add(OpenSeqFileCmd, false);
+            CmdRegistry.AddCommandsToMenu("FILE_MENU", new[] { OpenSeqFileCmd.ID });
         }
         #endregion
         #region Activation and Deactivation

@@ -16,6 +16,11 @@ namespace RENDANOR.TUI.StepResults {
             InitializeComponent();
         }
 
+        [ImportingConstructor]
+        public StepResultsView(StepResultsViewModel viewModel) : this() {
+            DataContext = viewModel;
+        }
+
         /// <summary>
         /// When auto scroll is checked, the grid is brought into view after the view model moves
         /// the current row to the newest result.

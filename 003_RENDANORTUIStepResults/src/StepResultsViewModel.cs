@@ -138,6 +138,9 @@ namespace RENDANOR.TUI.StepResults {
 
             // Publish our command 
             AddMeToMainMenu(CMD_SHOW, Title, "StepResultsView", "stepResultsIcon");
+            // Opens a report path (the view passes the current socket's report) with the
+            // configured external viewer.
+            ShowReportFileCommand = new DelegateCommand<object>(o => Utils.OpenReportFile(o, Settings.ExternalReportViewer, AppLog));
             // Subscribed in the constructor, before Initialize, so sockets added early still get a
             // history queue.
             TestController.AllTestSockets.CollectionChanged += AllTestSockets_CollectionChanged;
@@ -163,6 +166,13 @@ namespace RENDANOR.TUI.StepResults {
         }
 
         private void AllTestSockets_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
+            // A Reset (the socket list cleared) carries no OldItems, so every history goes and the
+            // next result selects its socket again.
+            if (e.Action == NotifyCollectionChangedAction.Reset) {
+                stepResultsDictionary.Clear();
+                CurrentStepResults?.Clear();
+                selectedExecution = null;
+            }
             if (e.NewItems != null) {
                 foreach (ExecutionInfo item in e.NewItems) {
                     if (!stepResultsDictionary.ContainsKey(item.ExecutionId)) {
@@ -210,7 +220,7 @@ namespace RENDANOR.TUI.StepResults {
             // verdict.
             var data = msg.StringData.Split('|');
             StepResult result = new StepResult();
-            if (data == null) {
+            if (string.IsNullOrEmpty(msg.StringData)) {
                 result.DisplayText = "- " + Properties.Resources.STEPRESULTS_TXT_EmptyMessage + " -";
                 result.Timestamp = DateTime.Now.ToShortTimeString();
             } else {

@@ -3,9 +3,7 @@ using RENDANOR.TUI.Events;
 using RENDANOR.TUI.Models;
 using RENDANOR.TUI.Shared;
 using RENDANOR.TUI.Shared.Base;
-using RENDANOR.TUI.Shared.Mvvm;
 using RENDANOR.TUI.Shared.Services.CommandService;
-using RENDANOR.TUI.Shared.Services.TestRunnerService;
 using Prism.Mef.Modularity;
 using System.ComponentModel.Composition;
 

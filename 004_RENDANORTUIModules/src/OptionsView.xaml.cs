@@ -25,16 +25,16 @@ namespace RENDANOR.TUI.Modules
         {
             using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
             {
-                if (Directory.Exists(ViewModel.Settings.ProjectBasePath))
+                if (Directory.Exists(ViewModel.ClonedSettings.ProjectBasePath))
                 {
-                    dialog.SelectedPath = ViewModel.Settings.ProjectBasePath;
+                    dialog.SelectedPath = ViewModel.ClonedSettings.ProjectBasePath;
                 }
 
                 // Compares the result's text with "OK", so Cancel or any other result leaves the
                 // setting unchanged.
                 if (dialog.ShowDialog().ToString() == "OK")
                 {
-                    ViewModel.Settings.ProjectBasePath = dialog.SelectedPath;
+                    ViewModel.ClonedSettings.ProjectBasePath = dialog.SelectedPath;
                     // Moves the grid selection to another property after a pick, here
                     // "ProjectFileFilter".
                     SettingsPropertyGridControl.SelectedPropertyPath = "ProjectFileFilter";
@@ -46,14 +46,14 @@ namespace RENDANOR.TUI.Modules
         {
             using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
             {
-                if (Directory.Exists(ViewModel.Settings.StatisticsDataFolder))
+                if (Directory.Exists(ViewModel.ClonedSettings.StatisticsDataFolder))
                 {
-                    dialog.SelectedPath = ViewModel.Settings.StatisticsDataFolder;
+                    dialog.SelectedPath = ViewModel.ClonedSettings.StatisticsDataFolder;
                 }
 
                 if (dialog.ShowDialog().ToString() == "OK")
                 {
-                    ViewModel.Settings.StatisticsDataFolder = dialog.SelectedPath;
+                    ViewModel.ClonedSettings.StatisticsDataFolder = dialog.SelectedPath;
                     SettingsPropertyGridControl.SelectedPropertyPath = "Language";
                 }
             }
@@ -68,7 +68,7 @@ namespace RENDANOR.TUI.Modules
             {
                 if (dialog.ShowDialog().ToString() == "OK")
                 {
-                    ViewModel.Settings.ExternalReportViewer = dialog.FileName;
+                    ViewModel.ClonedSettings.ExternalReportViewer = dialog.FileName;
                     SettingsPropertyGridControl.SelectedPropertyPath = "StatisticsDataFolder";
                 }
             }

@@ -159,13 +159,13 @@ namespace RENDANOR.TUI.Modules
                             // only way back.
                             File.Copy(openDlg.FileName, config.FilePath, true);
 
-                            ClonedSettings.CustomSettingsFolder = customSettingsFolder;
-
                             ClonedSettings.Reload();
+
+                            ClonedSettings.CustomSettingsFolder = customSettingsFolder;
 
                             // An invalid import restores the backup and reloads, so the previous
                             // settings stay in effect.
-                            if (!Settings.SettingsValid)
+                            if (!ClonedSettings.SettingsValid)
                             {
                                 File.Copy(backupFilePath, config.FilePath, true);
                                 File.Delete(backupFilePath);
@@ -208,8 +208,9 @@ namespace RENDANOR.TUI.Modules
 
             // Reload first so the clone reflects the file on disk rather than stale memory.
             Settings.Reload();
-            // clone settings to allow for cancel
-            ClonedSettings = (AppSettings)Settings.Clone();
+            // clone settings to allow for cancel: a second instance with storage of its own, read
+            // from the file just reloaded, so edits reach the live settings only on Save
+            ClonedSettings = new AppSettings();
 
             View = new OptionsView();
             View.DataContext = this;
@@ -219,13 +220,16 @@ namespace RENDANOR.TUI.Modules
 
         private void SaveSettings(bool closeView)
         {
+            // The clone is written to the user config and the live settings read it back.
+            ClonedSettings.Save();
+            Settings.Reload();
+
+            // A saved import is kept: closing must not restore the backup taken before it.
+            if (File.Exists(backupFilePath))
+                File.Delete(backupFilePath);
+
             CheckProjectBasePath();
 
-            // The clone becomes the live settings object, so later edits act on it directly.
-            Settings = ClonedSettings;
-            Settings.Save();
-            Settings.Reload();
-            
             if(closeView)
                 View.Close();
 

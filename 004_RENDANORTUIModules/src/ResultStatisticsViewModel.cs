@@ -54,12 +54,15 @@ namespace RENDANOR.TUI.Modules
                 Res.STATS_TXT_ResetAll,
                 new DelegateCommand<Statistics>((stat) => ResetAll()),
                 int.MaxValue / 2);
+            // Resolver of the "statistics disabled" warning: switches statistics on again.
+            EnableStatisticsCmd = new UiCommand("STATISTICS_ENABLE", "Enable Statistics", new DelegateCommand(() => IsStatisticsDisabled = false), int.MaxValue / 2);
           
             // The reset commands are registered as well as exposed as properties so that the view
             // can bind them. Only reset all and reset session go into the data menu.
             cmd.Add(ResetSingleCmd, false);
             cmd.Add(ResetSessionCmd, false);       
             cmd.Add(ResetAllCmd, false);
+            cmd.Add(EnableStatisticsCmd, false);
             cmd.AddCommandsToMenu("DATA_MENU", new[] {"STATISTICS_RESET_ALL", "STATISTICS_RESET_SESSION" });
         }
 
@@ -81,6 +84,7 @@ namespace RENDANOR.TUI.Modules
         public IUiCommand ResetSessionCmd { get; set; }
         public IUiCommand ResetVisibleCmd { get; set; }
         public IUiCommand ResetAllCmd { get; set; }
+        public IUiCommand EnableStatisticsCmd { get; set; }
 
         public bool IsStatisticsDisabled
         {
@@ -91,10 +95,8 @@ namespace RENDANOR.TUI.Modules
                 Settings.StatisticsDisabled = value;
                 if (value == true)
                 {
-                    // This command carries no delegate. The warning only shows the option to
-                    // enable statistics again.
-                    UiCommand cmdEnable = new UiCommand("STATISTICS_ENABLE", "Enable Statistics", int.MaxValue / 2);
-                    status.RaiseNewApplicationWarning("statdisabled", "Statistics are disabled!", cmdEnable, null);
+                    // The warning offers the command that enables statistics again.
+                    status.RaiseNewApplicationWarning("statdisabled", "Statistics are disabled!", EnableStatisticsCmd, null);
                 }
                 else
                 {

@@ -4,9 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using RENDANOR.TUI.Models;
 using System;
-using RENDANOR.TUI.Shared.Services.TestStandService;
 using NationalInstruments.TestStand.Interop.API;
-using RENDANOR.TUI.Shared.Services.TestStandService.TestAppModel;
 using Prism.Commands;
 using Prism.Events;
 using RENDANOR.TUI.Events;
@@ -26,6 +24,16 @@ namespace RENDANOR.TUI.Modules
             InitializeComponent();
 
             vm = DataContext as StartViewModel;
+        }
+
+        /// <summary>
+        /// MEF builds the view with the composed view model, whose imports are satisfied and whose
+        /// Initialize fills the project list.
+        /// </summary>
+        [ImportingConstructor]
+        public StartView(StartViewModel viewModel) : this()
+        {
+            DataContext = vm = viewModel;
         }
 
         /// <summary>

@@ -155,7 +155,7 @@ namespace RENDANOR.TUI.Modules
             }
 			else if (!Settings.KeepLastResult)
 			{
-				execInfo.Status = ExecutionState.CloseResult;
+				execInfo.Status = ExecutionState.Idle;
 			}
 
 			// With auto-close on, ExecutionClosed follows and removes the info. Otherwise a test
@@ -220,7 +220,7 @@ namespace RENDANOR.TUI.Modules
 				    execInfo.IsTestSocket = res.Root.Locals.GetValBoolean("ModelThreadType.IsTestSocket", 0);
                     // A test socket waits in Initializing until its UUT is identified. A
                     // controller thread is shown as Testing straight away.
-                    execInfo.Status = execInfo.IsTestSocket ? ExecutionState.Initializing : ExecutionState.Testing;
+                    execInfo.Status = execInfo.IsTestSocket ? ExecutionState.Initializing : ExecutionState.Run;
             }
 			else if (res.IsProcessModel)
 			{
@@ -239,7 +239,7 @@ namespace RENDANOR.TUI.Modules
 				if (res.SequenceFile.HasModel)
 					execInfo.Status = ExecutionState.Initializing;
 				else
-					execInfo.Status = ExecutionState.Testing;
+					execInfo.Status = ExecutionState.Run;
 		    }
 
 		    // Every test socket is listed exactly once in AllTestSockets, and a non-socket is
@@ -402,7 +402,7 @@ namespace RENDANOR.TUI.Modules
                     try
                     {
 				        if (!string.IsNullOrEmpty(reportPath))
-				            execInfo.ExecResult.AddReport(reportPath);
+				            execResult.AddReport(reportPath);
 			        }
 			        catch (Exception ex)
 			        {
@@ -483,7 +483,7 @@ namespace RENDANOR.TUI.Modules
             // The status from before the break is saved so that UIMsg_ResumeFromBreak can restore
             // it.
             execInfo.PreBreakStatus = execInfo.Status;
-            execInfo.Status = ExecutionState.Break;  
+            execInfo.Status = ExecutionState.Paused;  
         }
 
         private void UIMsg_BreakOnRunTimeError(UIMessage msg)
@@ -527,7 +527,7 @@ namespace RENDANOR.TUI.Modules
             
             if (!Settings.KeepLastResult)
             {
-                execInfo.Status = ExecutionState.CloseResult;
+                execInfo.Status = ExecutionState.Idle;
             }
         }
 
@@ -548,7 +548,7 @@ namespace RENDANOR.TUI.Modules
             // when it holds UUT.TestSocketIndex, or when its Root is null.
             if (msg.Execution == TestController.RootExecution)
             {
-                status.RaiseSystemStatusChanged(SystemStatusValue.Testing);
+                status.RaiseSystemStatusChanged(SystemStatusValue.Running);
                 var seqContext = msg.ActiveXData as SequenceContext;
                 if (seqContext == null)
                     return;
@@ -568,7 +568,7 @@ namespace RENDANOR.TUI.Modules
 				execInfo.StatusMessage = "Test started..." + " " + msg.StringData;
 			}
 			execInfo.ExecStart = DateTime.Now;
-			execInfo.Status = ExecutionState.Testing;
+			execInfo.Status = ExecutionState.Run;
 		}
 
 		private void UIMsg_ModelState_EnabledStateSet(UIMessage msg)
@@ -605,7 +605,7 @@ namespace RENDANOR.TUI.Modules
 			if (execInfo.IsDataFromLastUut)
 				execInfo.Reset();
 
-			execInfo.Status = ExecutionState.Testing;
+			execInfo.Status = ExecutionState.Run;
 			// The serial number from the message is set first. UpdateUutIdInfo overrides it when
 			// the UUT.SerialNumber parameter is non-empty.
 			execInfo.SerialNr = msg.StringData.Trim();
@@ -619,7 +619,7 @@ namespace RENDANOR.TUI.Modules
                 }
                 // The panel number follows the socket index when that is the configured source, or
                 // when no panel number has been assigned yet (-1).
-                if (TestController.PanelIdSource == PanelIdSource.ExecIndex || execInfo.PanelNr == -1)
+                if (TestController.PanelIdSource == PanelIdSource.SocketNumber || execInfo.PanelNr == -1)
                 {
                     execInfo.PanelNr = (int) msg.NumericData;
                 }
@@ -797,13 +797,13 @@ namespace RENDANOR.TUI.Modules
         private void UIMsg_ResumeFromBreak(UIMessage msg)
         {
 			if (msg.Execution == TestController.RootExecution)
-			    status.RaiseSystemStatusChanged(SystemStatusValue.Testing);
+			    status.RaiseSystemStatusChanged(SystemStatusValue.Running);
 
 			var execInfo = TestController.FindExecution(msg.Execution.Id);
             if (execInfo == null)
                 return;
 
-            if (execInfo.Status == ExecutionState.Break)
+            if (execInfo.Status == ExecutionState.Paused)
             {
                 execInfo.Status = execInfo.PreBreakStatus;
             }
@@ -826,7 +826,7 @@ namespace RENDANOR.TUI.Modules
                         execInfo.Status = ExecutionState.Terminated;
                         break;
                     default:
-                        execInfo.Status = ExecutionState.Testing;
+                        execInfo.Status = ExecutionState.Run;
                         break;
                 }
             }

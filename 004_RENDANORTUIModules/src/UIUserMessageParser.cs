@@ -64,7 +64,7 @@ namespace RENDANOR.TUI.Modules
             TestController.RegisterUIMessageHandler((int)UserMsg.UserMsg_UutSetStrValue, UserMsg.UserMsg_UutSetStrValue.ToString(), x => UserMsg_UutSetStrValue(x));
             TestController.RegisterUIMessageHandler((int)UserMsg.UserMsg_UutStationInfo, UserMsg.UserMsg_UutStationInfo.ToString(), x => UserMsg_UutStationInfo(x));
             TestController.RegisterUIMessageHandler((int)UserMsg.UserMsg_UutStatusMsg, UserMsg.UserMsg_UutStatusMsg.ToString(), x => UserMsg_UutStatusMsg(x));
-            TestController.RegisterUIMessageHandler((int)UserMsg.UserMsg_UutSubProgress, UserMsg.UserMsg_UutStatusMsg.ToString(), x => UserMsg_UutSubProgress(x));
+            TestController.RegisterUIMessageHandler((int)UserMsg.UserMsg_UutSubProgress, UserMsg.UserMsg_UutSubProgress.ToString(), x => UserMsg_UutSubProgress(x));
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace RENDANOR.TUI.Modules
             // "_all_" in any letter case becomes an empty group name, which the reset treats as
             // all groups. Any other text names one group.
             if (msg.StringData.ToLower() != "_all_") { gn = msg.StringData; }
-            status.RaiseSystemEnVarUpdate(new EnvVar(gn, string.Empty, null), EnvVarAction.Reset);
+            status.RaiseSystemEnVarUpdate(new EnvVar(gn, string.Empty, null), EnvVarAction.delete);
         }
         private void UserMsg_SysGuiCmd(UIMessage msg)
         {
@@ -194,14 +194,14 @@ namespace RENDANOR.TUI.Modules
             ParseValueMessage(msg, out groupname, out valuename, out value);
             // A message without a value name is dropped instead of creating an unnamed entry.
             if (string.IsNullOrEmpty(valuename)) { return; }
-            status.RaiseSystemEnVarUpdate(new EnvVar(groupname, valuename, value), EnvVarAction.Update);
+            status.RaiseSystemEnVarUpdate(new EnvVar(groupname, valuename, value), EnvVarAction.update);
         }
         private void UserMsg_SysSetStrValue(UIMessage msg)
         {
             string groupname, valuename, value;
             ParseValueMessage(msg, out groupname, out valuename, out value);
             if (string.IsNullOrEmpty(valuename)) { return; }
-            status.RaiseSystemEnVarUpdate(new EnvVar(groupname, valuename, value), EnvVarAction.Update);
+            status.RaiseSystemEnVarUpdate(new EnvVar(groupname, valuename, value), EnvVarAction.update);
         }
         private void UserMsg_SysStatusBar(UIMessage msg)
         {
@@ -277,7 +277,7 @@ namespace RENDANOR.TUI.Modules
             }
             catch
             {
-                state = ExecutionState.UNKNOWN;
+                state = ExecutionState.Unknown;
                 AppLog.Debug("unknown resultstatus '{0}' for UserMsg_UutResultStatus for uut {1}", msg.StringData, execInfo.Id);
             }
             execInfo.Status = state;
@@ -391,7 +391,7 @@ namespace RENDANOR.TUI.Modules
             execInfo.StationId = msg.StringData.Trim();
             // The panel number is taken from NumericData only when the panel id is set to come
             // from the sequence; otherwise it is left alone.
-            if (TestController.PanelIdSource == PanelIdSource.Sequence1TemplateVariable) { execInfo.PanelNr = (int)msg.NumericData; }
+            if (TestController.PanelIdSource == PanelIdSource.StationInfoMessage) { execInfo.PanelNr = (int)msg.NumericData; }
 
             if (TestController.Project.StationConfig != null && TestController.Project.StationConfig.Count > 0)
             {

@@ -39,6 +39,12 @@ namespace RENDANOR.TUI.ExecutionHistory
             InitializeComponent();
         }
 
+        [ImportingConstructor]
+        public ExecutionHistoryView(ExecutionHistoryViewModel viewModel) : this()
+        {
+            DataContext = viewModel;
+        }
+
         /// <summary>
         /// The report button column binds to RowData.Row.ReportFile, a path that has no matching
         /// model property, so it is kept out of the column chooser. The hidden ReportFile column

@@ -3,7 +3,6 @@
 using DevExpress.Xpf.Grid;
 using RENDANOR.TUI.Models;
 using RENDANOR.TUI.Modules.Properties;
-using RENDANOR.TUI.Services;
 using RENDANOR.TUI.Shared.Base;
 using RENDANOR.TUI.Shared.Common;
 using RENDANOR.TUI.Shared.Services.CommandService;

@@ -23,5 +23,11 @@ namespace RENDANOR.TUI.OperatorView
             InitializeComponent();
             Position = 42;
         }
+
+        [ImportingConstructor]
+        public DefaultOperatorView(DefaultOperatorViewModel viewModel) : this()
+        {
+            DataContext = viewModel;
+        }
     }
 }

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
 using RENDANOR.TUI.Events;
-using RENDANOR.TUI.Interfaces;
 using RENDANOR.TUI.Models;
 using RENDANOR.TUI.Modules;
 using RENDANOR.TUI.Shared.Base;
@@ -57,6 +56,8 @@ namespace RENDANOR.TUI.OperatorView
             SharedEvents.GetEvent<CurrentUserChangedEvent>().Subscribe(arg => SharedEvents_CurrentUserChanged(arg), ThreadOption.UIThread);
             Executions.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(Executions_CollectionChanged);
             ShowReportFileCommand = new DelegateCommand<object>(o=> Utils.OpenReportFile(o, Settings.ExternalReportViewer, AppLog));
+            // The acknowledge command that AckErrorCmd reads from the registry.
+            CmdRegistry.Add(new UiCommand("SYSSTAT_ACK_ERROR", Resources.CORE_TXT_AcknowledgeError, new DelegateCommand(() => Status.AcknowledgeError())), false);
         }
 
         /// <summary>
@@ -78,7 +79,7 @@ namespace RENDANOR.TUI.OperatorView
             // hold only EnvVar items.
             cvsUutInfo.IsLiveFilteringRequested = true;
             cvsUutInfo.Filter += new FilterEventHandler(cvsUutInfo_Filter);
-            cvsUutInfo.Source = TestController.CurrentExecutionInfo;
+            cvsUutInfo.Source = TestController.CurrentExecutionInfo?.EnvVars;
             // The view behind UutInfo changes whenever Source is assigned, so bindings must be
             // told to fetch it again.
             OnPropertyChanged(nameof(UutInfo));
@@ -292,7 +293,7 @@ namespace RENDANOR.TUI.OperatorView
             selectedExecution = TestController.CurrentExecutionInfo;
 
             cvsExecutionInfo.Source = TestController.AllTestSockets;
-            OnPropertyChanged(nameof(ExecutionInfo));
+            OnPropertyChanged(nameof(ExecutionsInfo));
 
             // When no execution is current, the previous unit info source is left in place.
             if (selectedExecution != null)
@@ -415,7 +416,7 @@ namespace RENDANOR.TUI.OperatorView
                 }
                 else
                 {
-                    NumRows = Executions.Count / ParallelViewNumberColumns;
+                    NumRows = (Executions.Count + ParallelViewNumberColumns - 1) / ParallelViewNumberColumns;
                 }
            }
 

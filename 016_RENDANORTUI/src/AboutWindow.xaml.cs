@@ -2,7 +2,7 @@ namespace RENDANOR.TUI
 {
     using DevExpress.Xpf.Core;
     using RENDANOR.TUI.Models;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using System;
     using System.Windows;
     using System.Windows.Input;

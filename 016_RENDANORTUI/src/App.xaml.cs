@@ -3,7 +3,7 @@ namespace RENDANOR.TUI
     using System;
     using System.Windows;
     using Prism.Events;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using RENDANOR.TUI.Base;
     using RENDANOR.TUI.Shared.Services.CommandService;
     using RENDANOR.TUI.Shared.Services.ErrorService;
@@ -43,6 +43,11 @@ namespace RENDANOR.TUI
         /// der aktuell geladen ist.
         /// </summary>
         public string LicenseKey { get; set; }
+
+        /// <summary>
+        /// Set when the licence check failed (the exit with code -2 is queued).
+        /// </summary>
+        private bool licenseFailed;
 
         /// <summary>
         /// Ereignismethode, die beim Öffnen der Anwendung ausgeführt wird.
@@ -221,6 +226,10 @@ namespace RENDANOR.TUI
         private void Bootstrapper_OnModuleInitialize(object sender, EventArgs e)
         {
             StartLicensing();
+            // Shutdown(-2) only queues the exit, so the bootstrapper is told to stop here: the
+            // modules are not reported ready (no auto-login, no project load) without a licence.
+            if (licenseFailed && e is System.ComponentModel.CancelEventArgs args)
+                args.Cancel = true;
         }
 
         void StartLicensing()
@@ -249,6 +258,7 @@ namespace RENDANOR.TUI
                         logger.Info("Invalid license, shutting down ...");
                         // Code -2 marks licensing failures, apart from the -1 used for other
                         // startup failures.
+                        licenseFailed = true;
                         App.Current.Shutdown(-2);
                         return;
                     }
@@ -272,6 +282,7 @@ namespace RENDANOR.TUI
                 logger.Error("Error getting license status for:\n" + prop.ProductName + "\n" + prop.ProductId + "\n\n" + ex.ToString());
                 MessageBox.Show("Error getting license status for:\n" + prop.ProductName + "\n" + prop.ProductId + "\n\n" + ex.ToString(), "RENDANOR Licensing",
                     MessageBoxButton.OK, MessageBoxImage.Error);
+                licenseFailed = true;
                 App.Current.Shutdown(-2);   //licensing failed ...
             }
         }

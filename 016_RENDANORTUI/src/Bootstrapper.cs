@@ -121,7 +121,7 @@ namespace RENDANOR.TUI
                 // Logger is the Prism facade, and logger is the NLog logger.
                 Container.ComposeExportedValue(this.Logger);
                 Container.ComposeExportedValue(this.ModuleCatalog);
-                Container.ComposeExportedValue<Microsoft.Practices.ServiceLocation.IServiceLocator>(new Prism.Mef.MefServiceLocatorAdapter(this.Container));
+                Container.ComposeExportedValue<CommonServiceLocator.IServiceLocator>(new Prism.Mef.MefServiceLocatorAdapter(this.Container));
                 Container.ComposeExportedValue<AggregateCatalog>(this.AggregateCatalog);
                 Container.ComposeExportedValue<CompositionContainer>(this.Container);
                 Container.ComposeExportedValue(this.logger);
@@ -164,7 +164,7 @@ namespace RENDANOR.TUI
             {
                 // View models come from the MEF service locator, so they must be exported to be
                 // found.
-                return Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance(type);
+                return CommonServiceLocator.ServiceLocator.Current.GetInstance(type);
             });
         }
 
@@ -182,7 +182,7 @@ namespace RENDANOR.TUI
 
         protected override DependencyObject CreateShell()
         {
-            MainWindow = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<MainWindow>();
+            MainWindow = CommonServiceLocator.ServiceLocator.Current.GetInstance<MainWindow>();
             // Loaded fires when Show() is called in InitializeShell, so the splash message below
             // appears then.
             MainWindow.Loaded += MainWindow_Loaded;
@@ -195,8 +195,8 @@ namespace RENDANOR.TUI
             base.InitializeShell();
             // Both lines resolve MainViewModel; StartupProject reaches the DataContext only when
             // the export is shared.
-            MainWindow.DataContext = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<MainViewModel>();
-            Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<MainViewModel>().StartupProject = this.StartupProject;
+            MainWindow.DataContext = CommonServiceLocator.ServiceLocator.Current.GetInstance<MainViewModel>();
+            CommonServiceLocator.ServiceLocator.Current.GetInstance<MainViewModel>().StartupProject = this.StartupProject;
 
             Application.Current.MainWindow = MainWindow;
             Application.Current.MainWindow.Show();
@@ -207,9 +207,13 @@ namespace RENDANOR.TUI
         {
             Container.GetExportedValue<Prism.Modularity.IModuleManager>().Run();
             // This throws if no handler is subscribed, so a subscriber is required before Run.
-            OnModuleInitialize.Invoke(this, new EventArgs());
+            // A handler cancels when the start must end here (failed licence check).
+            var moduleInitializeArgs = new System.ComponentModel.CancelEventArgs();
+            OnModuleInitialize.Invoke(this, moduleInitializeArgs);
+            if (moduleInitializeArgs.Cancel)
+                return;
 
-            var eventAgr = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Prism.Events.IEventAggregator>();
+            var eventAgr = CommonServiceLocator.ServiceLocator.Current.GetInstance<Prism.Events.IEventAggregator>();
             // This is published after every module has been initialized and the OnModuleInitialize
             // handlers have run.
             eventAgr.GetEvent<AllModulesReadyEvent>().Publish(string.Empty);

@@ -13,7 +13,7 @@ namespace RENDANOR.TUI
     using RENDANOR.TUI.Models;
     using RENDANOR.TUI.Shared.Properties;
     using System.IO;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using DevExpress.Xpf.Docking;
     using NLog;
     using NLog.Layouts;
@@ -259,6 +259,16 @@ namespace RENDANOR.TUI
                         new DelegateCommand(
                             () =>
                             {
+                                // From the docking view the standard UI comes back on the page it
+                                // left; only the visibility and the theme change.
+                                if (this.dockingViewIsVisible && this.currentPageIndex != 0)
+                                {
+                                    this.dockingViewIsVisible = false;
+                                    this.operatorViewIsVisible = true;
+                                    this.ThemeName = "VS2017Dark";
+                                    RefreshView();
+                                    return;
+                                }
                                 // With only the start page present there is no operator page to
                                 // show, so the command does nothing.
                                 if (pages.Count > 1)
@@ -275,7 +285,7 @@ namespace RENDANOR.TUI
                             },
                             () =>
                             {
-                                if (currentPageIndex == 0 && pages.Count > 1)
+                                if ((currentPageIndex == 0 && pages.Count > 1) || this.dockingViewIsVisible)
                                 {
                                     return true;
                                 }
@@ -523,18 +533,9 @@ namespace RENDANOR.TUI
             registry.AddMenu("WINDOW_MENU", Resources.CORE_TXT_Window);
             registry.AddMenu("HELP_MENU", Resources.CORE_TXT_Help);
 
-            // Registered with the same ID as the SwitchToOperatorView command, but this one only
-            // switches visibility and theme without changing the page.
-            registry.Add(new UiCommand(
-                "MAIN_SWITCH_TO_STD_UI", 
-                Resources.CORE_TXT_SWITCH_STD_GUI,
-                (new DelegateCommand(() =>
-                {
-                    this.dockingViewIsVisible = false;
-                    this.operatorViewIsVisible = true;
-                    this.RefreshView();    
-                    this.ThemeName = "VS2017Dark";
-                }))), true);
+            // One command under this ID: the SwitchToOperatorView command, which also brings the
+            // standard UI back from the docking view.
+            registry.Add(this.SwitchToOperatorView, true);
 
             registry.Add(new UiCommand("MAIN_EMPTY", ""), true);
 
@@ -579,11 +580,27 @@ namespace RENDANOR.TUI
                 Resources.CORE_TXT_About,
                 new DelegateCommand(() => this.OpenAboutView())), false);
 
-            // MAIN_OPEN_PRJ_MAN is not registered here, so it must be added elsewhere for the menu
-            // entry to work.
+            registry.Add(new UiCommand(
+                "MAIN_OPEN_PRJ_MAN",
+                Resources.CORE_TXT_OpenProjectManager,
+                new DelegateCommand(() => this.OpenProjectManager())), false);
+
             registry.AddCommandsToMenu("FILE_MENU", "MAIN_OPEN_PROJECT", "MAIN_CLOSE_PROJECT", "MAIN_OPEN_PRJ_MAN", "MENU_SEPARATOR", "MAIN_EXIT_APPLICATION");
             registry.AddCommandsToMenu("HELP_MENU", "MAIN_HELP", "MAIN_ABOUT");
             registry.AddCommandsToMenu("WINDOW_MENU", "MAIN_RESTORE_DEFAULT_LAYOUT", "MAIN_EXPORT_LAYOUT", "MAIN_IMPORT_LAYOUT");
+        }
+
+        /// <summary>
+        /// Shows the start page, the project list of the project base path.
+        /// </summary>
+        private void OpenProjectManager()
+        {
+            this.dockingViewIsVisible = false;
+            this.operatorViewIsVisible = true;
+            this.ThemeName = "VS2017Dark";
+            this.currentPageIndex = 0;
+            RequestNavigate("StandardRegion", this.pages[this.currentPageIndex]);
+            RefreshView();
         }
 
         /// <summary>
@@ -635,6 +652,7 @@ namespace RENDANOR.TUI
             try
             {
                 // Save errors are logged and swallowed so that exit and startup continue.
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
                 DevExpress.Xpf.Core.Serialization.DXSerializer.Serialize(Application.Current.MainWindow, path, "RENDANOR_TUI");
             }
             catch (Exception e)

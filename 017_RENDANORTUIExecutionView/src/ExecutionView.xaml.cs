@@ -79,6 +79,12 @@ namespace RENDANOR.TUI.ExecutionView
             Loaded += this.ExecutionView_Loaded;
         }
 
+        [ImportingConstructor]
+        public ExecutionView(ExecutionViewModel viewModel) : this()
+        {
+            DataContext = viewModel;
+        }
+
         /// <summary>
         /// Gets or sets the ts controller.
         /// </summary>

@@ -73,6 +73,10 @@ namespace RENDANOR.TUI.ExecutionView
             CmdPause = new UiCommand("EXECVIEW_PAUSE", Shared.Properties.Resources.TC_TXT_PauseSelected, new DelegateCommand(() => Pause()), "CTRL+F9");
 
             CmdResume = new UiCommand("EXECVIEW_RESUME", Shared.Properties.Resources.TC_TXT_ResumeSelected, new DelegateCommand(() => Resume()), "F5");
+
+            // Registered so that their shortcuts and the execution menu reach them.
+            reg.Add(new[] { CmdStepInto, CmdStepOver, CmdStepOut, CmdPause, CmdResume });
+            reg.AddCommandsToMenu("EXEC_MENU", new[] { CmdStepInto.ID, CmdStepOver.ID, CmdStepOut.ID, CmdPause.ID, CmdResume.ID });
         }
 
         /// <summary>

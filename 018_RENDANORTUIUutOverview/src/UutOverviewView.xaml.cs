@@ -26,6 +26,12 @@ namespace RENDANOR.TUI.UutOverview
             this.UutGrids = new List<Grid>();
         }
 
+        [ImportingConstructor]
+        public UutOverviewView(UutOverviewViewModel viewModel) : this()
+        {
+            DataContext = viewModel;
+        }
+
         private void UutGrid_Loaded(object sender, RoutedEventArgs e)
         {
             Grid grid = sender as Grid;

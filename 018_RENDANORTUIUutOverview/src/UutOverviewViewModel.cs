@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
-using RENDANOR.TUI.Shared.ViewModel;
 using RENDANOR.TUI.Shared.Base;
 using RENDANOR.TUI.Models;
 using Prism.Mef.Modularity;
@@ -276,8 +275,17 @@ namespace RENDANOR.TUI.UutOverview
                         }
                         break;
                     }
+                case NotifyCollectionChangedAction.Reset:
+                    {
+                        // A Reset (e.g. the list cleared on project load) carries no items, so the
+                        // wrappers are rebuilt from the sockets still listed.
+                        Executions.Clear();
+                        foreach (ExecutionInfo item in TestController.AllTestSockets)
+                            Executions.Add(new ExecutionInfoWrapper(item));
+                        break;
+                    }
             }
-            // Runs for every action, including Reset, Move and Replace, which add or remove no
+            // Runs for every action, including Move and Replace, which add or remove no
             // wrappers here.
             SetParallelViewUniformGrid(false);
         }

@@ -469,21 +469,21 @@ namespace RENDANOR.TUI.Models
 			switch (state)
 			{
 
-				case ExecutionState.ExecutionStarted:
-				case ExecutionState.ExecutionCompleted:
+				case ExecutionState.Run:
+				case ExecutionState.RunFail:
+				case ExecutionState.Passed:
+				case ExecutionState.Failed:
+				case ExecutionState.Error:
+				case ExecutionState.Terminated:
 					socketState = SocketState.Running;
 					break;
 
-				case ExecutionState.WaitUutIdentify:
-				case ExecutionState.WaitUutConnect:
-				case ExecutionState.WaitExecStart:
-				case ExecutionState.WaitStoppedByOperator:
-				case ExecutionState.WaitRuleCheck:
+				case ExecutionState.Waiting:
 					socketState = SocketState.Waiting;
 					break;
 
-				case ExecutionState.PreparationStart:
-				case ExecutionState.PreparationCompleted:
+				case ExecutionState.Initializing:
+				case ExecutionState.Idle:
 				default:
 					socketState = SocketState.Idle;
 					break;

@@ -13,5 +13,11 @@ namespace RENDANOR.TUI.SocketStatistics
 		{
 			this.InitializeComponent();
 		}
+
+		[ImportingConstructor]
+		public SocketStatisticsView(SocketStatisticsViewModel viewModel) : this()
+		{
+			DataContext = viewModel;
+		}
 	}
 }

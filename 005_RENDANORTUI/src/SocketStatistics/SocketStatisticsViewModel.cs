@@ -8,7 +8,6 @@ using Prism.Mef.Modularity;
 using RENDANOR.TUI.Models;
 using RENDANOR.TUI.Events;
 using RENDANOR.TUI.Shared.Base;
-using RENDANOR.TUI.Shared.Services.SecurityService;
 using RENDANOR.TUI.Shared.Services.CommandService;
 using RENDANOR.TUI.SocketStatistics.Properties;
 
@@ -37,7 +36,7 @@ namespace RENDANOR.TUI.SocketStatistics
 				Resources.SOCKETSTATISTICS_TXT_ResetData,
 				new DelegateCommand(() => { ClearSocketStatistics(); }),
 				string.Empty, "appbar_reset");
-			AddMainMenuEntry(command, TopLevelMenuItems.Home);
+			AddMainMenuEntry(command, TopLevelMenuItems.DATA_MENU);
 		}
 
 		#endregion
@@ -75,7 +74,7 @@ namespace RENDANOR.TUI.SocketStatistics
 		private void TestController_NewUutIdentified(object sender, NewUutIdentifiedEventArgs e)
 		{
 			if (!e.ExecInfo.IsTestSocket) return;
-			GetSocketStatistics(e.ExecInfo.PanelNr).ChangeState(ExecutionState.ExecutionStarted);
+			GetSocketStatistics(e.ExecInfo.PanelNr).ChangeState(ExecutionState.Run);
 		}
 
 		SystemStatusValue lastSystemStatus = SystemStatusValue.Idle;
@@ -87,14 +86,13 @@ namespace RENDANOR.TUI.SocketStatistics
 		{
 			if (arg.StatusValue == lastSystemStatus) return;
 
-			if (arg.StatusValue == SystemStatusValue.ApplicationClosed ||
-				arg.StatusValue == SystemStatusValue.Error ||
-				arg.StatusValue == SystemStatusValue.ErrorTestBay)
+			if (arg.StatusValue == SystemStatusValue.Shutdown ||
+				arg.StatusValue == SystemStatusValue.Error)
 			{
 				return;
 			}
 
-			if (arg.StatusValue == SystemStatusValue.PreparationComplete)
+			if (arg.StatusValue == SystemStatusValue.Ready)
 			{
 				foreach (SocketStatisticsData ss in Statistics)
 					ss.Start();
@@ -108,23 +106,44 @@ namespace RENDANOR.TUI.SocketStatistics
 
 		/// <summary>
 		/// Detaches handlers from removed sockets so they stop feeding statistics, and attaches to
-		/// new ones; a Reset notification carries no OldItems and detaches nothing.
+		/// new ones; a Reset notification carries no OldItems, so every watched socket is detached
+		/// and the sockets still listed are watched again.
 		/// </summary>
 		private void AllTestSockets_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
+			if (e.Action == NotifyCollectionChangedAction.Reset)
+			{
+				foreach (ExecutionInfo execInfo in watchedSockets)
+					execInfo.ExecutionStateChanged -= ExecInfo_ExecutionStateChanged;
+				watchedSockets.Clear();
+				foreach (ExecutionInfo execInfo in TestController.AllTestSockets)
+				{
+					execInfo.ExecutionStateChanged += ExecInfo_ExecutionStateChanged;
+					watchedSockets.Add(execInfo);
+				}
+				return;
+			}
 			// unregister events from removed execInfo(s)
 			if (e.OldItems != null)
 			{
 				foreach (ExecutionInfo execInfo in e.OldItems)
+				{
 					execInfo.ExecutionStateChanged -= ExecInfo_ExecutionStateChanged;
+					watchedSockets.Remove(execInfo);
+				}
 			}
 			// register events from new execInfo(s)
 			if (e.NewItems != null)
 			{
 				foreach (ExecutionInfo execInfo in e.NewItems)
+				{
 					execInfo.ExecutionStateChanged += ExecInfo_ExecutionStateChanged;
+					watchedSockets.Add(execInfo);
+				}
 			}
 		}
+
+		private readonly System.Collections.Generic.List<ExecutionInfo> watchedSockets = new System.Collections.Generic.List<ExecutionInfo>();
 
 		/// <summary>
 		/// Clearing removes every row rather than zeroing it; rows are recreated on the next event

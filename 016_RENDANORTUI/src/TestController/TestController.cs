@@ -49,7 +49,7 @@ namespace RENDANOR.TUI.TestController
 		#region members
 		// main execution frame command
 		private const string CMD_TOGGLE_EDIT_MODE = "TC_TOGGLE_EDIT_MODE";
-		private const string CMD_BREAKONFIRSTSTEP = "TC_BREAK_ON_FIRST_STEP";
+		private const string CMD_BREAKONFIRSTSTEP = CommandIDs.TC_BREAKONFIRSTSTEP;
 		
 
 		// A logger that can be used for TestController specific debug output
@@ -83,6 +83,7 @@ namespace RENDANOR.TUI.TestController
 		private string sequenceFilePath = string.Empty;
 		private string sequenceFileVersion = string.Empty;
 		private string sequenceFileComment = string.Empty;
+		private ErrorStatisticsManager errorStatistics;
 
 		// Lock for thread synchronisation
 		private readonly object tsControllerLock = new object();
@@ -191,7 +192,7 @@ namespace RENDANOR.TUI.TestController
 			// make sure the GUI container exists in the temporary globals
 			if (!this.engine.TemporaryGlobals.Exists("GUI", 0))
 			{
-				this.engine.TemporaryGlobals.NewSubProperty("GUI", PropertyValueTypes.PropValType_Number, false, string.Empty, 0);
+				this.engine.TemporaryGlobals.NewSubProperty("GUI", PropertyValueTypes.PropValType_Container, false, string.Empty, 0);
 			}
 
 			if (this.engine.StationOptions.BreakOnStepFailure)
@@ -245,11 +246,28 @@ namespace RENDANOR.TUI.TestController
 
 		private void SharedEvents_AllModulesReady(string arg)
 		{
+         StartErrorStatistics();
          TryAutoLogin();
+		}
+
+		/// <summary>
+		/// Repeated-error detection: every result is counted per product with the limits of the settings;
+		/// repeated errors come back as ErrorDetectionAlertEvent (SharedEvents_ErrorDetectionAlert).
+		/// </summary>
+		private void StartErrorStatistics()
+		{
+         errorStatistics = new ErrorStatisticsManager(Settings.ErrorHistorySize, Settings.MaxManagedProducts)
+         {
+            MaxRepeatedErrors = Settings.MaxRepeatedErrors,
+            MaxErrorsInWindow = Settings.MaxErrorsInWindow,
+            ErrorDisplay = Settings.ErrorDisplay
+         };
+         NewExecutionResult += (sender, e) => errorStatistics.AddResult(e.Result);
 		}
 
 		private void SharedEvents_ClearErrorsEvent(EventArgs e)
       {
+         errorStatistics?.Clear();
          ClearRepeatedErrorFlags();
       }
 
@@ -284,22 +302,22 @@ namespace RENDANOR.TUI.TestController
             this.engine.TemporaryGlobals.SetValString("GUI.RepeatedError.SequenceFile", 1, e.Result == null ? "" : e.Result.FailureStepInfo?.SequenceFile);
             if (this.axApplicationMgr.Executing)
             {
-                if (base.Settings.MaxErrorBehavior == MaxErrorBehavior.TerminateExecution)
+                if (base.Settings.MaxErrorBehavior == MaxErrorBehavior.TerminateAll)
                 {
                     this.engine.TerminateAll();
                     this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_Terminating, SystemMessageType.Warning, "TestController");
                     return;
                 }
 
-                if (base.Settings.MaxErrorBehavior == MaxErrorBehavior.Stop)
+                if (base.Settings.MaxErrorBehavior == MaxErrorBehavior.StopButtonAction)
                 {
                     this.Stop();
                     return;
                 }
 
-                if (base.Settings.MaxErrorBehavior == MaxErrorBehavior.ContinueProcess)
+                if (base.Settings.MaxErrorBehavior == MaxErrorBehavior.SetErrorFlag)
                 {
-                    this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_SettingRepeatedErrorsFlag, SystemMessageType.Notice, "TestController");
+                    this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_SettingRepeatedErrorsFlag, SystemMessageType.Info, "TestController");
                     return;
                 }
 
@@ -485,6 +503,7 @@ namespace RENDANOR.TUI.TestController
 			cmdReg.Add(new UiCommand("TC_RESUME_ALL", Resources.TC_TXT_ResumeAll, (new DelegateCommand(() => { this.ResumeExecution(-1); }))), false);
 			cmdReg.Add(new UiCommand("TC_TERM_SELECTED", Resources.TC_TXT_TerminateSelected, (new DelegateCommand(() => { this.TerminateSelectedExecution(); }))), false);
 			cmdReg.Add(new UiCommand("TC_CLOSE_ALL_EXECUTIONS", Resources.TC_TXT_CloseFinishedExecutions, new DelegateCommand(() => { this.CloseExecution(-1); }), "CTRL+D"), false);
+			cmdReg.Add(new UiCommand(CMD_BREAKONFIRSTSTEP, "Break on First Step", new DelegateCommand(this.ToggleBreakOnFirstStep)), false);
 
 			cmdReg.AddCommandsToMenu("EXEC_MENU", new string[] {
 						"TC_START",
@@ -498,6 +517,7 @@ namespace RENDANOR.TUI.TestController
 						"TC_TERM_SELECTED",
 						"TC_ABORT",
 						"TC_CLOSE_ALL_EXECUTIONS",
+						CMD_BREAKONFIRSTSTEP,
 					});
 
 			// --- CONFIG_MENU
@@ -528,18 +548,18 @@ namespace RENDANOR.TUI.TestController
 
 		private void ConfigureAdapters()
 		{
-			this.axApplicationMgr.GetCommand(CommandKinds.exConfigureAdaptersCommand).Execute(true);
+			this.axApplicationMgr.GetCommand(CommandKinds.CommandKind_ConfigureAdapters).Execute(true);
 			this.UpdateLabViewAdapterWarnings();
 		}
 
 		private void ConfigureSearchDirectories()
 		{
-			this.axApplicationMgr.GetCommand(CommandKinds.exConfigureSearchDirectoriesCommand).Execute(true);
+			this.axApplicationMgr.GetCommand(CommandKinds.CommandKind_ConfigureSearchDirectories).Execute(true);
 		}
 
 		private void ConfigureStationOptions()
 		{
-			this.axApplicationMgr.GetCommand(CommandKinds.exConfigureStationOptionsCommand).Execute(true);
+			this.axApplicationMgr.GetCommand(CommandKinds.CommandKind_ConfigureStationOptions).Execute(true);
 		}
 
 		private void ToggleBreakOnFirstStep()
@@ -772,7 +792,7 @@ namespace RENDANOR.TUI.TestController
 			get { return repeatedErrorCount; }
 			set
 			{
-				ChangePropertyValue("RepeatedErrorCount ", ref repeatedErrorCount, ref value);
+				ChangePropertyValue("RepeatedErrorCount", ref repeatedErrorCount, ref value);
 			}
 		}
 
@@ -835,7 +855,7 @@ namespace RENDANOR.TUI.TestController
 				exec.Abort();
 			}
 
-			this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_Aborting, SystemMessageType.Notice, "User");
+			this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_Aborting, SystemMessageType.Info, "User");
 		}
 
 
@@ -863,7 +883,7 @@ namespace RENDANOR.TUI.TestController
 			}
 
 			var fi = new FileInfo(prj.TsSequenceFile);
-			if (fi == null)
+			if (!fi.Exists)
 			{
 				throw new RENDANOR.TUI.Shared.Common.CustomException($"{Resources.TC_TXT_SeqFileNotFound}: {prj.TsSequenceFile}");
 			}
@@ -897,14 +917,14 @@ namespace RENDANOR.TUI.TestController
 				}
 
 				// Notify
-				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_ProjectLoaded}: '{prj.Label}'", SystemMessageType.OK, ownerId: "TestController");
+				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_ProjectLoaded}: '{prj.Label}'", SystemMessageType.Info, ownerId: "TestController");
 				// notify other modules about this event
 				RaiseTestProjectLoaded(prj);
 
 				// Autostart if defined in xml
 				if (prj.Autostart)
 				{
-					status.RaiseNewSystemStatusMessage(Resources.TC_TXT_AutostartingPrj, SystemMessageType.OK, ownerId: "TestController");
+					status.RaiseNewSystemStatusMessage(Resources.TC_TXT_AutostartingPrj, SystemMessageType.Info, ownerId: "TestController");
 					this.StartExecution(null);
 				}
 			}
@@ -1021,7 +1041,7 @@ namespace RENDANOR.TUI.TestController
 			try
 			{
 				tcLog.Debug("PreLoadCommand defined, running '" + project.PreLoadCommand + "'");
-				status.RaiseNewSystemStatusMessage(Resources.CORE_TXT_PRELOADCMD_EXEC, SystemMessageType.OK, ownerId: "TestController");
+				status.RaiseNewSystemStatusMessage(Resources.CORE_TXT_PRELOADCMD_EXEC, SystemMessageType.Info, ownerId: "TestController");
 				Process proc = new Process();
 				proc.StartInfo.UseShellExecute = true;
 				proc.StartInfo.WorkingDirectory = project.FileInfo.DirectoryName;
@@ -1032,7 +1052,7 @@ namespace RENDANOR.TUI.TestController
 				// Wait for the finish of the process to guarantee runnig the command before opening next modules
 				proc.WaitForExit();
 
-				status.RaiseNewSystemStatusMessage(Resources.CORE_TXT_PRELOADCMD_COMPLETED, SystemMessageType.OK, ownerId: "TestController");
+				status.RaiseNewSystemStatusMessage(Resources.CORE_TXT_PRELOADCMD_COMPLETED, SystemMessageType.Info, ownerId: "TestController");
 			}
 			catch (Exception ex)
 			{
@@ -1135,9 +1155,11 @@ namespace RENDANOR.TUI.TestController
 			tcLog.Debug("Unloading current project...");
 
 			Project = null;
+			seqFile = null;
+			modelFile = null;
 			RaiseTestProjectLoaded(null);
 
-			status.RaiseNewSystemStatusMessage(Resources.TC_TXT_ProjectClosed, SystemMessageType.OK, ownerId: "TestController");
+			status.RaiseNewSystemStatusMessage(Resources.TC_TXT_ProjectClosed, SystemMessageType.Info, ownerId: "TestController");
 
 			this.SequenceFileVersion = null;
 		}
@@ -1289,7 +1311,7 @@ namespace RENDANOR.TUI.TestController
 					tcLog.Debug("Loading sequence file from '{0}'", fi.FullName);
 					prj = new TestProject()
 					{
-						TsSequenceFile = filename,
+						TsSequenceFile = fi.FullName,
 						Label = new FileInfo(filename).Name,
 						Created = DateTime.Now
 					};
@@ -1379,7 +1401,7 @@ namespace RENDANOR.TUI.TestController
 			if (execId < 0)
 			{
 				tcLog.Debug("Pausing all executions by user request");
-				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_PauseAll} ...", SystemMessageType.OK, ownerId: "User");
+				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_PauseAll} ...", SystemMessageType.Info, ownerId: "User");
 				this.engine.BreakAll();
 			}
 			else
@@ -1390,7 +1412,7 @@ namespace RENDANOR.TUI.TestController
 					tcLog.Warn("Trying to pause an invalid execution id ({0})!", execId);
 					return;
 				}
-				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_PauseSelected}: ({execId})", SystemMessageType.OK, ownerId: "User");
+				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_PauseSelected}: ({execId})", SystemMessageType.Info, ownerId: "User");
 				tcLog.Debug("Pausing execution id ({0})!", execId);
 				exec.Break();
 			}
@@ -1462,7 +1484,7 @@ namespace RENDANOR.TUI.TestController
 				tcLog.Info("Resume execution id ({0})!", execId);
 				exec.Resume();
 			}
-			this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_ResumeAll, SystemMessageType.OK, ownerId: "User");
+			this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_ResumeAll, SystemMessageType.Info, ownerId: "User");
 		}
 
       public void SetCurrentExecution(int execId)
@@ -1489,7 +1511,7 @@ namespace RENDANOR.TUI.TestController
 			if (!UserHasPrivilege("Terminate", true, "")) { return; }
 			this.engine.TemporaryGlobals.SetValBoolean("GUI.Model.Continue", 1, false);
 			tcLog.Info("Stop flag ('GUI.Model.Continue=False') sent to executing sequence...");
-			status.RaiseNewSystemStatusMessage(Resources.TC_TXT_Stopping, SystemMessageType.OK, ownerId: "Controller");
+			status.RaiseNewSystemStatusMessage(Resources.TC_TXT_Stopping, SystemMessageType.Info, ownerId: "Controller");
 			status.RaiseSystemStatusChanged(SystemStatusValue.Stopping);
 		}
 		public void Start()
@@ -1605,7 +1627,7 @@ namespace RENDANOR.TUI.TestController
 				tcLog.Info("Terminating execution id ({0})!", execId);
 				exec.Terminate();
 			}
-			this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_Terminating, SystemMessageType.Notice, "User");
+			this.status.RaiseNewSystemStatusMessage(Resources.TC_TXT_Terminating, SystemMessageType.Info, "User");
 		}
 
 		public void TerminateSelectedExecution()
@@ -1795,12 +1817,12 @@ namespace RENDANOR.TUI.TestController
 	            Resources.APPWARNING_TXT_TracingEnabled, 
 	            CmdRegistry.Get("TC_CFG_TRACING_OFF"),
 					Resources.APPWARNING_TXT_TracingEnabledHint);
-				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_TracingIs} {Resources.CORE_TXT_enabled}", SystemMessageType.Notice, ownerId: "User");
+				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_TracingIs} {Resources.CORE_TXT_enabled}", SystemMessageType.Info, ownerId: "User");
 			}
 			else
 			{
 				status.RaiseClearApplicationWarning("tracingenabled");
-				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_TracingIs} {Resources.CORE_TXT_disabled}", SystemMessageType.OK, ownerId: "User");
+				status.RaiseNewSystemStatusMessage($"{Resources.TC_TXT_TracingIs} {Resources.CORE_TXT_disabled}", SystemMessageType.Info, ownerId: "User");
 			}
 		}
 
@@ -2021,7 +2043,7 @@ namespace RENDANOR.TUI.TestController
 					modelFile != null ? modelFile.Path : string.Empty);
 
 				// display execution in testsocketexecution module
-				status.RaiseNewSystemStatusMessage(Resources.TC_TXT_ExecutionStarted, SystemMessageType.OK, ownerId: "Controller");
+				status.RaiseNewSystemStatusMessage(Resources.TC_TXT_ExecutionStarted, SystemMessageType.Info, ownerId: "Controller");
 				
 				rootExec = this.engine.NewExecution(seqFile, EntryPoint, modelFile,
 					false, 0, null, null, null);
