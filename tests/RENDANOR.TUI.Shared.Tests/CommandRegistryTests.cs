@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Windows.Input;
 using Prism.Commands;
 using RENDANOR.TUI.Shared.Services.CommandService;
 using Xunit;
@@ -8,7 +9,7 @@ namespace RENDANOR.TUI.Shared.Tests
 {
     /// <summary>
     /// The registry as the main view model, the test controller and the modules fill it (commands
-    /// without key gestures: a key binding is a WPF object).
+    /// added here have no key gesture: a key binding is a WPF object).
     /// </summary>
     public class CommandRegistryTests
     {
@@ -82,14 +83,19 @@ namespace RENDANOR.TUI.Shared.Tests
         }
 
         [Fact]
-        public void CommandWithKeyGesture_IsRegisteredEvenWhereNoKeyBindingCanBeMade()
+        public void KeyGesture_IsParsedWhateverTheCase_AnUnknownKeyGivesNoGesture()
         {
-            registry.AddMenu("EXEC_MENU", "Execution");
-            registry.Add(new UiCommand("TC_CLOSE_ALL_EXECUTIONS", "Close", new DelegateCommand(() => { }), "CTRL+D"));
-            registry.AddCommandsToMenu("EXEC_MENU", "TC_CLOSE_ALL_EXECUTIONS");
+            var close = new UiCommand("TC_CLOSE_ALL_EXECUTIONS", "Close", new DelegateCommand(() => { }), "CTRL+D");
+            var editMode = new UiCommand("TC_TOGGLE_EDIT_MODE", "Edit mode", null, "ALT+SHIFT+CTRL+G");
+            var unknown = new UiCommand("TC_UNKNOWN", "Unknown", null, "Ctrl+Foo");
 
-            Assert.Equal("Ctrl+D", registry["TC_CLOSE_ALL_EXECUTIONS"].KeyGestureText);
-            Assert.Equal(new[] { "TC_CLOSE_ALL_EXECUTIONS" }, Menu("EXEC_MENU"));
+            Assert.Equal(Key.D, close.KeyGestureKey);
+            Assert.Equal(ModifierKeys.Control, close.KeyGestureModifier);
+            Assert.Equal("Ctrl+D", close.KeyGestureText);
+            Assert.Equal(ModifierKeys.Control | ModifierKeys.Alt | ModifierKeys.Shift, editMode.KeyGestureModifier);
+            Assert.Equal("Ctrl+Alt+Shift+G", editMode.KeyGestureText);
+            Assert.Equal(Key.None, unknown.KeyGestureKey);
+            Assert.Equal(string.Empty, unknown.KeyGestureText);
         }
 
         [Fact]

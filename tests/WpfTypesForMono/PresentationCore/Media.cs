@@ -13,6 +13,22 @@ namespace System.Windows.Media
     }
 }
 
+namespace System.Windows.Media.Imaging
+{
+    /// <summary>Type of IUiCommand.SmallImage/LargeImage.</summary>
+    public class BitmapImage : ImageSource
+    {
+    }
+}
+
+namespace System.Windows.Input
+{
+    /// <summary>Element type of ICommandRegistry.InputBindings.</summary>
+    public class InputBinding
+    {
+    }
+}
+
 namespace System.Windows
 {
     /// <summary>Type of fields of view-model helpers (018 ExecutionInfoWrapper).</summary>

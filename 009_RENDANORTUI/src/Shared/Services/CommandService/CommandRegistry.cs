@@ -26,8 +26,8 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
         private readonly ObservableCollection<IUiCommand> commands = new ObservableCollection<IUiCommand>();
         private readonly ObservableCollection<IUiCommand> toolBarCommands = new ObservableCollection<IUiCommand>();
         private readonly ObservableCollection<MenuItem> menuCommands = new ObservableCollection<MenuItem>();
-        private readonly ObservableCollection<object> inputBindings = new ObservableCollection<object>();
-        private readonly Dictionary<string, object> inputBindingsById = new Dictionary<string, object>();
+        private readonly ObservableCollection<InputBinding> inputBindings = new ObservableCollection<InputBinding>();
+        private readonly Dictionary<string, InputBinding> inputBindingsById = new Dictionary<string, InputBinding>();
 
         /// <summary>
         /// Every menu and submenu by id, with its entries in the order they were added.
@@ -40,7 +40,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
             Commands = new ReadOnlyObservableCollection<IUiCommand>(commands);
             ToolBarCommands = new ReadOnlyObservableCollection<IUiCommand>(toolBarCommands);
             MenuCommands = new ReadOnlyObservableCollection<MenuItem>(menuCommands);
-            InputBindings = new ReadOnlyObservableCollection<object>(inputBindings);
+            InputBindings = new ReadOnlyObservableCollection<InputBinding>(inputBindings);
         }
 
         public ReadOnlyObservableCollection<IUiCommand> Commands { get; }
@@ -49,7 +49,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
 
         public ReadOnlyObservableCollection<MenuItem> MenuCommands { get; }
 
-        public ReadOnlyObservableCollection<object> InputBindings { get; }
+        public ReadOnlyObservableCollection<InputBinding> InputBindings { get; }
 
         public IUiCommand this[string commandID] => Get(commandID);
 
@@ -77,7 +77,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
 
             if (command.KeyGestureKey != Key.None && command.Command != null)
             {
-                object binding = null;
+                InputBinding binding = null;
                 try
                 {
                     binding = CreateInputBinding(command);
@@ -273,7 +273,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
         /// Add so that only this method needs WPF).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static object CreateInputBinding(IUiCommand command)
+        private static InputBinding CreateInputBinding(IUiCommand command)
         {
             return new KeyBinding(command.Command, command.KeyGestureKey, command.KeyGestureModifier);
         }

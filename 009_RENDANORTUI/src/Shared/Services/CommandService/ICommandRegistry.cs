@@ -1,4 +1,6 @@
 using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Input;
 
 namespace RENDANOR.TUI.Shared.Services.CommandService
 {
@@ -13,11 +15,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
     ReadOnlyObservableCollection<IUiCommand> Commands { get; }
     ReadOnlyObservableCollection<IUiCommand> ToolBarCommands { get; }
     ReadOnlyObservableCollection<MenuItem> MenuCommands { get; }
-    /// <summary>
-    /// The key bindings of the commands with a key gesture (WPF InputBinding objects, typed object
-    /// so the registry loads where WPF is absent).
-    /// </summary>
-    ReadOnlyObservableCollection<object> InputBindings { get; }
+    ReadOnlyObservableCollection<InputBinding> InputBindings { get; }
     /// <summary>
     /// Indexer form of Get, with the same command ID key.
     /// </summary>

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Input;
+using System.Windows.Media.Imaging;
 
 namespace RENDANOR.TUI.Shared.Services.CommandService
 {
@@ -19,12 +20,8 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
 
     ICommand Command { get; }
     string IconId { get; }
-    /// <summary>
-    /// The icon images (a BitmapImage under WPF); typed object so the command logic loads where WPF
-    /// is absent.
-    /// </summary>
-    object SmallImage { get; }
-    object LargeImage { get; }
+    BitmapImage SmallImage { get; }
+    BitmapImage LargeImage { get; }
 
     /// <summary>
     /// Display text for the gesture. KeyGestureKey and KeyGestureModifier carry the actual binding.

@@ -25,7 +25,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
         private string displayName;
         private bool isEnabled = true;
         private bool? isChecked;
-        private object smallImage;
+        private BitmapImage smallImage;
 
         public UiCommand(string id, string text, ICommand command = null, string keyGesture = null, string iconId = null, int position = CommandPosition.DEFAULT)
         {
@@ -80,9 +80,9 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
 
         public string IconId { get; }
 
-        public object SmallImage => string.IsNullOrEmpty(IconId) ? null : smallImage ??= LoadImage(IconId);
+        public BitmapImage SmallImage => string.IsNullOrEmpty(IconId) ? null : smallImage ??= LoadImage(IconId);
 
-        public object LargeImage => SmallImage;
+        public BitmapImage LargeImage => SmallImage;
 
         public string KeyGestureText { get; private set; } = string.Empty;
 
@@ -153,7 +153,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
         /// The icon "Resources/Icons/&lt;iconId&gt;.png" of this assembly, or null when there is none
         /// (or no WPF application).
         /// </summary>
-        private static object LoadImage(string iconId)
+        private static BitmapImage LoadImage(string iconId)
         {
             if (Application.Current == null) return null;
             try
