@@ -31,9 +31,9 @@ namespace RENDANOR.PrisalinController
         /// </summary>
         public void InstallApacheService()
         {
-            // Nothing happens while Apache is running, so the config templates are not rewritten
-            // under a live server.
-            if (!State.ApacheIsRunning)
+            // Nothing happens while Apache is installed, so the filled-in config files never
+            // overwrite the template backups and the service is not registered twice.
+            if (!State.ApacheIsInstalled)
             {
                 // The backup must come before the rewrite so that the backups still hold the
                 // ${...} placeholders. Uninstalling restores them, so the next install can fill in
@@ -94,7 +94,7 @@ namespace RENDANOR.PrisalinController
         /// </summary>
         public void OpenPhpMyAdmin()
         {
-            Process.Start("http://localhost:" + config.ENV_AP_PORT + "/phpmyadmin");
+            OpenWithShell("http://localhost:" + config.ENV_AP_PORT + "/phpmyadmin");
         }
 
         /// <summary>
@@ -102,10 +102,10 @@ namespace RENDANOR.PrisalinController
         /// </summary>
         public void InstallMySqlService()
         {
-            if (!State.MySqlIsRunning)
+            if (!State.MySqlIsInstalled)
             {
                 string stderr;
-                int retv = Start(config.MYSQL_EXE, "--install " + config.MYSQL_SERVICE_NAME + " --defaults-file=" + config.MYSQL_INI, out stderr);
+                int retv = Start(config.MYSQL_EXE, "--install " + config.MYSQL_SERVICE_NAME + " --defaults-file=\"" + config.MYSQL_INI + "\"", out stderr);
                 if (retv != 0)
                     throw new System.Exception(string.Format("Installing MySQL service failed.\nReturn code {0}.\n\n{1}", retv, stderr));
             }
@@ -158,7 +158,7 @@ namespace RENDANOR.PrisalinController
         public void OpenMySqlDataFolder()
         {
             if (Directory.Exists(config.MYSQL_DATA))
-                Process.Start(config.MYSQL_DATA);
+                OpenWithShell(config.MYSQL_DATA);
         }
 
         /// <summary>
@@ -167,7 +167,19 @@ namespace RENDANOR.PrisalinController
         public void OpenMySqlErrorLog()
         {
             if (File.Exists(config.MYSQL_ERR_LOG))
-                Process.Start(config.MYSQL_ERR_LOG);
+                OpenWithShell(config.MYSQL_ERR_LOG);
+        }
+
+        /// <summary>
+        /// Opens a file, folder or address with its default program. Mono on Linux opens none of
+        /// them itself, so there they go to xdg-open, with the paths' separators made "/".
+        /// </summary>
+        private static void OpenWithShell(string target)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", "\"" + target.Replace('\\', '/') + "\"");
+            else
+                Process.Start(target);
         }
 
         /// <summary>
