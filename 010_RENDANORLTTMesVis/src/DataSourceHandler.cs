@@ -167,8 +167,8 @@ namespace RENDANOR.LTT.MesVis
             using (FileStream fs = new FileStream(iniFile, FileMode.Open))
             {
                 StreamReader sr = new StreamReader(fs);
-                // Splits on CRLF only and drops blank lines, so the rewritten file has none.
-                lines = sr.ReadToEnd().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                // Splits on CRLF or LF and drops blank lines, so the rewritten file has none.
+                lines = sr.ReadToEnd().Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 sr.Close();
             }
 

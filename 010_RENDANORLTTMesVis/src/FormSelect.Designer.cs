@@ -393,6 +393,7 @@ namespace RENDANOR.LTT.MesVis
             this.timeUnitAverageCombo.Name = "timeUnitAverageCombo";
             this.timeUnitAverageCombo.Size = new System.Drawing.Size(70, 21);
             this.timeUnitAverageCombo.TabIndex = 17;
+            this.timeUnitAverageCombo.SelectedIndexChanged += new System.EventHandler(this.OnTimeUnitChanged);
             // 
             // timeSpanAverageText
             // 

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using RENDANOR.LTT.MesDat.ObjectModel;
 using RENDANOR.LTT.MesVis.Properties;
 using RENDANOR.Common;
+using Equin.ApplicationFramework;
 
 namespace RENDANOR.LTT.MesVis
 {
@@ -269,6 +270,7 @@ namespace RENDANOR.LTT.MesVis
         
         private void OnTimeUnitChanged(object sender, EventArgs e)
         {
+            timeSpanAverageText_TextChanged(sender, e);
         }
 
         private void OnTimeSpanKeyPress(object sender, KeyPressEventArgs e)

@@ -14,10 +14,10 @@ using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 using IniParser;
 using System.Diagnostics;
-using System.Windows.Forms.DataVisualization.Charting;
 using RENDANOR.DbService;
 using RENDANOR.LTT.Config;
 using RENDANOR.LTT.MesVis.Properties;
+using RENDANOR.TUI.Shared.Base;
 
 
 namespace RENDANOR.LTT.MesVis
@@ -316,10 +316,6 @@ namespace RENDANOR.LTT.MesVis
 		/// </summary>
 		/// <value>The export folder path.</value>
 		public string ExportFolderPath { get; private set; }
-
-		//cache the current chart areas -> even when the datasource changes we don't update
-		//the areas. Use this buffer to identify when we do need to update
-		private BindingList<ChartArea> currentChartAreas = new BindingList<ChartArea>();
 
 		// a stopway class to measure code execution time
 		private Stopwatch perfWatch = new Stopwatch();

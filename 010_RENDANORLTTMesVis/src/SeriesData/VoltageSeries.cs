@@ -1,4 +1,3 @@
-using DevExpress.Charts.Native;
 using DevExpress.XtraCharts;
 using RENDANOR.LTT.MesDat.ObjectModel;
 using System;
