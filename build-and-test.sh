@@ -14,7 +14,10 @@ mapfile -t assemblies < <(ls tests/*/bin/Debug/*.Tests.dll)
 
 log=$(mktemp)
 status=0
-MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "${assemblies[@]}" -parallel none 2>&1 | tee "$log" || status=$?
+# Each test assembly in a process of its own, with a time limit, so that one that hangs cannot stall the rest.
+for assembly in "${assemblies[@]}"; do
+    MONO_IOMAP=all timeout 900 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$assembly" -parallel none 2>&1 | tee -a "$log" || status=$?
+done
 
 # One closing line with the totals of every test assembly.
 awk -F'[:,]' '/Total: +[0-9]+, Errors:/ { t += $2; e += $4; f += $6; s += $8 }

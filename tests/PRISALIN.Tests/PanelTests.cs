@@ -56,9 +56,10 @@ namespace PRISALIN.Tests
                 stack.Run("chmod", "+x opener/xdg-open");
                 Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
                 AppDomain domain = AppDomain.CreateDomain("panel", null, new AppDomainSetup { ApplicationBase = stack.Root });
+                Panel panel = null;
                 try
                 {
-                    var panel = (Panel)domain.CreateInstanceFromAndUnwrap(new Uri(typeof(Panel).Assembly.CodeBase).LocalPath, typeof(Panel).FullName);
+                    panel = (Panel)domain.CreateInstanceFromAndUnwrap(new Uri(typeof(Panel).Assembly.CodeBase).LocalPath, typeof(Panel).FullName);
                     Assert.Equal(Path.Combine(stack.Root, "PRISALIN.exe"), panel.Open());
                     Assert.Equal("Gray Gray Gray Gray", panel.Indicators());
                     // Nothing to open before MySQL has a data folder.
@@ -75,10 +76,11 @@ namespace PRISALIN.Tests
                     Assert.Equal("Green Green Green Green", panel.Indicators());
                     Assert.Equal("1", stack.Query("SELECT 1"));
 
+                    // The opener runs apart from the program: each click waits for its line.
                     panel.Click("buttonMySqlDataFolder");
+                    WaitForLines(opened, 1);
                     panel.Click("buttonMySqlErrorLog");
-                    for (int i = 0; i < 40 && (!File.Exists(opened) || File.ReadAllLines(opened).Length < 2); i++)
-                        Thread.Sleep(250);
+                    WaitForLines(opened, 2);
                     string data = Path.Combine(stack.Root, "core", "mysql", "data");
                     Assert.Equal(new[] { data, Path.Combine(data, "mysql.err") }, File.ReadAllLines(opened).Select(p => p.Replace('\\', '/')));
 
@@ -90,13 +92,20 @@ namespace PRISALIN.Tests
                     panel.Click("buttonInstallMySql");
                     Assert.Equal("Gray Gray Gray Gray", panel.Indicators());
                     Assert.False(stack.IsInstalled(Apache) || stack.IsInstalled(MySql));
-                    panel.Close();
                 }
                 finally
                 {
+                    // A form left open keeps the domain from unloading. (No "?.": it calls the proxy non-virtually.)
+                    if (panel != null) panel.Close();
                     AppDomain.Unload(domain);
                 }
             }
+        }
+
+        private static void WaitForLines(string file, int count)
+        {
+            for (int i = 0; i < 40 && (!File.Exists(file) || File.ReadAllLines(file).Length < count); i++)
+                Thread.Sleep(250);
         }
     }
 }
