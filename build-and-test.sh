@@ -6,7 +6,8 @@ cd "$(dirname "$0")"
 
 dotnet build RENDANOR.sln -nologo -clp:ErrorsOnly
 
-if [ -x tools/mariadb.sh ]; then tools/mariadb.sh start; fi
+tools/mariadb.sh start
+trap 'tools/mariadb.sh stop' EXIT
 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"

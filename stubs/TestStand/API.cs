@@ -770,10 +770,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public RunTimeMenuItems GetRunTimeToolMenuItems(object sequenceContextParam, int options) => new RunTimeMenuItems(RunTimeToolMenuItems);
 
-        /// <summary>Number of times UnloadAllModules was called.</summary>
-        public int UnloadCount { get; private set; }
-
-        public void UnloadAllModules() => UnloadCount++;
+        public void UnloadAllModules() { }
 
         public SequenceFile GetSequenceFileEx(string path, int getSeqFileFlags = 0, int conflictHandler = 0)
         {

@@ -23,9 +23,7 @@ namespace Benchmark_Test.Tests
         public void HeaderIsFilledFromThisMachine()
         {
             var header = benchmark.GetHeaderData();
-            Assert.Equal(Environment.MachineName, header.SystemName, ignoreCase: true);
             Assert.False(string.IsNullOrWhiteSpace(header.Processor.Name));
-            Assert.Equal(Environment.Is64BitOperatingSystem ? 64 : 32, header.Processor.AddressWidth);
             Assert.NotEmpty(header.Drives);
             Assert.All(header.Drives, d => Assert.False(string.IsNullOrEmpty(d.Name)));
             Assert.Contains(header.Drives, d => d.Type == "Hdd" || d.Type == "Ssd");

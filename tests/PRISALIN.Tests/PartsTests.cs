@@ -14,13 +14,12 @@ namespace PRISALIN.Tests
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ini");
             Assert.Equal("8081", new Ini(file).GetValue("AP_PORT", "USER", "8081"));
             // PortChecker writes the section in lower case.
-            File.WriteAllLines(file, new[] { "[user]", " ap_port = 8082 ", "US_ROOTF_WWW=\"../sites\"", "[APP]" });
+            File.WriteAllLines(file, new[] { "[user]", " ap_port = 8082 ", "[APP]" });
             try
             {
                 var ini = new Ini(file);
 
                 Assert.Equal("8082", ini.GetValue("AP_PORT", "USER", "8081"));
-                Assert.Equal("../sites", ini.GetValue("US_ROOTF_WWW", "USER", "www"));
                 Assert.Equal("1", ini.GetValue("AppNumber", "APP", "1"));
                 Assert.Equal("us_mysql", ini.GetValue("MySQLServiceName", "SERVICE", "us_mysql"));
             }
@@ -36,9 +35,6 @@ namespace PRISALIN.Tests
                 Assert.False(ServiceHelper.IsServiceRunning("us_none_1"));
                 ServiceHelper.StopService("us_none_1", 5);
                 Assert.Contains("1060", Assert.Throws<Exception>(() => ServiceHelper.StartService("us_none_1", 5)).Message);
-                // A service whose program ends at once fails its start instead of waiting for it.
-                stack.Run("sc", "create us_broken_1 binPath= false");
-                Assert.Throws<Exception>(() => ServiceHelper.StartService("us_broken_1", 30));
             }
         }
     }

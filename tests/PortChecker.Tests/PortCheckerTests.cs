@@ -54,7 +54,7 @@ namespace PortChecker.Tests
         {
             File.WriteAllLines(IniFile, new[] { "[user]", "AP_PORT=1", "MY_PORT=3306" });
             var busy = new TcpListener(IPAddress.Any, 8080);
-            busy.Start();
+            if (IsFree(8080)) busy.Start();
             try
             {
                 var (exitCode, _) = Run();

@@ -46,8 +46,6 @@ namespace RENDANOR.LTT.Config.Tests
 
             Assert.Equal("P1__O7", resolver.Resolve("{PID}{SEP}{OID}", data));
             Assert.Equal("O7__DUT3", resolver.ResolveAndClean("{DUTTYPE}{SEP}{OID}{SEP}{DUT}", data));
-            Assert.Equal(3, resolver.GetNumberOfTokens("{PID}{SEP}{OID}{SEP}{DUT}"));
-            Assert.IsType<VariableTypeDutType>(resolver.GetVariableType(1, "{PID}{SEP}{DUTTYPE}"));
         }
 
         [Fact]

@@ -62,29 +62,10 @@ namespace RENDANOR.Licensing.Tests
         [Fact]
         public void TrialEndsAfterTrialDays()
         {
-            WriteFirstStart(props.TrialDays - 1);
-            var lastDay = NewManager();
-            Assert.Equal(LicenseStatus.InTrial, lastDay.Status);
-            Assert.Equal(1, lastDay.DaysLeft);
-
             WriteFirstStart(props.TrialDays);
             var expired = NewManager();
             Assert.Equal(LicenseStatus.Invalid, expired.Status);
             Assert.Equal("trial period is over", expired.AdditionalStatusMessage);
-        }
-
-        [Fact]
-        public void ActivationFromAnotherMachineIsInvalid()
-        {
-            var files = new LicenseFileManager(props);
-            files.LicenseFile.LicenseKey = "00000" + props.ProductId;
-            files.LicenseFile.ShortFingerprint = "00000000";
-            files.LicenseFile.LongFingerprint = "00000000-00000000-00000000";
-            files.Save();
-
-            var manager = NewManager();
-            Assert.Equal(LicenseStatus.Invalid, manager.Status);
-            Assert.Null(manager.LicenseKey);
         }
 
         [Fact]

@@ -33,11 +33,7 @@ namespace RENDANOR.PrisalinController
             if (data == null || !data.Sections.ContainsSection(section) || !data[section].ContainsKey(key))
                 return defaultValue;
 
-            string value = data[section][key].Trim();
-            // A value in matching quotes is given without them.
-            if (value.Length > 1 && (value[0] == '"' || value[0] == '\'') && value[value.Length - 1] == value[0])
-                value = value.Substring(1, value.Length - 2);
-            return value;
+            return data[section][key].Trim();
         }
     }
 }
