@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 dotnet build RENDANOR.sln -nologo -clp:ErrorsOnly
 
 tools/mariadb.sh start
-trap 'tools/mariadb.sh stop' EXIT
+trap 'tools/mariadb.sh stop >/dev/null 2>&1' EXIT
 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
