@@ -10,6 +10,8 @@ using RENDANOR.TUI.Shared.Services.DialogService.FrameworkDialogs;
 using System.Collections.ObjectModel;
 using System.Configuration;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using RENDANOR.TUI.Shared.Services.DialogService;
 using System.Windows.Input;
 
@@ -220,9 +222,11 @@ namespace RENDANOR.TUI.Modules
 
         private void SaveSettings(bool closeView)
         {
-            // The clone is written to the user config and the live settings read it back.
-            ClonedSettings.Save();
-            Settings.Reload();
+            // The edited values go to the live settings through their setters, so the open modules
+            // hear the changes, and are saved from there.
+            foreach (var p in typeof(AppSettings).GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(p => p.CanWrite))
+                p.SetValue(Settings, p.GetValue(ClonedSettings));
+            Settings.Save();
 
             // A saved import is kept: closing must not restore the backup taken before it.
             if (File.Exists(backupFilePath))
@@ -244,8 +248,7 @@ namespace RENDANOR.TUI.Modules
 
         public void OnClosing(CancelEventArgs args)
         {
-            // Any close, including after Save, runs Cancel; a backup from an import is restored at
-            // that point.
+            // Any close runs Cancel; a backup from an unsaved import is restored at that point.
             Cancel();
 
             // let close proceed

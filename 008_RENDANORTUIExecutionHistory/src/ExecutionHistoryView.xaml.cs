@@ -45,11 +45,6 @@ namespace RENDANOR.TUI.ExecutionHistory
             DataContext = viewModel;
         }
 
-        /// <summary>
-        /// The report button column binds to RowData.Row.ReportFile, a path that has no matching
-        /// model property, so it is kept out of the column chooser. The hidden ReportFile column
-        /// covers the same data for export.
-        /// </summary>
         private void HistoryGrid_Initialized(object sender, EventArgs e)
         {
             foreach (var column in ((GridControl)sender).Columns)

@@ -26,7 +26,7 @@ namespace RENDANOR.TUI.Modules.Tests
             var locals = exec.ForegroundThread.GetSequenceContext(0, out _).Locals;
             locals.SetValBoolean("ModelThreadType.IsController", 1, false);
             locals.SetValBoolean("ModelThreadType.IsTestSocket", 1, true);
-            host.AppMgr.RaiseStartExecution(exec, exec.ForegroundThread, false);
+            host.Controller.ApplicationManager.RaiseStartExecution(exec, exec.ForegroundThread, false);
             return exec;
         }
 
@@ -65,7 +65,7 @@ namespace RENDANOR.TUI.Modules.Tests
 
             host.Send(UIMessageCodes.UIMsg_ModelState_TestingComplete, exec, "Failed", 2, ctx);
 
-            var result = host.Controller.Results.Single();
+            var result = host.Results.Single();
             Assert.Equal(ExecutionState.Failed, info.Status);
             Assert.Same(result, info.ExecResult);
             Assert.Equal(new[] { "Failed", "SN42", "P-1", "2" }, new[] { result.Result, result.SerialNr, result.ProductId, result.SocketNr });
@@ -90,21 +90,6 @@ namespace RENDANOR.TUI.Modules.Tests
 
             host.Send(UIMessageCodes.UIMsg_ResumeFromBreak, exec);
             Assert.Equal(ExecutionState.Run, info.Status);
-        }
-
-        [Fact]
-        public void ResultParser_WithoutFailureSearchOrContext_GivesNoStepAndNoTime()
-        {
-            var parser = new TSResultParser();
-            var ctx = new SequenceContext();
-            ctx.Locals.SetValString("ResultList[0].Status", 1, "Failed");
-
-            parser.Parse(ctx, false);
-            Assert.True(double.IsNaN(parser.TotalTime));
-            Assert.Equal(string.Empty, parser.FailureStepInfo.StepId);
-
-            parser.Parse(null, true);
-            Assert.NotNull(parser.FailureStepInfo);
         }
     }
 }

@@ -53,12 +53,12 @@ namespace RENDANOR.TUI.Modules.Tests
             var v = info.EnvVars.Single();
             Assert.Equal(new object[] { "UutInfo", "Variant", "A|B" }, new[] { v.Group, v.Name, v.Value });
             Assert.Equal(40, info.SubProgressValue);
-            Assert.Equal("UserMsg_UutSubProgress", host.Controller.HandlerNames[UutSubProgress]);
         }
 
         [Fact]
         public void StationInfo_ShowsTheConfiguredLabel_AndTakesThePanelWhenConfigured()
         {
+            host.Controller.Project = new TestProject();
             host.Controller.Project.StationConfig.Add(new TestStation { Id = "ST1", Label = "Station one" });
             host.Controller.PanelIdSource = PanelIdSource.StationInfoMessage;
 

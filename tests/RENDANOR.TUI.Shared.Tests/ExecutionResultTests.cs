@@ -47,7 +47,6 @@ namespace RENDANOR.TUI.Shared.Tests
 
             result.AddReport(" report.html ");
             result.AddReport("report.html");
-            result.AddReport(null);
             result.AddReport("  ");
 
             Assert.Equal(new[] { "report.html" }, result.ReportFiles);

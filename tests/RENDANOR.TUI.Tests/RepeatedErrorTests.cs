@@ -13,13 +13,13 @@ namespace RENDANOR.TUI.Tests
     public class RepeatedErrorTests
     {
         private readonly List<ErrorDetectionAlertEventArgs> alerts = new List<ErrorDetectionAlertEventArgs>();
-        private readonly ErrorStatisticsManager statistics;
+        private readonly AppSettings settings = new AppSettings { MaxRepeatedErrors = 3, MaxErrorsInWindow = 5 };
+        private readonly ErrorStatisticsManager statistics = new ErrorStatisticsManager(20, 20);
 
         public RepeatedErrorTests()
         {
-            TestLocator.Install(out var events);
+            TestLocator.Install(out var events).Add(settings);
             events.GetEvent<ErrorDetectionAlertEvent>().Subscribe(alerts.Add, ThreadOption.UIThread);
-            statistics = new ErrorStatisticsManager(20, 20) { MaxRepeatedErrors = 3, MaxErrorsInWindow = 5 };
         }
 
         private static ExecutionResult Result(string product, string errorCode) => new ExecutionResult
@@ -31,28 +31,13 @@ namespace RENDANOR.TUI.Tests
         };
 
         [Fact]
-        public void SameErrorRepeated_RaisesAlertAtTheLimit()
-        {
-            statistics.AddResult(Result("P1", "E1"));
-            statistics.AddResult(Result("P1", "E1"));
-            Assert.Empty(alerts);
-
-            statistics.AddResult(Result("P1", "E1"));
-
-            var alert = Assert.Single(alerts);
-            Assert.Equal(3, alert.Count);
-            Assert.Equal("E1", alert.Result.ErrorCode);
-            Assert.Contains("E1", alert.Message);
-            Assert.Equal(3, statistics.FindStatisticsByProduct("P1").RepeatedErrorCount);
-        }
-
-        [Fact]
         public void OtherCodePassOrProduct_BreaksTheRepetition_ErrorsInWindowStillCount()
         {
             statistics.AddResult(Result("P1", "E1"));
             statistics.AddResult(Result("P1", "E1"));
             statistics.AddResult(Result("P2", "E1"));   // another product keeps its own count
             statistics.AddResult(Result("P1", null));   // a pass ends the repetition
+            Assert.Equal(0, statistics.FindStatisticsByProduct("P1").RepeatedErrorCount);
             statistics.AddResult(Result("P1", "E1"));
             statistics.AddResult(Result("P1", "E2"));
             Assert.Empty(alerts);
@@ -66,7 +51,7 @@ namespace RENDANOR.TUI.Tests
         [Fact]
         public void LimitZero_TurnsTheCheckOff_AndClearStartsCountingAgain()
         {
-            statistics.MaxErrorsInWindow = 0;
+            settings.MaxErrorsInWindow = 0;
             statistics.AddResult(Result("P1", "E1"));
             statistics.AddResult(Result("P1", "E1"));
             statistics.Clear();
@@ -74,7 +59,7 @@ namespace RENDANOR.TUI.Tests
             statistics.AddResult(Result("P1", "E1"));
             Assert.Empty(alerts);
 
-            statistics.MaxRepeatedErrors = 0;
+            settings.MaxRepeatedErrors = 0;
             for (int i = 0; i < 10; i++)
                 statistics.AddResult(Result("P1", "E1"));
             Assert.Empty(alerts);

@@ -45,8 +45,9 @@ namespace RENDANOR.TUI.Models
         /// <param name="path"></param>
         public void AddReport(string path)
         {
-            // Trimming first means " a.xml" and "a.xml" count as the same entry.
-            path = path?.Trim();
+            // Trimming first means " a.xml" and "a.xml" count as the same entry; a null path
+            // throws here before the empty check is reached.
+            path = path.Trim();
             if (string.IsNullOrEmpty(path))
             {
                 return;

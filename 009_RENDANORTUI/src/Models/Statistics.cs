@@ -63,8 +63,10 @@ namespace RENDANOR.TUI.Models
             }
             set
             {
-                SetProperty(ref numProducts, value);
+                // Trimming runs against the old limit before the new value is stored, so a smaller
+                // limit only takes effect on the next AddResult.
                 ClearOldestProducts();
+                SetProperty(ref numProducts, value);
             }
         }
 
@@ -96,37 +98,33 @@ namespace RENDANOR.TUI.Models
         }
 
         /// <summary>
-        /// Limits of the repeated-error detection (the settings of the same names; 0 turns a check off).
-        /// </summary>
-        public int MaxRepeatedErrors { get; set; }
-
-        public int MaxErrorsInWindow { get; set; }
-
-        public ErrorDisplayFormat ErrorDisplay { get; set; }
-
-        /// <summary>
-        /// Repeated-error detection of the product's history: MaxRepeatedErrors successive results with
-        /// the same error code, or MaxErrorsInWindow errors among the last HistorySize results,
-        /// publishes ErrorDetectionAlertEvent.
+        /// Repeated-error detection of the product's history with the limits of the settings, read at
+        /// each result (0 turns a check off): MaxRepeatedErrors successive results with the same error
+        /// code, or MaxErrorsInWindow errors among the last HistorySize results, publishes
+        /// ErrorDetectionAlertEvent.
         /// </summary>
         private void DetectRepeatedErrors(ErrorStatisticsItem item, ExecutionResult result)
         {
-            if (item.ResultCountingDisabled || string.IsNullOrEmpty(result.ErrorCode))
+            if (item.ResultCountingDisabled)
                 return;
 
-            item.RepeatedErrorCount = item.History.Reverse().TakeWhile(r => r.ErrorCode == result.ErrorCode).Count();
+            // a result without an error code ends the repetition
+            item.RepeatedErrorCount = string.IsNullOrEmpty(result.ErrorCode) ? 0
+                : item.History.Reverse().TakeWhile(r => r.ErrorCode == result.ErrorCode).Count();
+            if (item.RepeatedErrorCount == 0)
+                return;
             int errorsInWindow = item.History.Count(r => !string.IsNullOrEmpty(r.ErrorCode));
 
             int count = 0;
-            if (MaxRepeatedErrors > 0 && item.RepeatedErrorCount >= MaxRepeatedErrors)
+            if (Settings.MaxRepeatedErrors > 0 && item.RepeatedErrorCount >= Settings.MaxRepeatedErrors)
                 count = item.RepeatedErrorCount;
-            else if (MaxErrorsInWindow > 0 && errorsInWindow >= MaxErrorsInWindow)
+            else if (Settings.MaxErrorsInWindow > 0 && errorsInWindow >= Settings.MaxErrorsInWindow)
                 count = errorsInWindow;
             if (count == 0)
                 return;
 
-            string source = ErrorDisplay == ErrorDisplayFormat.ErrorCode ? result.ErrorCode
-                : ErrorDisplay == ErrorDisplayFormat.StepName ? result.FailureStepInfo?.StepName
+            string source = Settings.ErrorDisplay == ErrorDisplayFormat.ErrorCode ? result.ErrorCode
+                : Settings.ErrorDisplay == ErrorDisplayFormat.StepName ? result.FailureStepInfo?.StepName
                 : $"{result.ErrorCode} {result.FailureStepInfo?.StepName}";
             SharedEvents.GetEvent<Events.ErrorDetectionAlertEvent>().Publish(new Events.ErrorDetectionAlertEventArgs
             {

@@ -256,12 +256,7 @@ namespace RENDANOR.TUI.TestController
 		/// </summary>
 		private void StartErrorStatistics()
 		{
-         errorStatistics = new ErrorStatisticsManager(Settings.ErrorHistorySize, Settings.MaxManagedProducts)
-         {
-            MaxRepeatedErrors = Settings.MaxRepeatedErrors,
-            MaxErrorsInWindow = Settings.MaxErrorsInWindow,
-            ErrorDisplay = Settings.ErrorDisplay
-         };
+         errorStatistics = new ErrorStatisticsManager(Settings.ErrorHistorySize, Settings.MaxManagedProducts);
          NewExecutionResult += (sender, e) => errorStatistics.AddResult(e.Result);
 		}
 

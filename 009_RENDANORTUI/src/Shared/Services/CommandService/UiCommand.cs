@@ -150,22 +150,9 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
         }
 
         /// <summary>
-        /// The icon "Resources/Icons/&lt;iconId&gt;.png" of this assembly, or null when there is none
-        /// (or no WPF application).
+        /// The icon of that resource key in the application resources (the modules merge their
+        /// ModuleResources there), or null when there is none (or no WPF application).
         /// </summary>
-        private static BitmapImage LoadImage(string iconId)
-        {
-            if (Application.Current == null) return null;
-            try
-            {
-                var uri = new Uri($"pack://application:,,,/RENDANOR.TUI.Shared;component/Resources/Icons/{iconId}.png", UriKind.Absolute);
-                if (Application.GetResourceStream(uri) == null) return null;
-                return new BitmapImage(uri);
-            }
-            catch (Exception)
-            {
-                return null;
-            }
-        }
+        private static BitmapImage LoadImage(string iconId) => Application.Current?.TryFindResource(iconId) as BitmapImage;
     }
 }
