@@ -6,6 +6,8 @@ cd "$(dirname "$0")"
 
 dotnet build RENDANOR.sln -nologo -clp:ErrorsOnly
 
+# The server folder (my.ini) that tools/mariadb.sh uses is where MySqlDbService finds it too.
+export RENDANOR_DB_DIR="${RENDANOR_DB_DIR:-/tmp/rendanor-mariadb}"
 tools/mariadb.sh start
 trap 'tools/mariadb.sh stop >/dev/null 2>&1' EXIT
 

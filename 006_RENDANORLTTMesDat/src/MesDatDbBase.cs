@@ -113,7 +113,6 @@ namespace RENDANOR.LTT.MesDat
                 return new List<DutContainer>();
             }
 
-            filter = ApplyMaxSamples(filter, options);
             IReadOnlyList<DutContainer> selectedDuts = FilterDuts(container, filter);
 
             PerformanceValue = 0;
@@ -175,11 +174,7 @@ namespace RENDANOR.LTT.MesDat
                         filter.MeasID = m.ID;
                     }
 
-                    IList<MeasurementRecordSet> values = ReadSingleMeasurement(dut.ContainerSpec, filter);
-                    // Only the newest MaxSamplesPerMeasurement records are kept.
-                    int maxSamples = filter.MaxSamplesPerMeasurement;
-                    m.DataIsTrimmed = maxSamples > 0 && values.Count > maxSamples;
-                    m.OriginalValues = m.DataIsTrimmed ? values.Skip(values.Count - maxSamples).ToList() : values;
+                    m.OriginalValues = ReadSingleMeasurement(dut.ContainerSpec, filter);
                     
                     // update progress triggering gui
                     OnExportProgress(items, ++count, string.Format("Reading [{0}] {1} ...", m.ID, m.Name), true);

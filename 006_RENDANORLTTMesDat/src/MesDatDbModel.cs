@@ -169,6 +169,23 @@ namespace RENDANOR.LTT.MesDat
             }
         }
 
+        public override IReadOnlyList<DutContainer> ReadMeasurements(TestContainer container, MeasurementFilter filter = null, DataAggregationOptions options = null)
+        {
+            var duts = base.ReadMeasurements(container, ApplyMaxSamples(filter, options), options);
+            // The query reads one record more than MaxSamplesPerMeasurement; only the newest N are kept.
+            foreach (var m in duts.SelectMany(x => x.CurrentQuery))
+            {
+                int maxSamples = m.CurrentFilter.MaxSamplesPerMeasurement;
+                m.DataIsTrimmed = maxSamples > 0 && m.OriginalValues.Count > maxSamples;
+                if (m.DataIsTrimmed)
+                {
+                    m.OriginalValues = m.OriginalValues.Skip(m.OriginalValues.Count - maxSamples).ToList();
+                    m.AggregationOptions = options;
+                }
+            }
+            return duts;
+        }
+
         public override void GetFirstAndLastDateOfMeasurements(TestContainerSpec spec)
         {
             var container = GetTestContainer(spec);

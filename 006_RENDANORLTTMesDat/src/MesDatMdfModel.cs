@@ -11,12 +11,34 @@ namespace RENDANOR.LTT.MesDat
 {
     /// <summary>
     /// Export target only: one ASAM MDF 4 file per DUT (named like the Excel export, ".mf4"),
-    /// one data group per measurement with the channels time, MeasVal, LimitMin, LimitMax, Voltage
-    /// and Temperature.
+    /// two data groups per measurement with the channels of LttHistoryColumnConfig.ColumnsForMdf,
+    /// named as in the default history columns: DATE gives the time channel (seconds since the
+    /// first record), the numbers form the first group, the texts (StringChannelGroupInfo) the second. A column the records do not hold
+    /// (ERROR_COUNTER) is left out.
     /// </summary>
     public class MesDatMdfModel : MesDatBase
     {
-        private static readonly string[] channelNames = { "Time", "MeasVal", "LimitMin", "LimitMax", "Voltage", "Temperature" };
+        private static readonly Dictionary<HistoryColumnID, Func<MeasurementRecordSet, double>> numberColumns = new Dictionary<HistoryColumnID, Func<MeasurementRecordSet, double>>
+        {
+            { HistoryColumnID.MEAS_ID, x => x.MeasID },
+            { HistoryColumnID.MEASUREMENT_VALUE, x => x.MeasVal },
+            { HistoryColumnID.LIMIT_MIN, x => x.LimitMin },
+            { HistoryColumnID.LIMIT_MAX, x => x.LimitMax },
+            { HistoryColumnID.TEST_CYCLES, x => x.Cycles },
+            { HistoryColumnID.DUT_VOLTAGE, x => x.Voltage },
+            { HistoryColumnID.CHAMBER_TEMPERATURE, x => x.Temperature },
+            { HistoryColumnID.TOTAL_TEST_TIME, x => x.Runtime },
+            { HistoryColumnID.TEST_STATION, x => x.Station },
+        };
+
+        private static readonly Dictionary<HistoryColumnID, Func<DutContainer, MeasurementRecordSet, string>> textColumns = new Dictionary<HistoryColumnID, Func<DutContainer, MeasurementRecordSet, string>>
+        {
+            { HistoryColumnID.INFORMATION, (dut, x) => x.MeasName },
+            { HistoryColumnID.MEASUREMENT_UNIT, (dut, x) => x.Unit },
+            { HistoryColumnID.OPERATION_MODE, (dut, x) => x.OpMode },
+            { HistoryColumnID.DUT_NAME, (dut, x) => dut.Name },
+            { HistoryColumnID.DUT_TYPE, (dut, x) => dut.Type },
+        };
 
         public MesDatMdfModel()
         {
@@ -53,6 +75,11 @@ namespace RENDANOR.LTT.MesDat
         public override void ExportData(IReadOnlyList<DutContainer> duts, string destination)
         {
             int totalRecords = duts.Sum(x => x.CurrentQuery.Sum(y => y.Count));
+            var historyColumns = new LttHistoryColumnConfig();
+            historyColumns.CreateDefaultConfiguration();
+            var numbers = LttHistoryColumnConfig.ColumnsForMdf.Where(numberColumns.ContainsKey).ToArray();
+            var texts = LttHistoryColumnConfig.ColumnsForMdf.Where(textColumns.ContainsKey).ToArray();
+            var channelNames = new[] { "Time" }.Concat(numbers.Select(historyColumns.GetName)).ToArray();
             int called = 0;
             DateTime start = DateTime.Now;
 
@@ -83,18 +110,19 @@ namespace RENDANOR.LTT.MesDat
                         }
 
                         var records = new List<double[]>();
+                        var textRecords = new List<string[]>();
                         foreach (var value in measurement.Values)
                         {
-                            records.Add(new double[]
-                            {
-                                (value.TimeStamp - firstTime).TotalSeconds,
-                                value.MeasVal, value.LimitMin, value.LimitMax, value.Voltage, value.Temperature
-                            });
+                            records.Add(new[] { (value.TimeStamp - firstTime).TotalSeconds }.Concat(numbers.Select(x => numberColumns[x](value))).ToArray());
+                            textRecords.Add(texts.Select(x => textColumns[x](dut, value)).ToArray());
                             OnExportProgress(totalRecords, ++called, false);
                         }
                         var unit = measurement.Values.Select(x => x.Unit).FirstOrDefault(x => !string.IsNullOrEmpty(x));
-                        mdf.WriteGroup(measurement.ID + "-" + measurement.Name + " (" + dut.DisplayName + ")", channelNames,
-                            new[] { "s", unit, unit, unit, "mV", "°C" }, records);
+                        var units = new[] { "s" }.Concat(numbers.Select(x => GetUnit(x, unit))).ToArray();
+                        var groupName = measurement.ID + "-" + measurement.Name + " (" + dut.DisplayName + ")";
+                        mdf.WriteGroup(groupName, channelNames, units, records);
+                        mdf.WriteTextGroup(groupName, new StringChannelGroupInfo(texts.Select(historyColumns.GetName).ToArray()),
+                            records.Select(x => x[0]).ToList(), textRecords);
                     }
                 }
                 if (stopped)
@@ -103,6 +131,24 @@ namespace RENDANOR.LTT.MesDat
                     return;
                 }
                 OnExportProgress(0, 0, "Saving ...", true);
+            }
+        }
+
+        // the unit of a number column: the measurement's own for its value and limits
+        private static string GetUnit(HistoryColumnID column, string measurementUnit)
+        {
+            switch (column)
+            {
+                case HistoryColumnID.MEASUREMENT_VALUE:
+                case HistoryColumnID.LIMIT_MIN:
+                case HistoryColumnID.LIMIT_MAX:
+                    return measurementUnit;
+                case HistoryColumnID.DUT_VOLTAGE:
+                    return "V";
+                case HistoryColumnID.CHAMBER_TEMPERATURE:
+                    return "°C";
+                default:
+                    return null;
             }
         }
     }

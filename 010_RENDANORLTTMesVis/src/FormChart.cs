@@ -48,17 +48,17 @@ namespace RENDANOR.LTT.MesVis
 
         public bool HasLimitData
         {
-            get { return DataHas(x => x.LimitMin != 0 || x.LimitMax != 0); }
+            get { return DataHas(x => IsSet(x.LimitMin) || IsSet(x.LimitMax)); }
         }
 
         public bool HasVoltageData
         {
-            get { return DataHas(x => x.Voltage != 0); }
+            get { return DataHas(x => IsSet(x.Voltage)); }
         }
 
         public bool HasTemperatureData
         {
-            get { return DataHas(x => x.Temperature != 0); }
+            get { return DataHas(x => IsSet(x.Temperature)); }
         }
 
         public FormChart(MesVisController controller)
@@ -86,7 +86,6 @@ namespace RENDANOR.LTT.MesVis
             }
             filter.MeasIDs = measurements.Select(x => x.ID).Distinct().ToList();
             filter.DisplayNames = duts.Select(x => x.DisplayName).ToList();
-            filter.MaxSamplesPerMeasurement = options != null ? options.MaxSamples : 0;
 
             Controller.SetWaitCursor("DrawChart", true);
             try
@@ -168,6 +167,12 @@ namespace RENDANOR.LTT.MesVis
                     chartControl.ExportToImage(dlg.FileName, ImageFormat.Png);
                 }
             }
+        }
+
+        // A NULL column reads as NaN: no value.
+        private static bool IsSet(double value)
+        {
+            return value != 0 && !double.IsNaN(value);
         }
 
         private bool DataHas(Func<MeasurementRecordSet, bool> predicate)

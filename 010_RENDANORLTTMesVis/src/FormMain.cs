@@ -147,7 +147,8 @@ namespace RENDANOR.LTT.MesVis
         private void OpenContainer(string model, string container)
         {
             Controller.Initialize(model, container, MesDatBase.QueryTimeout);
-            if (Controller.Model != null && Controller.CurrentContainer == container)
+            // a legacy database would reopen with the database model: it is not remembered
+            if (model != MesVisController.LEGACY_DB_MODEL_TYPE && Controller.Model != null && Controller.CurrentContainer == container)
             {
                 Settings.Default.LastContainer = container;
                 Settings.Default.Save();
@@ -204,7 +205,7 @@ namespace RENDANOR.LTT.MesVis
         {
             this.Run(() =>
             {
-                string container = SelectContainer(Controller.DbService.GetAvailableDataBases(false), true);
+                string container = SelectContainer(Controller.DbService.GetAvailableDataBases(true), true);
                 if (container != null)
                 {
                     OpenContainer(MesVisController.LEGACY_DB_MODEL_TYPE, container);

@@ -51,7 +51,7 @@ namespace RENDANOR.LTT.MesVis
                     DutName = row.Field<string>("DUT"),
                     Separator = GlobalConfig.MainConfig.Paths.DBItemSeparator,
                 };
-                string table = resolver.Resolve(GlobalConfig.MainConfig.Paths.DataLogDbPattern, data);
+                string table = resolver.ResolveAndClean(GlobalConfig.MainConfig.Paths.DataLogDbPattern, data);
 
                 // the last row of the result tells the outcome, e.g. "status | OK"
                 DataTable result = dbService.ExecuteQuery("REPAIR TABLE `" + table.Replace("`", "``") + "`", 600);

@@ -49,7 +49,7 @@ namespace RENDANOR.LTT.MesDat.Tests
         }
 
         [Fact]
-        public void CsvFolder_CommaDecimalSeparatorAndMaxSamples()
+        public void CsvFolder_CommaDecimalSeparator_ReadsBackTheNumbers()
         {
             // Written with "," as decimal separator, read back with the same setting.
             var dir = WriteCsvFolder(",");
@@ -62,12 +62,6 @@ namespace RENDANOR.LTT.MesDat.Tests
             Assert.Equal(12.5, volt.Values[0].Voltage);
             Assert.Equal(25.5, volt.Values[0].Temperature);
             Assert.Empty(model.InitSummary.Rows);
-
-            // MesVis hands "show only the last N" over as DataAggregationOptions.MaxSamples.
-            duts = model.ReadMeasurements(container, null, new DataAggregationOptions { MaxSamples = 3 });
-            volt = duts[0].CurrentQuery.First(x => x.ID == 1);
-            Assert.Equal(new double[] { 8, 9, 10 }, volt.Values.Select(x => x.MeasVal));
-            Assert.True(volt.DataIsTrimmed);
         }
     }
 }

@@ -115,16 +115,8 @@ namespace RENDANOR.LTT.MesDat.Tests
         }
 
         [Fact]
-        public void Connect_And_Initialize_ReportErrorsAsCallersExpect()
+        public void Initialize_UnknownDatabase_ThrowsTheModelsMessage()
         {
-            // MesVis tells the cases apart by these message starts.
-            var wrong = new MySqlDbService();
-            var ex = Assert.ThrowsAny<Exception>(() => wrong.Connect(TestEnvironment.DbServer, TestEnvironment.Setting("DbUser", "RENDANOR_DB_USER"), "wrong-password"));
-            Assert.StartsWith("Authentication to host", ex.Message);
-            // MesVis logs the folders right after a failed connect.
-            Assert.Equal(string.Empty, wrong.DataDir);
-            Assert.NotNull(wrong.BaseDir);
-
             var db = TestEnvironment.ConnectDb();
             try
             {

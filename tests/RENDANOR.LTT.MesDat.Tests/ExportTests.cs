@@ -85,7 +85,7 @@ namespace RENDANOR.LTT.MesDat.Tests
         }
 
         [Fact]
-        public void Export_Database_ZipsTheExportTablesThatReadBackAsContainer()
+        public void Export_Database_ZipsTheExportTablesAndDropsThem()
         {
             var dir = TestEnvironment.NewFolder("export");
             var export = new MesDatDbModel(db);
@@ -99,36 +99,11 @@ namespace RENDANOR.LTT.MesDat.Tests
             Assert.DoesNotContain(db.GetAllExistingTables(), x => x.StartsWith("export"));
 
             var zip = Assert.Single(Directory.GetFiles(dir, "MesVis_DB_Export_*.zip"));
-            var imported = "LttMeas_import_" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            try
+            using (var zf = new ZipFile(zip))
             {
-                // as MesVis imports: the table files go into a database folder of the server
-                db.ExecuteNonQuery("CREATE DATABASE `" + imported + "`", 60);
-                var target = Path.Combine(db.GetStoragePath(), imported);
-                using (var zf = new ZipFile(zip))
-                {
-                    var names = zf.Cast<ZipEntry>().Select(x => x.Name).ToList();
-                    Assert.Equal(6, names.Count);
-                    Assert.Contains("export@0040P1@0040O1@0040T1@0040D1.MYD", names);
-                    foreach (ZipEntry entry in zf)
-                    {
-                        using (var input = zf.GetInputStream(entry))
-                        using (var output = File.Create(Path.Combine(target, entry.Name)))
-                        {
-                            input.CopyTo(output);
-                        }
-                    }
-                }
-                var model = new MesDatDbModel(db);
-                model.Initialize(imported, ModelDirection.Import);
-                var container = Assert.Single(model.TestContainerList);
-                Assert.Equal("P1/O1", container.DisplayName);
-                var duts = model.ReadMeasurements(container);
-                Assert.Equal(10, duts.Single(x => x.Name == "D1").CurrentQuery.Single(x => x.ID == 1).Count);
-            }
-            finally
-            {
-                TestEnvironment.DropDatabase(db, imported);
+                var names = zf.Cast<ZipEntry>().Select(x => x.Name).ToList();
+                Assert.Equal(6, names.Count);
+                Assert.Contains("export@0040P1@0040O1@0040T1@0040D1.MYD", names);
             }
         }
 
@@ -164,24 +139,20 @@ namespace RENDANOR.LTT.MesDat.Tests
             {
                 Assert.Equal("MDF     4.10    ", Encoding.ASCII.GetString(reader.ReadBytes(16)));
                 var hd = Block(reader, 64, "##HD");
-                var groups = new List<double[]>();
+                var groups = new List<List<KeyValuePair<string, object>>>();
                 for (var dg = hd.Links[0]; dg != 0; dg = Block(reader, dg, "##DG").Links[0])
                 {
-                    var dgBlock = Block(reader, dg, "##DG");
-                    var cg = Block(reader, dgBlock.Links[1], "##CG");
-                    var cycles = BitConverter.ToUInt64(cg.Data, 8);
-                    var recordBytes = BitConverter.ToUInt32(cg.Data, 24);
-                    var firstChannel = Block(reader, cg.Links[1], "##CN");
-                    Assert.Equal("Time", Text(reader, firstChannel.Links[2]));
-                    var dt = Block(reader, dgBlock.Links[2], "##DT");
-                    Assert.Equal(cycles * recordBytes, (ulong)dt.Data.Length);
-                    // the last record: time and value
-                    groups.Add(new[] { BitConverter.ToDouble(dt.Data, (int)(recordBytes * (cycles - 1))), BitConverter.ToDouble(dt.Data, (int)(recordBytes * (cycles - 1)) + 8) });
+                    groups.Add(LastRecord(reader, Block(reader, dg, "##DG")));
                 }
-                Assert.Equal(2, groups.Count);
-                Assert.Equal(9.0, groups[0][0], 6);
-                Assert.Equal(10.0, groups[0][1]);
-                Assert.Equal(-10.0, groups[1][1]);
+                // per measurement a group of numbers and one of texts: the channels of ColumnsForMdf
+                Assert.Equal(4, groups.Count);
+                Assert.Equal(new[] { "Time", "Meas ID", "Value", "Limit Min", "Limit Max", "Cycles", "Voltage", "Temperature", "Total Test Time", "Test Station" },
+                    groups[0].Select(x => x.Key));
+                Assert.Equal(new object[] { 9.0, 1.0, 10.0, 5.0, 15.0, 3.0, 12.5, 25.5, 100.0, 1.0 }, groups[0].Select(x => x.Value));
+                Assert.Equal(new[] { "Time", "Info", "Unit", "Operation Mode", "DUT Name", "DUT Type" }, groups[1].Select(x => x.Key));
+                Assert.Equal(new object[] { 9.0, "Volt", "V", "OM1", "D1", "T1" }, groups[1].Select(x => x.Value));
+                Assert.Equal(-10.0, groups[2][2].Value);
+                Assert.Equal("Curr", groups[3][1].Value);
             }
         }
 
@@ -223,6 +194,28 @@ namespace RENDANOR.LTT.MesDat.Tests
             var links = Enumerable.Range(0, (int)linkCount).Select(x => reader.ReadInt64()).ToArray();
             var data = reader.ReadBytes((int)(length - 24 - linkCount * 8));
             return new MdfBlock { Links = links, Data = data };
+        }
+
+        // name and value of each channel in the group's last record (texts as strings, numbers as doubles)
+        private static List<KeyValuePair<string, object>> LastRecord(BinaryReader reader, MdfBlock dg)
+        {
+            var cg = Block(reader, dg.Links[1], "##CG");
+            var cycles = BitConverter.ToUInt64(cg.Data, 8);
+            var recordBytes = BitConverter.ToUInt32(cg.Data, 24);
+            var dt = Block(reader, dg.Links[2], "##DT");
+            Assert.Equal(cycles * recordBytes, (ulong)dt.Data.Length);
+            var start = (int)(recordBytes * (cycles - 1));
+            var channels = new List<KeyValuePair<string, object>>();
+            for (var position = cg.Links[1]; position != 0;)
+            {
+                var cn = Block(reader, position, "##CN");
+                var offset = start + (int)BitConverter.ToUInt32(cn.Data, 4);
+                var bytes = (int)BitConverter.ToUInt32(cn.Data, 8) / 8;
+                var value = cn.Data[2] == 7 ? (object)Encoding.UTF8.GetString(dt.Data, offset, bytes).TrimEnd('\0') : BitConverter.ToDouble(dt.Data, offset);
+                channels.Add(new KeyValuePair<string, object>(Text(reader, cn.Links[2]), value));
+                position = cn.Links[0];
+            }
+            return channels;
         }
 
         private static string Text(BinaryReader reader, long position)

@@ -29,10 +29,16 @@ namespace RENDANOR.LTT.MesVis.Tests
         private readonly List<KeyValuePair<Func<Form, bool>, Action<Form>>> handlers = new List<KeyValuePair<Func<Form, bool>, Action<Form>>>();
         private readonly HashSet<Form> seen = new HashSet<Form>();
 
-        // host, user and password of this machine's server (tools/mariadb.sh)
-        public static readonly string DbServer = Environment.GetEnvironmentVariable("RENDANOR_DB_HOST") ?? "127.0.0.1";
-        public static readonly string DbUser = Environment.GetEnvironmentVariable("RENDANOR_DB_USER") ?? "ltt";
-        public static readonly string DbPassword = Environment.GetEnvironmentVariable("RENDANOR_DB_PASSWORD") ?? "ltt";
+        // host, user and password of this machine's server (tools/mariadb.sh): the program's default
+        // settings, or the RENDANOR_DB_* variables
+        public static readonly string DbServer = Setting("RENDANOR_DB_HOST", nameof(Settings.DbServer));
+        public static readonly string DbUser = Setting("RENDANOR_DB_USER", nameof(Settings.User));
+        public static readonly string DbPassword = Setting("RENDANOR_DB_PASSWORD", nameof(Settings.PW));
+
+        private static string Setting(string variable, string name)
+        {
+            return Environment.GetEnvironmentVariable(variable) ?? (string)Settings.Default.Properties[name].DefaultValue;
+        }
 
         private Ui()
         {

@@ -163,7 +163,6 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
         public MeasurementRecordSet(Dictionary<string,string> data, Dictionary<string,string>dynAttributes = null, IFormatProvider numberFormat = null)
         {
             numberFormat = numberFormat ?? System.Globalization.CultureInfo.InvariantCulture.NumberFormat;
-            var numberStyle = System.Globalization.NumberStyles.Float;
             // Accepts day-first 24-hour stamps with comma or dot before exactly three fractional
             // digits, or month-first 12-hour stamps with AM/PM; any other shape throws
             // FormatException.
@@ -172,15 +171,15 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
             // (invariant by default), so "3.5" reads as 3.5 on every machine.
             this.MeasID = Convert.ToUInt32(data["MeasID"]);
             this.MeasName = data["MeasName"];
-            this.MeasVal = double.Parse(data["MeasVal"], numberStyle, numberFormat);
+            this.MeasVal = Convert.ToDouble(data["MeasVal"], numberFormat);
             // Case-sensitive: only "P" yields true; "F" and any other text yield false.
             this.Status = data["Status"].Equals("P"); // test result state (possible values: "P" and "F")
-            this.LimitMin = double.Parse(data["LimitMin"], numberStyle, numberFormat);
-            this.LimitMax = double.Parse(data["LimitMax"], numberStyle, numberFormat);
+            this.LimitMin = Convert.ToDouble(data["LimitMin"], numberFormat);
+            this.LimitMax = Convert.ToDouble(data["LimitMax"], numberFormat);
             this.Unit = data["Unit"];
-            this.Voltage = double.Parse(data["Voltage"], numberStyle, numberFormat);
-            this.Temperature = double.Parse(data["Temperature"], numberStyle, numberFormat);
-            if (data.ContainsKey("Humidity")) this.Humidity = double.Parse(data["Humidity"], numberStyle, numberFormat);
+            this.Voltage = Convert.ToDouble(data["Voltage"], numberFormat);
+            this.Temperature = Convert.ToDouble(data["Temperature"], numberFormat);
+            if (data.ContainsKey("Humidity")) this.Humidity = Convert.ToDouble(data["Humidity"], numberFormat);
             this.Runtime = Convert.ToUInt32(data["Runtime"]);
             if (data.ContainsKey("ElectricRuntime")) this.ElectricRuntime = Convert.ToUInt32(data["ElectricRuntime"]);
             this.OpMode = data["OpMode"];

@@ -16,7 +16,6 @@ namespace DevExpress.XtraCharts
     public class ChartControl : Control
     {
         private readonly ChartSurface surface;
-        private readonly Dictionary<Series, KeyValuePair<int, PointPairList>> pointCache = new Dictionary<Series, KeyValuePair<int, PointPairList>>();
         private Diagram diagram;
         private bool dirty = true;
 
@@ -149,23 +148,12 @@ namespace DevExpress.XtraCharts
             pane.AxisChange();
         }
 
-        private PointPairList GetPoints(Series series)
+        private static PointPairList GetPoints(Series series)
         {
-            if (pointCache.TryGetValue(series, out KeyValuePair<int, PointPairList> cached) && cached.Key == series.Points.Version)
-                return cached.Value;
-
             PointPairList list = new PointPairList();
             foreach (SeriesPoint point in series.Points)
             {
                 list.Add(XDate.DateTimeToXLDate(point.DateTimeArgument), point.Values.Length > 0 ? point.Values[0] : double.NaN);
-            }
-            pointCache[series] = new KeyValuePair<int, PointPairList>(series.Points.Version, list);
-
-            // Series no longer on the chart give up their cached points.
-            foreach (Series gone in new List<Series>(pointCache.Keys))
-            {
-                if (gone.Chart != this)
-                    pointCache.Remove(gone);
             }
             return list;
         }

@@ -39,8 +39,6 @@ namespace DevExpress.XtraCharts
 
         public SeriesPoint this[int index] => points[index];
 
-        internal int Version { get; private set; }
-
         public void Add(SeriesPoint point)
         {
             points.Add(point);
@@ -73,7 +71,6 @@ namespace DevExpress.XtraCharts
 
         private void Changed()
         {
-            Version++;
             if (updateLevel == 0)
                 owner.Changed();
         }
