@@ -21,6 +21,8 @@ using RENDANOR.TUI.Shared.Models;
 using RENDANOR.TUI.Shared.Services.CommandService;
 using RENDANOR.TUI.Shared.Services.Localization;
 
+using RENDANOR.TUI.Shared.Tests;
+
 namespace RENDANOR.TUI.Modules.Tests
 {
     /// <summary>
@@ -110,13 +112,4 @@ namespace RENDANOR.TUI.Modules.Tests
         }
     }
 
-    /// <summary>
-    /// Runs posted callbacks at once.
-    /// </summary>
-    internal sealed class InlineSynchronizationContext : SynchronizationContext
-    {
-        public override void Post(SendOrPostCallback d, object state) => d(state);
-
-        public override void Send(SendOrPostCallback d, object state) => d(state);
-    }
 }

@@ -20,7 +20,7 @@ namespace RENDANOR.TUI.Shared.Tests
 
         public SystemStatusTests()
         {
-            events = TestLocator.InstallWithEventAggregator();
+            TestLocator.Install(out events);
             status = new SystemStatus { Messages = new ObservableRingBuffer<SystemStatusMessage>(10) };
         }
 

@@ -4,6 +4,8 @@ using RENDANOR.TUI.Events;
 using RENDANOR.TUI.Models;
 using Xunit;
 
+using RENDANOR.TUI.Shared.Tests;
+
 namespace RENDANOR.TUI.Tests
 {
     /// <summary>
