@@ -155,15 +155,9 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
 
         public void AddMenu(string menuID, string displayText, int position = 1073741823)
         {
-            if (menusById.ContainsKey(menuID))
-            {
-                logger.Debug("Menu '{0}' already exists", menuID);
+            var menu = NewMenu(menuID, displayText, position);
+            if (menu == null)
                 return;
-            }
-
-            var menu = new MenuItem(menuID, displayText, position);
-            menusById.Add(menuID, menu);
-            menuEntries.Add(menuID, new List<MenuItem>());
 
             int index = menuCommands.TakeWhile(m => m.Position <= position).Count();
             menuCommands.Insert(index, menu);
@@ -174,17 +168,29 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
             if (!menusById.ContainsKey(parentID))
                 throw new ArgumentException($"Menu '{parentID}' does not exist", nameof(parentID));
 
+            var menu = NewMenu(menuID, displayText, position);
+            if (menu == null)
+                return;
+
+            menuEntries[parentID].Add(menu);
+            RefreshMenu(parentID);
+        }
+
+        /// <summary>
+        /// Registers a new menu with no entries; null when a menu of that id already exists.
+        /// </summary>
+        private MenuItem NewMenu(string menuID, string displayText, int position)
+        {
             if (menusById.ContainsKey(menuID))
             {
                 logger.Debug("Menu '{0}' already exists", menuID);
-                return;
+                return null;
             }
 
             var menu = new MenuItem(menuID, displayText, position);
             menusById.Add(menuID, menu);
             menuEntries.Add(menuID, new List<MenuItem>());
-            menuEntries[parentID].Add(menu);
-            RefreshMenu(parentID);
+            return menu;
         }
 
         public void AddCommandsToMenu(string menuID, params string[] commandIDs)
