@@ -323,7 +323,7 @@ namespace RENDANOR.TUI.OperatorView
             {
                 // Returns the text after the last backslash, for example "C:\seq\a.seq" gives
                 // "a.seq". A path without a backslash is returned unchanged.
-                string str = Project.TsSequenceFile;
+                string str = Project?.TsSequenceFile ?? "";
                 if (str.LastIndexOf("\\") == -1)
                 {
                     return str;

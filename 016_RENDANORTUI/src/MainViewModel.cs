@@ -259,16 +259,6 @@ namespace RENDANOR.TUI
                         new DelegateCommand(
                             () =>
                             {
-                                // From the docking view the standard UI comes back on the page it
-                                // left; only the visibility and the theme change.
-                                if (this.dockingViewIsVisible && this.currentPageIndex != 0)
-                                {
-                                    this.dockingViewIsVisible = false;
-                                    this.operatorViewIsVisible = true;
-                                    this.ThemeName = "VS2017Dark";
-                                    RefreshView();
-                                    return;
-                                }
                                 // With only the start page present there is no operator page to
                                 // show, so the command does nothing.
                                 if (pages.Count > 1)
@@ -285,7 +275,7 @@ namespace RENDANOR.TUI
                             },
                             () =>
                             {
-                                if ((currentPageIndex == 0 && pages.Count > 1) || this.dockingViewIsVisible)
+                                if (currentPageIndex == 0 && pages.Count > 1)
                                 {
                                     return true;
                                 }
@@ -533,9 +523,18 @@ namespace RENDANOR.TUI
             registry.AddMenu("WINDOW_MENU", Resources.CORE_TXT_Window);
             registry.AddMenu("HELP_MENU", Resources.CORE_TXT_Help);
 
-            // One command under this ID: the SwitchToOperatorView command, which also brings the
-            // standard UI back from the docking view.
-            registry.Add(this.SwitchToOperatorView, true);
+            // Registered with the same ID as the SwitchToOperatorView command, but this one only
+            // switches visibility and theme without changing the page.
+            registry.Add(new UiCommand(
+                "MAIN_SWITCH_TO_STD_UI", 
+                Resources.CORE_TXT_SWITCH_STD_GUI,
+                (new DelegateCommand(() =>
+                {
+                    this.dockingViewIsVisible = false;
+                    this.operatorViewIsVisible = true;
+                    this.RefreshView();    
+                    this.ThemeName = "VS2017Dark";
+                }))), true);
 
             registry.Add(new UiCommand("MAIN_EMPTY", ""), true);
 
