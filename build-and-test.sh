@@ -9,7 +9,9 @@ dotnet build RENDANOR.sln -nologo -clp:ErrorsOnly
 # The server folder (my.ini) that tools/mariadb.sh uses is where MySqlDbService finds it too.
 export RENDANOR_DB_DIR="${RENDANOR_DB_DIR:-/tmp/rendanor-mariadb}"
 tools/mariadb.sh start
-trap 'tools/mariadb.sh stop >/dev/null 2>&1' EXIT
+# The tests' user settings start as a new user's (Mono keeps them under XDG_DATA_HOME).
+export XDG_DATA_HOME="$(mktemp -d)"
+trap 'tools/mariadb.sh stop >/dev/null 2>&1; rm -rf "$XDG_DATA_HOME"' EXIT
 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"

@@ -158,6 +158,9 @@ namespace RENDANOR.LTT.MesVis
                     showButton.Enabled = true;
 
                     Controller.QueryFirstAndLastDateOfMeasurement();
+                    // Mono's simple binding does not follow the controller's PropertyChanged
+                    fromTimeText.DataBindings["Value"].ReadValue();
+                    toTimeText.DataBindings["Value"].ReadValue();
 
                     dutsListBox.SelectedIndexChanged -= new EventHandler(OnDutSelected);
                     dutsListBox.DataSource = Controller.DisplayedDUTs;
@@ -227,6 +230,7 @@ namespace RENDANOR.LTT.MesVis
             // the controller stores.
             var selectedMeas = measGrid.SelectedRows.Cast<DataGridViewRow>()
                 .Select(x => x.DataBoundItem as ObjectView<Measurement>)
+                .Where(x => x != null)
                 .Select(x => x.Object)
                 .ToList();
 

@@ -36,7 +36,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
                 {
                     dlg.SelectedPath = InitialDirectory;
                 }
-                if (dlg.ShowDialog() != DialogResult.OK)
+                if (dlg.ShowDialog() != DialogResult.OK || string.IsNullOrEmpty(dlg.SelectedPath))
                 {
                     return CommonFileDialogResult.Cancel;
                 }

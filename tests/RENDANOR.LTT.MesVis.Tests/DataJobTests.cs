@@ -103,6 +103,8 @@ namespace RENDANOR.LTT.MesVis.Tests
                     ui.PickFolder(target);
                     Ui.Click(form, "exportDatabaseMenuItem");
                     string zip = Directory.GetFiles(target, "*.zip").Single();
+                    Ui.Find<DataGridView>(form.Controller.FormSelect, "measGrid").SelectAll();
+                    Assert.Equal(2, form.Controller.SelectedMeasurements.Count);
 
                     form.Controller.DoImport(zip);
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -66,6 +67,8 @@ namespace RENDANOR.LTT.MesVis.Tests
                     Assert.Equal(2, duts.Items.Count);
                     Assert.Equal(TestData.Start, controller.FromTime);
                     Assert.Equal(TestData.Start.AddMinutes(TestData.Records - 1), controller.ToTime);
+                    Assert.Equal(controller.FromTime, Ui.Find<DateTimePicker>(controller.FormSelect, "fromTimeText").Value);
+                    Assert.Equal(controller.ToTime, Ui.Find<DateTimePicker>(controller.FormSelect, "toTimeText").Value);
 
                     duts.SetSelected(0, true);
                     duts.SetSelected(1, true);
@@ -94,29 +97,39 @@ namespace RENDANOR.LTT.MesVis.Tests
         }
 
         [Fact]
-        public void Load_WithAnEmptyDutTable_ShowsTheOverview_AndLastContainerReopens()
+        public void Load_WithAnEmptyDutTable_ShowsTheOverview_AndTheNextStartReopensTheContainer()
         {
             string container = TestData.DbContainer(emptyDuts: 1);
             try
             {
                 Ui.Run(ui =>
                 {
-                    Settings.Default.LastContainer = container;
                     string[] reasons = null;
-                    ui.On<FormReadOverview>(f =>
+                    Action<FormReadOverview> readOverview = f =>
                     {
                         var rows = ((System.Data.DataTable)Ui.Find<DataGridView>(f, "summaryGrid").DataSource).Rows.Cast<System.Data.DataRow>();
                         reasons = rows.Select(x => x["DUT"] + ": " + x["Reason"]).ToArray();
                         f.Close();
-                    });
+                    };
+                    // the first start opens the container, which saves the settings, and is closed
+                    ui.On(readOverview);
+                    ui.PickContainer(container);
+                    FormMain first = ui.StartMain();
+                    Ui.Click(first, "openDatabaseMenuItem");
+                    Assert.Equal(new[] { "Dut3: Empty file!" }, reasons);
+                    first.Close();
 
+                    // the next start reads the saved settings
+                    Settings.Default.Reload();
+                    reasons = null;
+                    ui.On(readOverview);
                     FormMain form = ui.StartMain();
                     Ui.Pump(() => reasons != null, 10000);
 
+                    Assert.Empty(ui.Messages);
                     Assert.Equal(new[] { "Dut3: Empty file!" }, reasons);
                     Assert.Equal(container, form.Controller.CurrentContainer);
                     Assert.Equal(2, form.Controller.DisplayedTestContainers.Single().Duts.Count(x => x.Measurements.Count > 0));
-                    Assert.Empty(ui.Messages);
                 });
             }
             finally

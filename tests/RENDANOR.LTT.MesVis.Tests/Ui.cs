@@ -50,7 +50,8 @@ namespace RENDANOR.LTT.MesVis.Tests
         public List<string> Messages { get; } = new List<string>();
 
         /// <summary>
-        /// Runs the test with the main window's settings pointing at this machine's server.
+        /// Runs the test with the main window's settings pointing at this machine's server (a setting
+        /// that already does is left unchanged, as a user leaves it).
         /// </summary>
         public static void Run(Action<Ui> test)
         {
@@ -63,9 +64,12 @@ namespace RENDANOR.LTT.MesVis.Tests
                     GlobalConfig.ConfigPath = Path.Combine(baseDir, "config");
                     // cmd.exe (stand-in) is found in the working directory, as beside the program
                     Environment.CurrentDirectory = baseDir;
-                    Settings.Default.DbServer = DbServer;
-                    Settings.Default.User = DbUser;
-                    Settings.Default.PW = DbPassword;
+                    if (Settings.Default.DbServer != DbServer)
+                        Settings.Default.DbServer = DbServer;
+                    if (Settings.Default.User != DbUser)
+                        Settings.Default.User = DbUser;
+                    if (Settings.Default.PW != DbPassword)
+                        Settings.Default.PW = DbPassword;
                     Settings.Default.LastContainer = "";
                     using (var ui = new Ui())
                     {
