@@ -78,6 +78,9 @@ namespace RENDANOR.TUI.StepResults {
                 OnPropertyChanged("SelectedExecution");
                 // Switches the grid to the chosen socket's own queue instance, so new rows for
                 // that socket appear without copying.
+                if (!stepResultsDictionary.ContainsKey(selectedExecution.ExecutionId)) {
+                    stepResultsDictionary[selectedExecution.ExecutionId] = new FixedSizedQueue<StepResult>(MaxRows);
+                }
                 if (stepResultsDictionary.ContainsKey(selectedExecution.ExecutionId)) {
                     var results = stepResultsDictionary[selectedExecution.ExecutionId] as FixedSizedQueue<StepResult>;
 
