@@ -58,7 +58,7 @@ namespace RENDANOR.LTT.MesDat
             {
                 // All dynamic attribute values go into one field, joined with the column
                 // delimiter, in the order of dynamicAttributes; attributes missing on a record are
-                // skipped, so later values shift left in that record.
+                // written as empty values, so later values keep their position.
                 Map(m => m.DynMeasurementAttributeValues)
                     .Optional()
                     .Convert(data => 
@@ -71,6 +71,10 @@ namespace RENDANOR.LTT.MesDat
                             if (m.DynMeasurementAttributeValues.TryGetValue(attrib, out val))
                             {
                                 attVals.Add(val);
+                            }
+                            else
+                            {
+                                attVals.Add(string.Empty);
                             }
                         }
                         return string.Join(delimiter, attVals);
