@@ -177,7 +177,8 @@ namespace RENDANOR.LTT.MesDat
 
         public override void GetFirstAndLastDateOfMeasurements(TestContainerSpec spec)
         {
-            var container = TestContainerList.Where(x => x.TestOrderID.Equals(spec.TestOrderID) && spec.ProjectID.Equals(x.ProjectID)).FirstOrDefault();
+            var container = TestContainerList.Where(x => string.Equals(x.TestOrderID, spec.TestOrderID) && string.Equals(spec.ProjectID, x.ProjectID)).FirstOrDefault();
+            if (container == null) { return; }
             foreach (var testobject in container.Duts)
             {              
 
@@ -223,6 +224,7 @@ namespace RENDANOR.LTT.MesDat
                 // some task / transaction has lost the CSV header: we have to remember and add it here
                 if (!LogManager.Configuration.Variables.ContainsKey("Header"))
                 {
+                    currentRecord.Clear();
                     WriteHeader(csvWriter);
                 }
                 if (String.IsNullOrEmpty(LogManager.Configuration.Variables["Header"].Text))
@@ -683,19 +685,19 @@ namespace RENDANOR.LTT.MesDat
             var testContainerName = GetNameFromContainer(spec);
             Logger.Info("CreateExportContainer: " + spec + " -> " + testContainerName);
             var filePath = Path.Combine(Location, testContainerName);
-            containerFile = Path.GetFileName(filePath);
-            containerPath = Path.GetDirectoryName(filePath);
-            if (!Directory.Exists(containerPath))
+            var exportFile = Path.GetFileName(filePath);
+            var exportPath = Path.GetDirectoryName(filePath);
+            if (!Directory.Exists(exportPath))
             {
-                Directory.CreateDirectory(containerPath);
+                Directory.CreateDirectory(exportPath);
             }
-            var name = Path.GetFileNameWithoutExtension(containerFile);
-            var ext = Path.GetExtension(containerFile);
+            var name = Path.GetFileNameWithoutExtension(exportFile);
+            var ext = Path.GetExtension(exportFile);
             // Each measurement is exported to its own file: the container name, the separator,
             // then the measurement name.
             var newName = name + GlobalConfig.MainConfig.Paths.PathItemSeparator + measurementName + ext;
-            containerFile = newName;
-            var newFilePath = Path.Combine(containerPath, newName);
+            exportFile = newName;
+            var newFilePath = Path.Combine(exportPath, newName);
             // The writer opens in append mode, so an old export is deleted first to avoid
             // appending to it.
             if (File.Exists(newFilePath)) { File.Delete(newFilePath); }
@@ -722,8 +724,11 @@ namespace RENDANOR.LTT.MesDat
             }
             csvWriter.WriteDynamicHeader(headerObject);
             csvWriter.NextRecord();
-            // The header text is taken from the shared buffer that backs the main writer.
-            LogManager.Configuration.Variables["Header"] = currentRecord.ToString().TrimEnd();
+            if (csvWriter == this.csvWriter)
+            {
+                // The header text is taken from the shared buffer that backs the main writer.
+                LogManager.Configuration.Variables["Header"] = currentRecord.ToString().TrimEnd();
+            }
         }
         void RenameOldFiles(string directory)
         {
