@@ -292,9 +292,9 @@ namespace RENDANOR.LTT.MesDat
             {
                 string part1 = ToMySqlFilename("" + projectId + SEPARATOR + testOrder + SEPARATOR);
                 string part2 = ToMySqlFilename(dutName);
-                // Matches the table files of one device, i.e. project@order@, any text, then the
-                // device name with a MySQL table file extension.
-                files.AddRange(Directory.GetFiles(sourcePath).Where(x => Regex.IsMatch(x, part1 + ".+" + part2 + "\\.(myd|myi|frm)", RegexOptions.IgnoreCase)));
+                // Matches the table files of one device, i.e. project@order@, any text, a separator,
+                // then the device name with a MySQL table file extension.
+                files.AddRange(Directory.GetFiles(sourcePath).Where(x => Regex.IsMatch(x, part1 + ".+" + ToMySqlFilename(SEPARATOR) + part2 + "\\.(myd|myi|frm)", RegexOptions.IgnoreCase)));
             }
 
             CopyData(files, destination, "" + projectId + SEPARATOR + testOrder);
