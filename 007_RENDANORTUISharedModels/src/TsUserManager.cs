@@ -187,7 +187,7 @@ namespace RENDANOR.TUI.Shared.Models
                 AppLog.Info("Logging out user '{0}'", CurrentUser.UserName);
                 // The cached wrapper is cleared before the engine user, so CurrentUser is already
                 // null when the event is published.
-                user = null;
+                SetProperty(ref user, null, "CurrentUser");
                 engine.CurrentUser = null;
                 // Subscribers receive a null User to signal that nobody is signed in.
                 SharedEvents.GetEvent<CurrentUserChangedEvent>().Publish(new UserChangedEventArgs { User = null });
