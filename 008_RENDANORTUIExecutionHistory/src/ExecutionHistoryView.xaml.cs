@@ -194,7 +194,7 @@ namespace RENDANOR.TUI.ExecutionHistory
             // This only scrolls while auto scroll is checked.
             if (chkAutoScroll.IsChecked.Value)
             {
-                HistoryGrid.View.BringIntoView();
+                HistoryGrid.View.ScrollIntoView(HistoryGrid.View.FocusedRowHandle);
             }
         }
     }

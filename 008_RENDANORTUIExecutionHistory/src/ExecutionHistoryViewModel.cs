@@ -161,8 +161,8 @@ namespace RENDANOR.TUI.ExecutionHistory
         {
             history.Enqueue(e.Result);
 
-            // The new result becomes the current grid item, which triggers the view's
-            // BringIntoView through CurrentItemChanged.
+            // The new result becomes the current grid item, which makes the view scroll to it
+            // through CurrentItemChanged.
             if (_autoScroll)
             {
                 CurrentResult = e.Result;

@@ -188,8 +188,11 @@ namespace DevExpress.Xpf.Grid
 
         public ShowSearchPanelMode ShowSearchPanelMode { get => (ShowSearchPanelMode)GetValue(ShowSearchPanelModeProperty); set => SetValue(ShowSearchPanelModeProperty, value); }
 
-        /// <summary>Scrolls the grid to its current item.</summary>
-        public new void BringIntoView() => Grid?.ScrollToCurrent();
+        /// <summary>Handle (index among the grid's rows) of the current item; -1 when there is none.</summary>
+        public int FocusedRowHandle => Grid?.CurrentRowHandle ?? -1;
+
+        /// <summary>Scrolls the grid to the row with this handle.</summary>
+        public void ScrollIntoView(int rowHandle) => Grid?.ScrollToRow(rowHandle);
 
         public void ExportToCsv(string filePath)
         {
@@ -351,10 +354,13 @@ namespace DevExpress.Xpf.Grid
 
         internal static string Text(object value) => Convert.ToString(value, CultureInfo.CurrentCulture) ?? string.Empty;
 
-        internal void ScrollToCurrent()
+        internal int CurrentRowHandle => CurrentItem == null ? -1 : dataGrid.Items.IndexOf(CurrentItem);
+
+        internal void ScrollToRow(int rowHandle)
         {
-            if (CurrentItem != null)
-                dataGrid.ScrollIntoView(CurrentItem);
+            var row = GetRow(rowHandle);
+            if (row != null)
+                dataGrid.ScrollIntoView(row);
         }
 
         internal void ApplySearch()
