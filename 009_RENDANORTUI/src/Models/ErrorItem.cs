@@ -35,7 +35,7 @@ namespace RENDANOR.TUI.Models
             Counter = 0;
         }
 
-        public string ToString()
+        public override string ToString()
         {
             return base.ToString()+"\t"+Counter.ToString();
         }

@@ -45,10 +45,9 @@ namespace RENDANOR.TUI.Models
         }
 
         /// <summary>
-        /// This hides object.ToString rather than overriding it, so string formatting and bindings
-        /// do not use this tab-separated form.
+        /// The tab-separated form, also used by string formatting and bindings.
         /// </summary>
-        public string ToString()
+        public override string ToString()
         {
             return $"{Timestamp.ToString("yyyy-MM-dd HH:mm:ss")}\t{Type}\t{Name}\t{Source}\t{Infotext}\t{Value}\t{Errors}";
         }
