@@ -406,7 +406,7 @@ Be careful to use only supported characters. Using the period (.) to create a ne
                 if (string.IsNullOrEmpty(this.ProjectHelpURL.Trim()))
                     return null;
 
-                if (this.ProjectHelpURL.StartsWith("http://") || Path.IsPathRooted(this.ProjectHelpURL) || this.FileInfo == null)
+                if (this.ProjectHelpURL.StartsWith("http://") || this.ProjectHelpURL.StartsWith("https://") || Path.IsPathRooted(this.ProjectHelpURL) || this.FileInfo == null)
                 {
                     //absolute path or uri
                     return this.ProjectHelpURL;
@@ -529,8 +529,10 @@ Be careful to use only supported characters. Using the period (.) to create a ne
             var basefolder = new Uri(folder + @"\");
 
             // Unescaping turns %20 back into spaces. The result uses forward slashes, and a file
-            // on another drive stays an absolute URI.
-            return Uri.UnescapeDataString(basefolder.MakeRelativeUri(file1).ToString());
+            // on another drive keeps its original absolute path.
+            var relative = basefolder.MakeRelativeUri(file1);
+            if (relative.IsAbsoluteUri) return file;
+            return Uri.UnescapeDataString(relative.ToString());
         }
 
         /// <summary>
