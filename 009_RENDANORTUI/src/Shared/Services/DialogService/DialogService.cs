@@ -193,7 +193,11 @@ namespace RENDANOR.TUI.Shared.Services.DialogService
                     this.SetBusyState();
                     if (viewModel.OnApply())
                     {
-                        if (!dialog.DialogResult.HasValue)
+                        if (!isModal)
+                        {
+                            dialog.Close();
+                        }
+                        else if (!dialog.DialogResult.HasValue)
                         {
                             dialog.DialogResult = true;
                         }
