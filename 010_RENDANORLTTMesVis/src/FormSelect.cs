@@ -316,7 +316,11 @@ namespace RENDANOR.LTT.MesVis
             }
 
             // A disabled text box means averaging is off, and the interval is sent as 0.
-            Controller.GroupIntervalInMs = timeSpanAverageText.Enabled ? Convert.ToInt32(timeSpanAverageText.Text) * unit * 1000 : 0;
+            long spanValue;
+            if (!long.TryParse(timeSpanAverageText.Text, out spanValue))
+                return;
+
+            Controller.GroupIntervalInMs = timeSpanAverageText.Enabled ? (int)Math.Min((double)spanValue * unit * 1000, int.MaxValue) : 0;
         }
 
         private void timeSpanAverageText_KeyPress(object sender, KeyPressEventArgs e)
