@@ -323,6 +323,9 @@ namespace RENDANOR.LTT.MesVis
 		// the progress dialog shown while loading
 		private FormProgress progressDlg;
 
+		// whether the last call to ConnectToDatabaseServer succeeded
+		private bool dbConnected;
+
 		/// <summary>
 		/// Instantiates a new MesVis controller
 		/// </summary>
@@ -376,9 +379,11 @@ namespace RENDANOR.LTT.MesVis
 		public void ConnectToDatabaseServer(string server, string user, string password)
 		{
 			//try to connect with the given credentials
+			this.dbConnected = false;
 			try
 			{
 				this.DbService.Connect(server, user, password);
+				this.dbConnected = true;
 			}
 			catch (Exception ex)
 			{
@@ -396,6 +401,7 @@ namespace RENDANOR.LTT.MesVis
 				{
 					HandleException(ex);
 				}
+				return;
 			}
 
 			//log base dir and data dir
@@ -450,6 +456,8 @@ namespace RENDANOR.LTT.MesVis
 
 			AppLog.Debug("Initialize controller with parameters (" + model + ", " + container + ", " + dbServer + ", " + dbUser + ", ***)");
 			ConnectToDatabaseServer(dbServer, dbUser, dbPasswd);
+			if (!this.dbConnected)
+				return;
 			Initialize(model, container, queryTimeout);			
 		}
 
