@@ -112,12 +112,12 @@ namespace RENDANOR.LTT.MesVis.SeriesData
             // The axis is removed from whichever diagram type the chart currently has.
             if(ParentChart.Diagram is XYDiagram xyDiagram)
             {
-                xyDiagram.SecondaryAxesY.Remove(SecondaryAxis);
+                xyDiagram.SecondaryAxesY.Remove(SecondaryAxis as SecondaryAxisY);
             }
 
             if (ParentChart.Diagram is SwiftPlotDiagram swiftDiagram)
             {
-                swiftDiagram.SecondaryAxesY.Remove(SecondaryAxis);
+                swiftDiagram.SecondaryAxesY.Remove(SecondaryAxis as SwiftPlotDiagramSecondaryAxisY);
             }
 
         }

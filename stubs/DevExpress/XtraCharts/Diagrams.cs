@@ -110,11 +110,11 @@ namespace DevExpress.XtraCharts
             return items.Count - 1;
         }
 
-        public void Remove(Axis2D axis)
+        public void Remove(T axis)
         {
-            if (axis is T item && items.Remove(item))
+            if (items.Remove(axis))
             {
-                item.Owner = null;
+                axis.Owner = null;
                 owner.Changed();
             }
         }
