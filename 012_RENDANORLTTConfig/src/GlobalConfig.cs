@@ -472,14 +472,14 @@ namespace RENDANOR.LTT.Config
         /// <summary>
         /// Dumps the structure of tablesStructure and the data of tablesData into two temporary
         /// files named after path with "EmptyDb" and "Transaction" appended, then joins them into
-        /// path in that order. Replace acts on every occurrence of the file name in the path. For
+        /// path in that order. Only the file name part of the path is changed. For
         /// example C:\x\cfg.sql gives C:\x\cfgEmptyDb.sql.
         /// </summary>
         public static string ExportTransferConfiguration(string path, string[] tablesStructure, string[] tablesData)
         {
             string filename = Path.GetFileNameWithoutExtension(path);
-            string emptySchemaPath = path.Replace(filename, filename + "EmptyDb");
-            string transactionDataPath = path.Replace(filename, filename + "Transaction");
+            string emptySchemaPath = Path.Combine(Path.GetDirectoryName(path), filename + "EmptyDb" + Path.GetExtension(path));
+            string transactionDataPath = Path.Combine(Path.GetDirectoryName(path), filename + "Transaction" + Path.GetExtension(path));
 
             string cmdFirstCommand = CreateMySqlDumpNoData(DbName, emptySchemaPath, tablesStructure);
             string cmdSecondCommand = CreateMysqlDumpTableData(DbName, transactionDataPath, tablesData);
