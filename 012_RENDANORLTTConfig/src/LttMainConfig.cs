@@ -129,8 +129,8 @@ namespace RENDANOR.LTT.Config
             // false.
             if (configCreatedWithVersion < currentVersion)
             {
-                // The ranges are tested oldest first in an else-if chain, so exactly one block
-                // runs per call.
+                // The ranges are tested oldest first, and every block whose range applies runs
+                // in order.
                 if (configCreatedWithVersion < new Version("1.6.0"))
                 {
                     // This block overwrites the stored path layout with fixed relative defaults,
@@ -153,7 +153,7 @@ namespace RENDANOR.LTT.Config
                     this.Paths.ActionLogFilePattern = "{PID}{SEP}{OID}{SEP}ActionLog.csv";
                     this.Paths.ActionLogsBasePath = @"..\..\45_LTT_Action_Logs\";
                 }
-                else if (configCreatedWithVersion < new Version("2.4.0"))
+                if (configCreatedWithVersion < new Version("2.4.0"))
                 {
                     // Replace rewrites every "45_" in the string. For example,
                     // @"..\..\45_LTT_Action_Logs\" becomes @"..\..\60_LTT_Action_Logs\". These
@@ -168,7 +168,7 @@ namespace RENDANOR.LTT.Config
                     // Update help file path
                     this.Paths.HelpFile = this.Paths.HelpFile.Replace("70_", "77_");
                 }
-                else if (configCreatedWithVersion < new Version("2.8.2"))
+                if (configCreatedWithVersion < new Version("2.8.2"))
                 {
                     // This only adds the two new file patterns. Existing paths are kept as stored.
                     this.Paths.GlobalErrorOverviewFinalFilePattern = @"global-error-overview{PID}{SEP}{OID}{SEP}final.csv";
