@@ -48,9 +48,9 @@ namespace RENDANOR.LTT.Config
         }
         public string[] GetItemNames(string moduleName)
         {
-            // For an unknown module name, FirstOrDefault yields null and reading Items throws
-            // NullReferenceException.
-            return this.Modules.FirstOrDefault(x => x.Name.Equals(moduleName)).Items.Select(x => x.Name).ToArray();
+            // For an unknown module name, FirstOrDefault yields null and an empty array is
+            // returned.
+            return this.Modules.FirstOrDefault(x => x.Name.Equals(moduleName))?.Items.Select(x => x.Name).ToArray() ?? new string[0];
         }
 
         public string[] GetTriggers()
@@ -59,7 +59,7 @@ namespace RENDANOR.LTT.Config
         }
 
         /// <summary>
-        /// For an unknown module this throws instead of returning false.
+        /// For an unknown module this returns false.
         /// </summary>
         public bool ItemExits(string moduleName, string itemName)
         {
