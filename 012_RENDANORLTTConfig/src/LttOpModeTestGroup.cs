@@ -9,6 +9,7 @@ namespace RENDANOR.LTT.Config
         public LttOpModeTestGroup()
         {
             this.Parameters = new List<LttOpModeParameter>();
+            this.TccMask = -1;
         }
 
         [XmlAttribute("Name")] public string Name { get; set; }
@@ -17,8 +18,8 @@ namespace RENDANOR.LTT.Config
         public List<LttOpModeParameter> Parameters { get; set; }
 
         /// <summary>
-        /// DefaultValue(-1) only makes the serializer omit Mask when it equals -1. It does not
-        /// initialise the property, so a new group or a missing attribute yields 0.
+        /// DefaultValue(-1) only makes the serializer omit Mask when it equals -1. The constructor
+        /// initialises the property, so a new group or a missing attribute yields -1.
         /// </summary>
         [XmlAttribute("Mask")]
         [DefaultValue(-1)]
