@@ -65,7 +65,13 @@ namespace RENDANOR.Licensing
             catch (IOException)
             {
                 Thread.Sleep(50);
-                this.Log(message);
+                try
+                {
+                    WriteToLogFile(message);
+                }
+                catch (IOException)
+                {
+                }
             }
         }
 
@@ -93,7 +99,13 @@ namespace RENDANOR.Licensing
             catch (IOException)
             {
                 Thread.Sleep(50);
-                this.LogError(ex);
+                try
+                {
+                    WriteToLogFile(message);
+                }
+                catch (IOException)
+                {
+                }
             }
         }
 
