@@ -296,7 +296,7 @@ namespace RENDANOR.LTT.Config
     {
       if (path == null) path = MainConfig.Paths.MesSyConfigFile;
       // If default MesSy configuration file, it should be check that is configuration file for actual version, if not it should be switched to actual version file
-      if (!System.IO.File.Exists(path))
+      if (path == MainConfig.Paths.MesSyConfigFile && !System.IO.File.Exists(path))
       {
         MainConfig.Paths.MesSyConfigFile = "ltt_messy_config.xml";
         path = MainConfig.Paths.MesSyConfigFile;
@@ -422,9 +422,9 @@ namespace RENDANOR.LTT.Config
     {
       string outputFilename = System.IO.Path.GetFileNameWithoutExtension(path);
       // Temporary names insert a suffix into the file name, e.g. conf.sql gives confEmptyDb.sql
-      // and confTransaction.sql; Replace changes every occurrence of that name in the path.
-      string path1 = path.Replace(outputFilename, outputFilename + "EmptyDb");
-      string path2 = path.Replace(outputFilename , outputFilename + "Transaction");
+      // and confTransaction.sql; only the file name part of the path is changed.
+      string path1 = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(path), outputFilename + "EmptyDb" + System.IO.Path.GetExtension(path));
+      string path2 = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(path), outputFilename + "Transaction" + System.IO.Path.GetExtension(path));
 
       //First: Create Structure Files
       string cmd1 = CreateMySqlDumpNoData(DbName, path1, tablesStructure);
@@ -554,12 +554,14 @@ namespace RENDANOR.LTT.Config
       process = new System.Diagnostics.Process();
       process.StartInfo = processInfo;
       process.Start();
-      // Output streams are redirected but read only after exit, so very large output can fill the
-      // pipe and block the process.
+      // Output streams are redirected and drained while the process runs, so large output cannot
+      // fill the pipe and block the process.
+      process.BeginOutputReadLine();
+      string errorText = process.StandardError.ReadToEnd();
       process.WaitForExit();
 
       if (process.ExitCode == 0) return null;
-      return process.StandardError.ReadToEnd();
+      return errorText;
     }
     #endregion
     #endregion
