@@ -41,7 +41,7 @@ namespace RENDANOR.LTT.Config
         /// </summary>
         public string[] GetItemNames(string moduleName)
         {
-            return Modules.FirstOrDefault(x => x.Name.Equals(moduleName)).Items.Select(x => x.Name).ToArray();
+            return Modules.FirstOrDefault(x => x.Name.Equals(moduleName))?.Items.Select(x => x.Name).ToArray() ?? new string[0];
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace RENDANOR.LTT.Config
 
         public string[] GetItemNames(string moduleName)
         {
-            return Modules.FirstOrDefault(x => x.Name.Equals(moduleName)).Items.Select(x => x.Name).ToArray();
+            return Modules.FirstOrDefault(x => x.Name.Equals(moduleName))?.Items.Select(x => x.Name).ToArray() ?? new string[0];
         }
 
         public string[] GetTriggers()
