@@ -274,6 +274,7 @@ namespace RENDANOR.LTT.Config
         public LttOpModeTestGroup()
         {
             this.Parameters = new List<LttOpModeParameter>();
+            this.TccMask = -1;
         }
 
         [XmlAttribute("Name")]
@@ -281,7 +282,7 @@ namespace RENDANOR.LTT.Config
         [XmlElement(ElementName = "Parameter")]
         public List<LttOpModeParameter> Parameters { get; set; }
         /// <summary>
-        /// The constructor does not set TccMask, so it starts at 0.
+        /// The constructor sets TccMask to -1, matching its default value.
         /// </summary>
         [XmlAttribute("Mask"), System.ComponentModel.DefaultValue(-1)]
         public long TccMask { get; set; }
