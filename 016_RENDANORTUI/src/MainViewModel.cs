@@ -413,7 +413,7 @@ namespace RENDANOR.TUI
 
             // Runs after the operator switch so the index has left page 0 and the docking command
             // can be allowed.
-            if (Settings.ShowDockingView)
+            if (Settings.ShowDockingView && SwitchToDockingUI.Command.CanExecute(null))
                 SwitchToDockingUI.Command.Execute(null);
         }
 
