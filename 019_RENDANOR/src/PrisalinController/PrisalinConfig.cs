@@ -119,10 +119,10 @@ namespace RENDANOR.PrisalinController
             ConfigFiles.Add(Path.Combine(APACHE_PATH, "conf\\extra\\httpd-ssl.conf"));
             ConfigFiles.Add(Path.Combine(APACHE_PATH, "conf\\extra\\httpd-userdir.conf"));
             ConfigFiles.Add(Path.Combine(APACHE_PATH, "conf\\extra\\httpd-vhosts.conf"));
-            if (ENV_PHP_SELECT != "None")
+            if (ENV_PHP_SELECT != "None" && PHP_PATH != null)
             {
                 // If PHP_SELECT names a folder that does not exist under core, PHP_PATH stays null
-                // and Path.Combine throws here.
+                // and the PHP config files are left out of both lists.
                 ConfigFiles.Add(Path.Combine(PHP_PATH, ENV_PHP_INI_SELECT));
                 ConfigFiles.Add(Path.Combine(PHP_PATH, "php-cli.ini"));
             }
@@ -135,7 +135,7 @@ namespace RENDANOR.PrisalinController
             BackupConfigFiles.Add(Path.Combine(BACKUP_PATH, "httpd-ssl.conf"));
             BackupConfigFiles.Add(Path.Combine(BACKUP_PATH, "httpd-userdir.conf"));
             BackupConfigFiles.Add(Path.Combine(BACKUP_PATH, "httpd-vhosts.conf"));
-            if (ENV_PHP_SELECT != "None")
+            if (ENV_PHP_SELECT != "None" && PHP_PATH != null)
             {
                 BackupConfigFiles.Add(Path.Combine(BACKUP_PATH, ENV_PHP_INI_SELECT));
                 BackupConfigFiles.Add(Path.Combine(BACKUP_PATH, "php-cli.ini"));
