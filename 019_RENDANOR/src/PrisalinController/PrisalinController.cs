@@ -38,7 +38,8 @@ namespace RENDANOR.PrisalinController
                 // The backup must come before the rewrite so that the backups still hold the
                 // ${...} placeholders. Uninstalling restores them, so the next install can fill in
                 // the paths and ports again.
-                BackupConfigFiles();
+                if (!Directory.Exists(config.BACKUP_PATH))
+                    BackupConfigFiles();
                 UpdateConfigFile();
                 string stderr;
                 int retv = Start(config.APACHE_EXE, "-k install -n " + config.APACHE_SERVICE_NAME, out stderr);
