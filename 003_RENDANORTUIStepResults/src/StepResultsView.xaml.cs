@@ -22,13 +22,13 @@ namespace RENDANOR.TUI.StepResults {
         }
 
         /// <summary>
-        /// When auto scroll is checked, the grid is brought into view after the view model moves
-        /// the current row to the newest result.
+        /// When auto scroll is checked, the grid scrolls to the current row after the view model
+        /// moves it to the newest result.
         /// </summary>
         private void StepResultsGrid_CurrentItemChanged(object sender, CurrentItemChangedEventArgs e) {
             
             if (chkAutoScroll.IsChecked.Value) {
-                this.StepResultsGrid.View.BringIntoView();
+                this.StepResultsGrid.View.ScrollIntoView(this.StepResultsGrid.View.FocusedRowHandle);
             }
         }
     }
