@@ -41,15 +41,15 @@ namespace RENDANOR.LTT.Config
 
         public string[] GetItemNames(string moduleName)
         {
-            // moduleName must name an existing module. For an unknown name, FirstOrDefault yields
-            // null and reading Items throws NullReferenceException.
-            return this.Modules.FirstOrDefault(x => x.Name.Equals(moduleName)).Items.Select(x => x.Name).ToArray();
+            // For an unknown module name, FirstOrDefault yields null and an empty array is
+            // returned.
+            return this.Modules.FirstOrDefault(x => x.Name.Equals(moduleName))?.Items.Select(x => x.Name).ToArray() ?? new string[0];
         }
 
         public string[] GetTriggers()
         {
             // Triggers are the items of module "TRIGGER" whose names start with "TRIG". If that
-            // module is absent, the call throws.
+            // module is absent, there are none.
             return this.GetItemNames("TRIGGER").Where(x => x.StartsWith("TRIG")).ToArray();
         }
         public bool ItemExits(string moduleName, string itemName)
