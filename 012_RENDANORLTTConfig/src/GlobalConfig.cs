@@ -310,10 +310,10 @@ namespace RENDANOR.LTT.Config
         public static IMesSyConfig LoadMesSyConfig(string path = null)
         {
             path = path ?? MainConfig.Paths.MesSyConfigFile;
-            // When the file is missing, the path is reset to the bare default name and the main
-            // config is saved with it. The default file may still be missing, and then the method
-            // returns null.
-            if (!File.Exists(path))
+            // When the configured file is missing, the path is reset to the bare default name and
+            // the main config is saved with it. The default file may still be missing, and then the
+            // method returns null; so does a missing file that the caller names.
+            if (path == MainConfig.Paths.MesSyConfigFile && !File.Exists(path))
             {
                 MainConfig.Paths.MesSyConfigFile = "ltt_messy_config.xml";
                 path = MainConfig.Paths.MesSyConfigFile;
@@ -609,11 +609,15 @@ namespace RENDANOR.LTT.Config
             var proc = new Process();
             proc.StartInfo = processStartInfo;
             proc.Start();
+            // Both streams are drained while the process runs, so large output cannot fill a pipe
+            // and block it.
+            proc.BeginOutputReadLine();
+            string errorText = proc.StandardError.ReadToEnd();
             proc.WaitForExit();
             if (proc.ExitCode == 0)
                 return null;
             else
-                return proc.StandardError.ReadToEnd();
+                return errorText;
         }
 
         /// <summary>
