@@ -51,7 +51,9 @@ namespace RENDANOR.Common
 				throw new System.ArgumentNullException("collection");
 
 			foreach (var i in collection) this.Items.Remove(i);
-			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, collection));
+			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 		}
 
 		/// <summary>
@@ -72,6 +74,8 @@ namespace RENDANOR.Common
 
 			Items.Clear();
 			foreach (var i in collection) this.Items.Add(i);
+			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
 			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 		}
 	}
