@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using RENDANOR.LTT.MesDat.ObjectModel;
 using Xunit;
@@ -62,6 +63,28 @@ namespace RENDANOR.LTT.MesDat.Tests
             Assert.Equal(12.5, volt.Values[0].Voltage);
             Assert.Equal(25.5, volt.Values[0].Temperature);
             Assert.Empty(model.InitSummary.Rows);
+        }
+
+        [Fact]
+        public void CsvWriter_ExportBetweenRecords_KeepsWritingToTheContainerUnderItsHeader()
+        {
+            var dir = TestEnvironment.NewFolder("csv");
+            using (var writer = new MesDatCsvModel())
+            {
+                writer.Initialize(dir, ModelDirection.WRITE);
+                TestEnvironment.WriteTestData(writer);
+                var reader = new MesDatCsvModel();
+                reader.Initialize(dir, ModelDirection.Import);
+                writer.ExportData(reader.ReadMeasurements(reader.TestContainerList.Single()), dir);
+
+                // the next record goes to D2's data file, and opening D1 again moves none of its files aside
+                writer.WriteMeasurement(new TestContainerSpec { ProjectID = "P1", TestOrderID = "O1", DutType = "T1", DutName = "D2" }, TestEnvironment.Record(TestEnvironment.T0.AddSeconds(10), 1, "Volt", 11));
+                writer.CreateTestContainer(new TestContainerSpec { ProjectID = "P1", TestOrderID = "O1", DutType = "T1", DutName = "D1" });
+                writer.Flush();
+            }
+            var d2 = Directory.GetFiles(dir, "*__D2__Data.csv", SearchOption.AllDirectories).Single();
+            Assert.Equal(22, File.ReadAllLines(d2).Length);
+            Assert.Empty(Directory.GetFiles(dir, "*.back", SearchOption.AllDirectories));
         }
     }
 }

@@ -110,10 +110,14 @@ namespace RENDANOR.LTT.MesDat.Tests
         [Fact]
         public void Export_DatabaseTablesOfDuts_ZipsTheirFiles()
         {
-            // database to database: the table files of the chosen DUTs are zipped as they are
+            // database to database: the table files of the chosen DUTs are zipped as they are; a DUT
+            // whose name ends in a chosen one's stays out
             var dir = TestEnvironment.NewFolder("export");
             var export = new MesDatDbModel(db);
             export.Initialize(dbName, ModelDirection.Export);
+            var other = new TestContainerSpec { ProjectID = "P1", TestOrderID = "O1", DutType = "T1", DutName = "XD2" };
+            export.CreateTestContainer(other);
+            export.WriteMeasurement(other, TestEnvironment.Record(TestEnvironment.T0, 1, "Volt", 1));
             export.ExportData("P1", "O1", new List<string> { "D2" }, dir);
             var zip = Assert.Single(Directory.GetFiles(dir, "*.zip", SearchOption.AllDirectories));
             using (var zf = new ZipFile(zip))
