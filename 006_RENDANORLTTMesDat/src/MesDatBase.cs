@@ -342,11 +342,11 @@ namespace RENDANOR.LTT.MesDat
                             // gives 42 + [0, 2) + 500, about 542 to 544. The same value becomes
                             // the measured value, and the limits sit at ±5 around it, which fits
                             // the fixed status of true.
-                            var measLimitMin = 42 + rand.NextDouble() * 2 + measId / 2 + timeDiff.Seconds / 40d + timeDiff.Minutes / 40d + timeDiff.Hours;
+                            var measValue = 42 + rand.NextDouble() * 2 + measId / 2 + timeDiff.Seconds / 40d + timeDiff.Minutes / 40d + timeDiff.Hours;
                             // The truncated value plus ten per record round, for example record 3
                             // with 542.7 gives 572. It also picks the operation mode: 572 % 3
                             // selects "OM2.1".
-                            var runtime = recordCounter * 10 + (uint)measLimitMin;
+                            var runtime = recordCounter * 10 + (uint)measValue;
                             // Integer division, for example 12 records give a step of 2. Cycles
                             // stay 1 until recordCounter reaches the step, then equal the step.
                             // With fewer than 5 records the step is 0, and the guard keeps cycles
@@ -357,16 +357,16 @@ namespace RENDANOR.LTT.MesDat
                                 time: DateTime.Now,
                                 measID: measId,
                                 measName: meas,
-                                measVal: measLimitMin,
+                                measVal: measValue,
                                 status: true,
-                                limitMin: measLimitMin - 5,
-                                limitMax: measLimitMin + 5,
+                                limitMin: measValue - 5,
+                                limitMax: measValue + 5,
                                 unit: "Volt",
                                 voltage: 12 + rand.NextDouble() * rand.NextDouble(),
                                 temperature: 35 + rand.NextDouble() * 3 - rand.NextDouble() * 3,
                                 humidity: rand.Next(20, 80),
-                                runtime: recordCounter * 10 + (uint)measLimitMin,
-                                electricRuntime: recordCounter * 10 + (uint)measLimitMin,
+                                runtime: recordCounter * 10 + (uint)measValue,
+                                electricRuntime: recordCounter * 10 + (uint)measValue,
                                 opMode: stations[runtime % stations.Length],
                                 cycles: (cyclesStep > 0 && recordCounter / cyclesStep > 0 ? cyclesStep : 1u),
                                 station: 1,

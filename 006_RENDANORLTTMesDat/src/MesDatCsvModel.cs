@@ -136,17 +136,17 @@ namespace RENDANOR.LTT.MesDat
 
             var tokens = baseName.Split(new[] { sep }, StringSplitOptions.None);
             if (tokens.Length == 0) { return null; }
-            var patternLength = 0;
+            var tokenOffset = 0;
             var numTokens = VarRes.GetNumberOfTokens(pattern);
             // When the name has fewer tokens than the pattern, the tokens are aligned to the end
             // of the pattern. For example, with a 4-token pattern and 3 tokens, the offset is 1,
             // so token 0 is resolved as pattern variable 1.
             if (tokens.Length < numTokens)
-                patternLength = numTokens - tokens.Length;
+                tokenOffset = numTokens - tokens.Length;
 
             for (int i = 0; i < tokens.Length; i++)
             {
-                var vt = VarRes.GetVariableType(patternLength + i, pattern);
+                var vt = VarRes.GetVariableType(tokenOffset + i, pattern);
                 if (vt is VariableTypePid) { spec.ProjectID = tokens[i]; } 
                 else if (vt is VariableTypeOid) { spec.TestOrderID = tokens[i]; } 
                 else if (vt is VariableTypeDutType) { spec.DutType = tokens[i]; } 
@@ -445,10 +445,10 @@ namespace RENDANOR.LTT.MesDat
             foreach (var item in list)
             {
                 // Add only unique measurements
-                var duts = dut.Measurements.Select(x => x.ID);
+                var measIds = dut.Measurements.Select(x => x.ID);
                 // Measurement IDs are collected across all files of a DUT, each ID added once. The
                 // first name seen for an ID is kept.
-                if (!duts.Contains(item.MeasID))
+                if (!measIds.Contains(item.MeasID))
                 {
                     var meas = new Measurement() { ID = item.MeasID, Name = item.MeasName };
                     dut.Measurements.Add(meas);
@@ -466,8 +466,7 @@ namespace RENDANOR.LTT.MesDat
             // MaxDate from the last.
             var allFiles = new DirectoryInfo(dirName).GetFiles("*.csv").OrderBy(f => f.LastWriteTime);
             // Excludes backup files produced by BackupFiles.
-            var fileList = allFiles.Where(x => x.Extension != ".back").ToList();
-            return fileList;
+            return allFiles.Where(x => x.Extension != ".back").ToList();
         }
         IList<MeasurementRecordSet> ReadCsvFileCached(string filePath, DutContainer dut)
         {
@@ -555,8 +554,7 @@ namespace RENDANOR.LTT.MesDat
             {
                 return new List<string>();
             }
-            var colNames = fileContent[0].Split(';');
-            return colNames.ToList();
+            return fileContent[0].Split(';').ToList();
         }
         static int[] GetColumnIndexPositions(List<string> columnNames)
         {
@@ -795,13 +793,12 @@ namespace RENDANOR.LTT.MesDat
         }
         CsvConfiguration GetCsvConfiguration()
         {
-            var retVal = new CsvConfiguration(CultureInfo.InvariantCulture)
+            return new CsvConfiguration(CultureInfo.InvariantCulture)
             {
                 HasHeaderRecord = true,
                 Delimiter = DELIMITER,
                 ShouldQuote = (args) => false
             };
-            return retVal;
         }
 
         static List<string> _defaultColumns = Enum.GetNames(typeof(ColumnNames)).ToList();

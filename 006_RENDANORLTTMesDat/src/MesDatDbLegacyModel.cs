@@ -33,7 +33,7 @@ namespace RENDANOR.LTT.MesDat
         /// The chained constructor stores null first; the MySQL service is then created and
         /// connected here.
         /// </summary>
-        public MesDatDbLegacyModel(string server, string user, string pass) :this((IDbService)null)
+        public MesDatDbLegacyModel(string server, string user, string pass) :this(null)
         {
             dbService = new MySqlDbService();
             dbService.Connect(server, user, pass);

@@ -10,25 +10,25 @@ namespace RENDANOR.LTT.MesVis
     {
         public static string CreateSymlink(string srcDir, IDbService dbService)
         {
-            var directoryInto = new DirectoryInfo(srcDir);
-            var symLinkName = directoryInto.Name;
+            var sourceDirInfo = new DirectoryInfo(srcDir);
+            var dbName = sourceDirInfo.Name;
             // MySQL stores '-' in folder names as "@002d", so the returned name is decoded while
             // the link keeps the encoded folder name.
-            symLinkName = symLinkName.Replace("@002d", "-");
+            dbName = dbName.Replace("@002d", "-");
 
-            var pathToStore = Path.Combine(dbService.GetStoragePath(), directoryInto.Name);
-            var directoryIntoSotreDir = new DirectoryInfo(pathToStore);
+            var pathToStore = Path.Combine(dbService.GetStoragePath(), sourceDirInfo.Name);
+            var storedDirInfo = new DirectoryInfo(pathToStore);
 
             // If a folder or link of that name is already in storage, nothing is checked or
             // created.
-            if (directoryIntoSotreDir.Exists)
+            if (storedDirInfo.Exists)
             {
-                return symLinkName;
+                return dbName;
             }
 
             _appLog.Info("Create sym link to " + srcDir);
 
-            var files = directoryInto.GetFiles();
+            var files = sourceDirInfo.GetFiles();
 
             // A folder counts as a database only if it holds at least one .frm, .MYI and .MYD
             // file; otherwise no link is made, but the name is still returned.
@@ -37,7 +37,7 @@ namespace RENDANOR.LTT.MesVis
                     || !files.Any(x => x.Extension.Equals(".myd", StringComparison.InvariantCultureIgnoreCase)))
             {
                 _appLog.Error(srcDir + " is not a valid database directory");
-                return symLinkName;
+                return dbName;
             }
 
             using (System.Diagnostics.Process process = new System.Diagnostics.Process())
@@ -49,13 +49,13 @@ namespace RENDANOR.LTT.MesVis
                 info.Verb = "runas";
                 info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 info.FileName = "cmd.exe";
-                info.Arguments = "/C mklink /d \"" + pathToStore + "\" \"" + directoryInto.FullName + "\"";
+                info.Arguments = "/C mklink /d \"" + pathToStore + "\" \"" + sourceDirInfo.FullName + "\"";
                 process.StartInfo = info;
                 process.Start();
                 // Waits so the link exists before the name is returned.
                 process.WaitForExit();
             }
-            return symLinkName;
+            return dbName;
         }
 
         public static string SwitchDataDir(string destinationDir, IDbService dbService)

@@ -866,9 +866,9 @@ namespace RENDANOR.LTT.MesVis
 			SetWaitCursor("LinkDatabaseFolder", true);
 			try
 			{
-				string wowString = DataSourceHandler.CreateSymlink(path, DbService);
+				string dbName = DataSourceHandler.CreateSymlink(path, DbService);
 
-				this.Initialize(DB_MODEL_TYPE, wowString, MesDatBase.QueryTimeout);
+				this.Initialize(DB_MODEL_TYPE, dbName, MesDatBase.QueryTimeout);
 			}
 			catch (Win32Exception ex)
 			{
@@ -1100,18 +1100,18 @@ namespace RENDANOR.LTT.MesVis
                 foreach (ZipEntry e in zf)
                 {
                     //we only support DB table's 
-                    string file1 = e.Name;
-                    if (file1.EndsWith(".myd", true, System.Globalization.CultureInfo.InvariantCulture))
+                    string entryName = e.Name;
+                    if (entryName.EndsWith(".myd", true, System.Globalization.CultureInfo.InvariantCulture))
                     {
-                        myd.Add(file1);
+                        myd.Add(entryName);
                     }
-                    else if (file1.EndsWith(".myi", true, System.Globalization.CultureInfo.InvariantCulture))
+                    else if (entryName.EndsWith(".myi", true, System.Globalization.CultureInfo.InvariantCulture))
                     {
-                        myi.Add(file1);
+                        myi.Add(entryName);
                     }
-                    else if (file1.EndsWith(".frm", true, System.Globalization.CultureInfo.InvariantCulture))
+                    else if (entryName.EndsWith(".frm", true, System.Globalization.CultureInfo.InvariantCulture))
                     {
-                        frm.Add(file1);
+                        frm.Add(entryName);
                     }
                     else
                     {
@@ -1121,7 +1121,7 @@ namespace RENDANOR.LTT.MesVis
                     //extract the file into our import folder
                     // - its ok to store it in the tmp folder - we delete the files
                     // soon after the move operation
-                    string path = Path.Combine(Path.GetTempPath(), Path.GetFileName(file1));
+                    string path = Path.Combine(Path.GetTempPath(), Path.GetFileName(entryName));
                     byte[] buffer = new byte[4096];  // 4K is optimum
                     Stream zipStream = zf.GetInputStream(e);
                     using (FileStream outputStream = File.Create(path))
@@ -1180,33 +1180,32 @@ namespace RENDANOR.LTT.MesVis
             //now move all extracted files into our import folder
             for (int i = 0; i < myd.Count; i++)
             {
-                string f1 = myd[i];
-                string f2 = myi[i];
-                string f3 = frm[i];
+                string mydFile = myd[i];
+                string myiFile = myi[i];
+                string frmFile = frm[i];
 
                 //table can only be imported once - source files are deleted after the first import
-                string source = Path.Combine(Path.GetTempPath(), Path.GetFileName(f1));
-                string target = Path.Combine(importFolder, Path.GetFileName(f1));
+                string source = Path.Combine(Path.GetTempPath(), Path.GetFileName(mydFile));
+                string target = Path.Combine(importFolder, Path.GetFileName(mydFile));
                 if (File.Exists(target))
                 {
                     //delete the source file
-                    source = Path.Combine(Path.GetTempPath(), Path.GetFileName(f1));
                     File.Delete(source);
-                    file = Path.Combine(Path.GetTempPath(), Path.GetFileName(f2));
+                    file = Path.Combine(Path.GetTempPath(), Path.GetFileName(myiFile));
                     File.Delete(file);
-                    file = Path.Combine(Path.GetTempPath(), Path.GetFileName(f3));
+                    file = Path.Combine(Path.GetTempPath(), Path.GetFileName(frmFile));
                     File.Delete(file);
                     //show exception
                     throw new ApplicationException("Data not imported because it already exists");
                 }
                 File.Move(source, target);
 
-                source = Path.Combine(Path.GetTempPath(), Path.GetFileName(f2));
-                target = Path.Combine(importFolder, Path.GetFileName(f2));
+                source = Path.Combine(Path.GetTempPath(), Path.GetFileName(myiFile));
+                target = Path.Combine(importFolder, Path.GetFileName(myiFile));
                 File.Move(source, target);
 
-                source = Path.Combine(Path.GetTempPath(), Path.GetFileName(f3));
-                target = Path.Combine(importFolder, Path.GetFileName(f3));
+                source = Path.Combine(Path.GetTempPath(), Path.GetFileName(frmFile));
+                target = Path.Combine(importFolder, Path.GetFileName(frmFile));
                 File.Move(source, target);
             }
 

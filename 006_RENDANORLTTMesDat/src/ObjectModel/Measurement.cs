@@ -206,7 +206,6 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
                     double maxVal = 0;
                     double minVal = 0;
                     int numInBlock = 1;
-                    long blockIntervallTicks = 10000; // ticks in a ms
 
                     // get first time stamp (start of first block) as reference
                     MeasurementRecordSet firstEntry = dataSet.FirstOrDefault();
@@ -224,7 +223,7 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
                     {
                         // Parameter is widened to long before multiplying, so the product does not
                         // overflow int.
-                        if (measurement.TimeStamp.Ticks - blockStartTimeStampTicks < this.aggregationOptions.Parameter * blockIntervallTicks)
+                        if (measurement.TimeStamp.Ticks - blockStartTimeStampTicks < this.aggregationOptions.Parameter * TimeSpan.TicksPerMillisecond)
                         {
                             // calculate block averge and max values
                             maxVal = (numInBlock == 1) ? measurement.MeasVal : Math.Max(maxVal, measurement.MeasVal);

@@ -93,15 +93,14 @@ namespace RENDANOR.LTT.MesDat.TS
         {
             // Prefix, StationID and OriginalContainerName keep their constructor defaults, and
             // IsFallback is false.
-            TestContainerSpec spec = new TestContainerSpec() { ProjectID = projectID, TestOrderID = testOrderId, DutType = dutType, DutName = dutName }; ;
-            return spec;
+            return new TestContainerSpec() { ProjectID = projectID, TestOrderID = testOrderId, DutType = dutType, DutName = dutName };
         }
 
         public static MeasurementRecordSet GetRecordSet(MeasurementRecordSetStruct measStruct)
         {
             // No dynamic attributes are passed, so DynMeasurementAttributeValues is null, and
             // MeasValMin, MeasValMax and MeasValAverage stay 0.
-            MeasurementRecordSet recordSet = new MeasurementRecordSet(
+            return new MeasurementRecordSet(
                 measStruct.TimeStamp,
                 measStruct.MeasID,
                 measStruct.MeasName,
@@ -118,8 +117,6 @@ namespace RENDANOR.LTT.MesDat.TS
                 measStruct.OpMode,
                 measStruct.Cycles,
                 measStruct.Station);
-
-            return recordSet;
         }
     }
 }
