@@ -1415,7 +1415,7 @@ namespace RENDANOR.TUI.Models
                     var projDir = Path.Combine(TuiCommonFilesPath, "demo");
                     if (Directory.Exists(projDir))
                     {
-                        this["ProjectBasePath"] = projDir.ToString();
+                        this["ProjectBasePath"] = projDir;
                     }
                 }
                 return ((string)(this["ProjectBasePath"]));

@@ -77,7 +77,7 @@ namespace RENDANOR.TUI.Models
                 groupname = DefaultGroup;
             // Matching is a case-sensitive comparison of both group and name. Only the first match
             // is used, so a duplicate pair added directly to the collection is never reached here.
-            var item = ((from i in this.Cast<EnvVar>() where i.Group == groupname && i.Name == valuename
+            var item = ((from i in this where i.Group == groupname && i.Name == valuename
                      select i)).FirstOrDefault();
             if (item == null)
             {
@@ -100,17 +100,16 @@ namespace RENDANOR.TUI.Models
         {
             if(string.IsNullOrEmpty(groupname))
                 groupname = DefaultGroup;
-            var item = ((from i in this.Cast<EnvVar>()
+            return ((from i in this
                          where i.Group == groupname && i.Name == valuename
                          select i)).FirstOrDefault();
-            return item;
         }
 
         public void ClearGroup(string groupname)
         {
             if(string.IsNullOrEmpty(groupname))
                 groupname = DefaultGroup;
-            var items = from i in this.Cast<EnvVar>() where i.Group == groupname select i;
+            var items = from i in this where i.Group == groupname select i;
             // The query is copied to a list first because removing items while enumerating the
             // live collection would throw.
             foreach (var item in items.ToList())

@@ -31,15 +31,15 @@ namespace RENDANOR.TUI.Models
         public int TotalErrors {get;set;}
 
 
-        private int total;
+        private int totalFailures;
         [Display(Order = -1, ShortName = "Failures")]
         [DisplayFormat(DataFormatString = "D")]
         [LocalizedDisplayName("TotalFailures")]
         public int TotalFailures
         {
-            get { return total; }
+            get { return totalFailures; }
             set { 
-                ChangePropertyValue("TotalFailures", ref total, ref value);
+                ChangePropertyValue("TotalFailures", ref totalFailures, ref value);
                 OnPropertyChanged("TotalFailures");
             }
         }

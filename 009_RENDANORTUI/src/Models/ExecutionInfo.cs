@@ -222,7 +222,7 @@ namespace RENDANOR.TUI.Models
 		}
 
 		[LocalizedDisplayName("Display Name", null, nameof(DisplayName))]
-		[LocalizedDescription("Display name of this execution", (string)null, nameof(DisplayName))]
+		[LocalizedDescription("Display name of this execution", null, nameof(DisplayName))]
 		[LocalizedCategory("Execution Info", null)]
 		[ReadOnly(false)]
 		public string DisplayName

@@ -127,7 +127,7 @@ namespace RENDANOR.TUI.Models
 
             // Matching is by Id alone, so values from different products with the same Id go into
             // one Measurement.
-            Measurement m = this.Cast<Measurement>().Where(item => item.Id == id).FirstOrDefault();
+            Measurement m = this.Where(item => item.Id == id).FirstOrDefault();
             
             if (m == null)
             {
@@ -146,7 +146,7 @@ namespace RENDANOR.TUI.Models
                 return;
             }
 
-            Measurement m = this.Cast<Measurement>().Where(item => item.Id == id).FirstOrDefault();
+            Measurement m = this.Where(item => item.Id == id).FirstOrDefault();
 
             if (m != null)
             {

@@ -523,14 +523,14 @@ Be careful to use only supported characters. Using the period (.) to create a ne
         /// <returns></returns>
         public string GetRelativeUri(string file, string folder)
         {
-            var file1 = new Uri(file);
+            var fileUri = new Uri(file);
             // The trailing separator makes the folder count as a directory. Without it,
             // MakeRelativeUri would resolve against the parent folder.
             var basefolder = new Uri(folder + @"\");
 
             // Unescaping turns %20 back into spaces. The result uses forward slashes, and a file
             // on another drive keeps its original absolute path.
-            var relative = basefolder.MakeRelativeUri(file1);
+            var relative = basefolder.MakeRelativeUri(fileUri);
             if (relative.IsAbsoluteUri) return file;
             return Uri.UnescapeDataString(relative.ToString());
         }

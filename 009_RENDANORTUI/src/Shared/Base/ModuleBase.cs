@@ -107,7 +107,7 @@ namespace RENDANOR.TUI.Shared.Base
         private ResourceDictionary GetAssemblyResourceDictionary(Assembly assembly, string rdName)
         {
             Uri rdUri;
-            if ((rdUri = this.AssemblyHasResourceDictionary(assembly, rdName)) != null)
+            if ((rdUri = this.FindResourceDictionaryUri(assembly, rdName)) != null)
             {
                 return new ResourceDictionary() { Source = rdUri };
             }
@@ -119,7 +119,7 @@ namespace RENDANOR.TUI.Shared.Base
         /// Compiled XAML is stored as BAML inside "&lt;assembly&gt;.g.resources". The name is
         /// matched case-insensitively as a substring, with "xaml" replaced by "baml".
         /// </summary>
-        private Uri AssemblyHasResourceDictionary(Assembly assembly, string rdName)
+        private Uri FindResourceDictionaryUri(Assembly assembly, string rdName)
         {
             bool found = false;
             var assemblyName = assembly.GetName().Name;

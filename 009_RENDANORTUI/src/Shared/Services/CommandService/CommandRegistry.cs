@@ -153,7 +153,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
                 AddToToolbar(id);
         }
 
-        public void AddMenu(string menuID, string displayText, int position = 1073741823)
+        public void AddMenu(string menuID, string displayText, int position = CommandPosition.DEFAULT)
         {
             var menu = NewMenu(menuID, displayText, position);
             if (menu == null)
@@ -163,7 +163,7 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
             menuCommands.Insert(index, menu);
         }
 
-        public void AddSubMenu(string parentID, string menuID, string displayText, int position = 1073741823)
+        public void AddSubMenu(string parentID, string menuID, string displayText, int position = CommandPosition.DEFAULT)
         {
             if (!menusById.ContainsKey(parentID))
                 throw new ArgumentException($"Menu '{parentID}' does not exist", nameof(parentID));

@@ -35,11 +35,11 @@ namespace RENDANOR.TUI.Shared.Services.CommandService
     void AddToToolbar(string commandID);
     void AddToToolbar(System.Collections.Generic.IList<string> commandIDs);
     /// <summary>
-    /// The default position 1073741823 is int.MaxValue / 2 (2147483647 / 2, rounded down). It sits
-    /// far above typical explicit positions and still leaves room for larger values.
+    /// The default position is CommandPosition.DEFAULT (int.MaxValue / 2). It sits far above
+    /// typical explicit positions and still leaves room for larger values.
     /// </summary>
-    void AddMenu(string menuID, string displayText, int position = 1073741823);
-    void AddSubMenu(string parentID, string menuID, string displayText, int position = 1073741823);
+    void AddMenu(string menuID, string displayText, int position = CommandPosition.DEFAULT);
+    void AddSubMenu(string parentID, string menuID, string displayText, int position = CommandPosition.DEFAULT);
     /// <summary>
     /// The menu identified by menuID must already have been created with AddMenu or AddSubMenu.
     /// </summary>

@@ -49,7 +49,7 @@ namespace RENDANOR.TUI.Shared.Services.DialogService
                     // This constructor overload starts the timer at once. It ticks no sooner than
                     // one second later, at idle priority, so the cursor clears only after queued
                     // UI work has run.
-                    new DispatcherTimer(TimeSpan.FromSeconds(1), DispatcherPriority.ApplicationIdle, this.idleTimer, Application.Current.Dispatcher);
+                    new DispatcherTimer(TimeSpan.FromSeconds(1), DispatcherPriority.ApplicationIdle, this.OnIdleTimerTick, Application.Current.Dispatcher);
                 }
             }
         }
@@ -57,7 +57,7 @@ namespace RENDANOR.TUI.Shared.Services.DialogService
         /// <summary>
         /// Clears the busy state and stops the timer, so each timer fires once.
         /// </summary>
-        private void idleTimer(object sender, EventArgs e)
+        private void OnIdleTimerTick(object sender, EventArgs e)
         {
             var t = sender as DispatcherTimer;
             if (t != null)

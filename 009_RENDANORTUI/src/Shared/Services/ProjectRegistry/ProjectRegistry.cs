@@ -62,7 +62,7 @@ namespace RENDANOR.TUI.Shared.Services.ProjectRegistry
                 // Each match is loaded with TestProject.Load. The first failure, from a file or an
                 // unreadable folder, ends the loop. Projects already added are kept, and a warning
                 // is raised under the key "projectpath".
-                foreach (var prj in new DirectoryInfo(this.BasePath).GetFiles(this.FileFilter, this.SearchMethod).Where(prjFile => prjFile != null).Select(prjFile => new { prjFile, prj = TestProject.Load(prjFile.FullName) }).Select(a => a.prj))
+                foreach (var prj in new DirectoryInfo(this.BasePath).GetFiles(this.FileFilter, this.SearchMethod).Where(prjFile => prjFile != null).Select(prjFile => TestProject.Load(prjFile.FullName)))
                 {
                     projects.Add(prj);
                 }
