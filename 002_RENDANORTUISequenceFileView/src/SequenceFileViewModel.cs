@@ -4,10 +4,10 @@ using System.ComponentModel.Composition;
 using NationalInstruments.TestStand.Interop.UI;
 using Prism.Mef.Modularity;
 using RENDANOR.TUI.Shared.Interfaces;
-using BConfig = RENDANOR.TUI.Shared.Properties.Resources;
+using SharedRes = RENDANOR.TUI.Shared.Properties.Resources;
 using RENDANOR.TUI.Shared.Services.CommandService;
 using RENDANOR.TUI.Shared.Base;
-using BModules_Lang = RENDANOR.TUI.Modules.Properties.Resources;
+using ModulesRes = RENDANOR.TUI.Modules.Properties.Resources;
 namespace RENDANOR.TUI.SequenceFileView
 {
     [Export]
@@ -18,7 +18,7 @@ namespace RENDANOR.TUI.SequenceFileView
 
         public SequenceFileViewModel()
         {
-            Title = BModules_Lang.SEQFILEVIEW_TXT_Title;
+            Title = ModulesRes.SEQFILEVIEW_TXT_Title;
 
             // The "SHOW_SEQUENCEFILE_VIEW" key must match the lookup in Initialize, and
             // "SequenceFileView" must match the view's Export contract name.
@@ -26,12 +26,12 @@ namespace RENDANOR.TUI.SequenceFileView
 
             OpenSeqFileCmd = new UiCommand(
                 "SEQFILEVIEW_OPEN_FILE",
-                BConfig.TC_TXT_OpenSequenceFile,
+                SharedRes.TC_TXT_OpenSequenceFile,
                 new DelegateCommand(() =>
                             {
                                 OpenSequenceFile();
                             }),
-                Int32.MaxValue / 2);
+                CommandPosition.DEFAULT);
             // Registered like the view's own entry, so the open dialog is reachable from the file
             // menu.
             CmdRegistry.Add(OpenSeqFileCmd, false);

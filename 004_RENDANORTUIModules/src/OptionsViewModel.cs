@@ -50,8 +50,8 @@ namespace RENDANOR.TUI.Modules
             // Initialize; the same command is attached to the project folder warning.
             CmdShowOptions = new UiCommand("CONFIG_SHOW_OPTIONS", Properties.Resources.OPTIONS_TXT_Title, new DelegateCommand(() => { ShowDialog(); }), 0x7FFFFFF5);
 
-            CmdSave = new UiCommand("SETTINGS_SAVE", Resources.CORE_TXT_Save, new DelegateCommand(() => { SaveSettings(true); }), 0x3FFFFFFF);
-            CmdCancel = new UiCommand("SETTINGS_Cancel", Resources.CORE_TXT_Cancel, new DelegateCommand(() => { CancelCommand(); }), 0x3FFFFFFF);
+            CmdSave = new UiCommand("SETTINGS_SAVE", Resources.CORE_TXT_Save, new DelegateCommand(() => { SaveSettings(true); }), CommandPosition.DEFAULT);
+            CmdCancel = new UiCommand("SETTINGS_Cancel", Resources.CORE_TXT_Cancel, new DelegateCommand(() => { CancelCommand(); }), CommandPosition.DEFAULT);
             ClosingCommand = new DelegateCommand<CancelEventArgs>(OnClosing);
 
             r.Add(CmdShowOptions);

@@ -33,7 +33,7 @@ namespace RENDANOR.TUI.Modules
                 "SHOW_RESULT_STATISTICS",
                 Resources.RESSTAT_TXT_Title,
                 new DelegateCommand(() => RequestNavigate("DockingMainRegion", "ResultStatisticsView")),
-                int.MaxValue / 2), true);
+                CommandPosition.DEFAULT), true);
             cmd.AddCommandsToMenu("VIEW_MENU", new[] { "SHOW_RESULT_STATISTICS" });
 
 
@@ -43,19 +43,19 @@ namespace RENDANOR.TUI.Modules
                 "STATISTICS_RESET_PRODUCT",
                 Res.STATS_TXT_ResetCounters,
                 new DelegateCommand<Statistics>((stat) => ResetSingleStatistics(stat, StatisticsType.eternal)),
-                int.MaxValue / 2);
+                CommandPosition.DEFAULT);
             ResetSessionCmd = new UiCommand(
               "STATISTICS_RESET_SESSION",
               Res.STATS_TXT_ResetSession,
               new DelegateCommand<Statistics>((stat) => ResetSession()),
-              int.MaxValue / 2);
+              CommandPosition.DEFAULT);
             ResetAllCmd = new UiCommand(
                 "STATISTICS_RESET_ALL",
                 Res.STATS_TXT_ResetAll,
                 new DelegateCommand<Statistics>((stat) => ResetAll()),
-                int.MaxValue / 2);
+                CommandPosition.DEFAULT);
             // Resolver of the "statistics disabled" warning: switches statistics on again.
-            EnableStatisticsCmd = new UiCommand("STATISTICS_ENABLE", "Enable Statistics", new DelegateCommand(() => IsStatisticsDisabled = false), int.MaxValue / 2);
+            EnableStatisticsCmd = new UiCommand("STATISTICS_ENABLE", "Enable Statistics", new DelegateCommand(() => IsStatisticsDisabled = false), CommandPosition.DEFAULT);
           
             // The reset commands are registered as well as exposed as properties so that the view
             // can bind them. Only reset all and reset session go into the data menu.
@@ -386,7 +386,7 @@ namespace RENDANOR.TUI.Modules
             // Products are matched on the id trimmed and lower-cased, so " AB12" and "ab12" share
             // one entry. The file name, however, is hashed from the id as given.
             var stats = stattype == StatisticsType.eternal ? statsEternal : statsSession;
-            stat = stats.Cast<StatisticsInfo>()
+            stat = stats
                    .Where(s => s.Statistics.ProductId.Trim().ToLower() == id.Trim().ToLower())
                    .Select(s => s.Statistics)
                    .FirstOrDefault();

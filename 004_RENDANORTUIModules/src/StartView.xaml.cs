@@ -100,8 +100,7 @@ namespace RENDANOR.TUI.Modules
                 new Typeface(label.FontFamily, label.FontStyle, label.FontWeight, label.FontStretch),
                 label.FontSize,
                 Brushes.Black);
-            var s = new System.Windows.Size(text.Width, text.Height);
-            return s.Width;
+            return text.Width;
         }
 
         private double MeasureWidth(TextBlock textBlock)
@@ -115,8 +114,7 @@ namespace RENDANOR.TUI.Modules
                 new Typeface(textBlock.FontFamily, textBlock.FontStyle, textBlock.FontWeight, textBlock.FontStretch),
                 textBlock.FontSize,
                 Brushes.Black);
-            var s = new System.Windows.Size(text.Width, text.Height);
-            return s.Width;
+            return text.Width;
         }
 
         private void SetStatusInfoLarge()
@@ -161,8 +159,8 @@ namespace RENDANOR.TUI.Modules
 
         private void SetLargeFontSize()
         {
-            WelcomeTextBlock.FontSize = 50;
-            SelectProjectLabel.FontSize = 32;
+            WelcomeTextBlock.FontSize = _startWelcome;
+            SelectProjectLabel.FontSize = _startSelectProject;
 
             LoginLabel.FontSize = 20;
             LogoutLabel.FontSize = 20;

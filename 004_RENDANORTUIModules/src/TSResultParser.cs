@@ -38,9 +38,9 @@ namespace RENDANOR.TUI.Modules
 
             for (int i = 0; locals.Exists($"ResultList[{i}]", 0); i++)
             {
-                var time = $"ResultList[{i}].TS.TotalTime";
-                if (locals.Exists(time, 0))
-                    TotalTime = (double.IsNaN(TotalTime) ? 0 : TotalTime) + locals.GetValNumber(time, 0);
+                var totalTimePath = $"ResultList[{i}].TS.TotalTime";
+                if (locals.Exists(totalTimePath, 0))
+                    TotalTime = (double.IsNaN(TotalTime) ? 0 : TotalTime) + locals.GetValNumber(totalTimePath, 0);
             }
 
             if (findFailure)

@@ -53,9 +53,9 @@ namespace RENDANOR.TUI.Modules
             // run before Clear, which drops the keys the ids are built from.
             foreach (string item in registeredEditItems.Keys)
             {
-                string newKey = GetToolMenuCmdId(item);
-                AppLog.Debug("Removing command (tool menu item) from registry: {0}", newKey);
-                CmdRegistry.Remove(newKey);
+                string cmdId = GetToolMenuCmdId(item);
+                AppLog.Debug("Removing command (tool menu item) from registry: {0}", cmdId);
+                CmdRegistry.Remove(cmdId);
             }
 
             registeredEditItems.Clear();

@@ -139,7 +139,7 @@ namespace RENDANOR.TUI.Modules
 
                 if (execObj.ErrorObject.Exists("Msg", 0))
                 {
-                    execResult.ErrorMsg = execObj.ErrorObject.GetValString("Msg", 0).ToString();
+                    execResult.ErrorMsg = execObj.ErrorObject.GetValString("Msg", 0);
                 }
 
                 if (!string.IsNullOrEmpty(execResult.ErrorMsg))
@@ -198,7 +198,7 @@ namespace RENDANOR.TUI.Modules
 
 			var thName = e.thrd.DisplayName;
 
-			var res = e.thrd.GetSequenceContext(0, out var outThType);
+			var res = e.thrd.GetSequenceContext(0, out var frameId);
 
 			ExecutionInfo execInfo = TestController.GetExecution(e.exec.Id, -1);
 
@@ -676,13 +676,13 @@ namespace RENDANOR.TUI.Modules
 		{
 			try
 			{
-				int numExecContextS;
+				int frameId;
 				// Error details are read from the step of the top sequence context. Any failure
 				// while reading leaves the execution unchanged.
-				PropertyObject trap = msg.Thread.GetSequenceContext(0, out numExecContextS).Step.AsPropertyObject();
-				bool errOccurred = trap.GetValBoolean(@"Result.Error.Occurred", 0);
-				string errmsg = trap.GetValString(@"Result.Error.Msg", 0);
-				int errcode = (int)trap.GetValNumber(@"Result.Error.Code", 0);
+				PropertyObject stepProperties = msg.Thread.GetSequenceContext(0, out frameId).Step.AsPropertyObject();
+				bool errOccurred = stepProperties.GetValBoolean(@"Result.Error.Occurred", 0);
+				string errmsg = stepProperties.GetValString(@"Result.Error.Msg", 0);
+				int errcode = (int)stepProperties.GetValNumber(@"Result.Error.Code", 0);
                 // The code and message are copied to the info, and its status set to Error, even
                 // when Error.Occurred is false. Only the log entry and status message depend on
                 // Occurred.
@@ -908,10 +908,10 @@ namespace RENDANOR.TUI.Modules
 
 			if (seqContext.Parameters.Exists("UUT.BatchSerialNumber", 0))
 			{
-                var serialNr = seqContext.Parameters.GetValString("UUT.BatchSerialNumber", 0);
-				if (!string.IsNullOrEmpty(serialNr))
+                var batchSerialNr = seqContext.Parameters.GetValString("UUT.BatchSerialNumber", 0);
+				if (!string.IsNullOrEmpty(batchSerialNr))
 				{
-					execInfo.BatchSerialNr = serialNr;
+					execInfo.BatchSerialNr = batchSerialNr;
 					AppLog.Trace("Exec:{0} Panel:{1} UUT BatchSerialNr: {2}", execInfo.ExecutionId, execInfo.PanelNr, execInfo.BatchSerialNr);
 				}
 			}

@@ -116,11 +116,11 @@ namespace RENDANOR.TUI.Modules
         }
         private void UserMsg_SysClearValues(UIMessage msg)
         {
-            var gn = string.Empty;
+            var groupName = string.Empty;
             // "_all_" in any letter case becomes an empty group name, which the reset treats as
             // all groups. Any other text names one group.
-            if (msg.StringData.ToLower() != "_all_") { gn = msg.StringData; }
-            status.RaiseSystemEnVarUpdate(new EnvVar(gn, string.Empty, null), EnvVarAction.delete);
+            if (msg.StringData.ToLower() != "_all_") { groupName = msg.StringData; }
+            status.RaiseSystemEnVarUpdate(new EnvVar(groupName, string.Empty, null), EnvVarAction.delete);
         }
         private void UserMsg_SysGuiCmd(UIMessage msg)
         {

@@ -27,7 +27,7 @@ namespace RENDANOR.TUI.ExecutionHistory
     public partial class ExecutionHistoryView : UserControl
     {
         /// <summary>
-        /// Not read or written in the code shown.
+        /// Not used.
         /// </summary>
         private bool isLoaded = false;
 
@@ -124,17 +124,17 @@ namespace RENDANOR.TUI.ExecutionHistory
         /// <param name="e"></param>
         private void ExportDir_DefaultButtonClick(object sender, RoutedEventArgs e)
         {
-            using System.Windows.Forms.FolderBrowserDialog saveFileDialog = new();
+            using System.Windows.Forms.FolderBrowserDialog folderDialog = new();
             if (!string.IsNullOrEmpty(Settings.ExecutionHistoryExportDirectory))
             {
-                saveFileDialog.SelectedPath = Settings.ExecutionHistoryExportDirectory;
+                folderDialog.SelectedPath = Settings.ExecutionHistoryExportDirectory;
             }
             // The directory is only stored if the dialog was confirmed and the folder still
             // exists. Cancel keeps the old value.
-            if (saveFileDialog.ShowDialog().ToString() == "OK" && Directory.Exists(saveFileDialog.SelectedPath))
+            if (folderDialog.ShowDialog().ToString() == "OK" && Directory.Exists(folderDialog.SelectedPath))
             {
-                Settings.ExecutionHistoryExportDirectory = saveFileDialog.SelectedPath;
-                ExportDir.Text = saveFileDialog.SelectedPath;
+                Settings.ExecutionHistoryExportDirectory = folderDialog.SelectedPath;
+                ExportDir.Text = folderDialog.SelectedPath;
             }
         }
 

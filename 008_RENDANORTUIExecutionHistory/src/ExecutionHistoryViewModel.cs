@@ -79,15 +79,15 @@ namespace RENDANOR.TUI.ExecutionHistory
             base.Title = Resources.EXECHISTORY_TXT_Title;
 
             ICommandRegistry commandRegistry = base.CmdRegistry;
-            // The trailing true and false flags differ between the show and reset commands. The
-            // 32-bit mask is the same for both.
+            // The trailing true and false flags differ between the show and reset commands. Both
+            // sit at the default position.
             commandRegistry.Add(
                 new UiCommand(id: "SHOW_EXECHISTORY", 
                 text: Resources.EXECHISTORY_TXT_Title, 
                 command: new DelegateCommand(() =>
                 {
                     RequestNavigate("DockingMainRegion", "ExecutionHistoryView");
-                }), 0b00111111111111111111111111111111), true);
+                }), CommandPosition.DEFAULT), true);
 
             commandRegistry.Add(
                 new UiCommand(id: "RESET_EXECHISTORY", 
@@ -95,7 +95,7 @@ namespace RENDANOR.TUI.ExecutionHistory
                 command: new DelegateCommand(() =>
                 {
                     ClearHistoryData();
-                }), 0b00111111111111111111111111111111), false);
+                }), CommandPosition.DEFAULT), false);
 
             commandRegistry.AddCommandsToMenu("VIEW_MENU", new string[] { "SHOW_EXECHISTORY" });
             commandRegistry.AddCommandsToMenu("DATA_MENU", new string[] { "RESET_EXECHISTORY" });

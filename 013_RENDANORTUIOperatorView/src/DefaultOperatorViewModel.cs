@@ -96,7 +96,7 @@ namespace RENDANOR.TUI.OperatorView
             // Info about the station
             cvsStationInfo.Source = Status.EnvVars;
             cvsStationInfo.IsLiveFilteringRequested = true;
-            cvsStationInfo.Filter += new FilterEventHandler(cvsSystemInfo_Filter);            
+            cvsStationInfo.Filter += new FilterEventHandler(cvsStationInfo_Filter);            
 
             base.Initialize();
         }
@@ -280,7 +280,7 @@ namespace RENDANOR.TUI.OperatorView
             e.Accepted = ((EnvVar)e.Item).Group == Settings.EnvVarGroupUutInfo;
         }
 
-        void cvsSystemInfo_Filter(object sender, FilterEventArgs e)
+        void cvsStationInfo_Filter(object sender, FilterEventArgs e)
         {
             // Only variables whose group matches the configured station info group are shown.
             e.Accepted = ((EnvVar)e.Item).Group == Settings.EnvVarGroupStationInfo;

@@ -128,7 +128,7 @@ namespace RENDANOR.TUI
 
             #region check command line arguments
             // Check first argument for an existing file
-            string userSystemFile = null;
+            string startupProjectFile = null;
             // Only the first argument is used, and only when it names an existing file. Otherwise
             // no startup project is passed.
             if (e.Args.Length > 0)
@@ -136,7 +136,7 @@ namespace RENDANOR.TUI
                 string appArg1 = e.Args[0];
                 if (File.Exists(appArg1))
                 {
-                    userSystemFile = appArg1;
+                    startupProjectFile = appArg1;
                 }
             }
             #endregion
@@ -158,7 +158,7 @@ namespace RENDANOR.TUI
                 bootstrapper = new Bootstrapper(ShowSplashScreenMessage);
                 bootstrapper.OnModuleInitialize += Bootstrapper_OnModuleInitialize;
                 bootstrapper.Settings = settings;
-                bootstrapper.StartupProject = userSystemFile;
+                bootstrapper.StartupProject = startupProjectFile;
                 bootstrapper.Run();
             }
             catch (Exception ex)
@@ -170,10 +170,10 @@ namespace RENDANOR.TUI
                     ex = GetRootException(ex as CompositionException);
                 }
                 this.HideSplashScreen();
-                string e2 = $"Initialization error, see logfile for details!" + "\n\nPlease check if:" + "\n- TestStand is properly installed?" +
+                string errorMessage = $"Initialization error, see logfile for details!" + "\n\nPlease check if:" + "\n- TestStand is properly installed?" +
                     "\n- Bitness of TUI (installed: " + (Environment.Is64BitProcess ? "64" : "32") + "-Bit) and TestStand matching?" + "\n   Always use TUI with same bitness as TestStand" + "\n  (e.g. TUI 32-Bit for TestStand 32-Bit)!";
-                logger.Fatal(ex, e2);
-                MessageBox.Show(e2);
+                logger.Fatal(ex, errorMessage);
+                MessageBox.Show(errorMessage);
                 App.Current.Shutdown(-1);
                 // Shutdown only queues the exit and returns. Environment.Exit stops the process
                 // here, so the code below never touches a bootstrapper whose Run failed.
@@ -304,8 +304,8 @@ namespace RENDANOR.TUI
                 };
             }
 
-            SplashScreenManager sM = SplashScreenManager.Create(() => { return new SplashScreen(); }, viewModel: splashScreenViewModel);
-            sM.Show(null, WindowStartupLocation.CenterOwner, true, InputBlockMode.None, 700);
+            SplashScreenManager splashScreenManager = SplashScreenManager.Create(() => { return new SplashScreen(); }, viewModel: splashScreenViewModel);
+            splashScreenManager.Show(null, WindowStartupLocation.CenterOwner, true, InputBlockMode.None, 700);
         }
 
         private void HideSplashScreen()

@@ -44,7 +44,7 @@ namespace RENDANOR.TUI
 
         protected override void ConfigureAggregateCatalog()
         {
-            var datapath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "components");
+            var componentsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "components");
 
             base.ConfigureAggregateCatalog();
 
@@ -64,10 +64,10 @@ namespace RENDANOR.TUI
 
             // A missing components folder is only logged; startup goes on with the built-in
             // catalogs.
-            if (Directory.Exists(datapath))
+            if (Directory.Exists(componentsPath))
             {
                 showSplashMessage("Load components ...");
-                directoryCatalog = new DirectoryCatalog(datapath);
+                directoryCatalog = new DirectoryCatalog(componentsPath);
                 // Settings must be assigned before Run, or this line throws when the components
                 // folder exists.
                 Settings.DetectedComponents = directoryCatalog.Parts.Select(x => x.ToString()).ToList();
@@ -75,7 +75,7 @@ namespace RENDANOR.TUI
                 LogContainerContents(directoryCatalog, "Components");
             }
             else
-                logger.Warn("Directory '" + datapath + "' is missing!");
+                logger.Warn("Directory '" + componentsPath + "' is missing!");
 
             // Plugins are optional; a missing folder is skipped silently.
             var pluginpath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");

@@ -65,7 +65,7 @@ namespace RENDANOR.TUI
         private bool operatorViewIsVisible = true;
         private bool dockingViewIsVisible = false;
 
-        private IUiCommand switchStartView;
+        private IUiCommand switchToPreviousView;
         private IUiCommand switchToNextView;
         private IUiCommand switchToOperatorView;
         private IUiCommand switchToDockingUI;
@@ -81,13 +81,13 @@ namespace RENDANOR.TUI
         public SystemStatus Status { get; set; }
 
         /// <summary>
-        /// Gets the Operator Views loaded with MAF
+        /// Gets the Operator Views loaded with MEF
         /// </summary>
         [ImportMany(AllowRecomposition = true)]
         protected IEnumerable<Lazy<IOperatorView>> OpViews { get; set; }
 
         /// <summary>
-        /// Gets the modules loaded with MAF
+        /// Gets the modules loaded with MEF
         /// </summary>
         [ImportMany(AllowRecomposition = true)]
         protected IEnumerable<Lazy<IModule>> Modules { get; set; }
@@ -192,7 +192,7 @@ namespace RENDANOR.TUI
         /// Switches to the previous view.
         /// </summary>
         public IUiCommand SwitchToPreviousView => 
-            switchStartView ?? (switchStartView = 
+            switchToPreviousView ?? (switchToPreviousView = 
                 new UiCommand(
                     "MAIN_NAV_PREV",
                     Resources.CORE_TXT_SWITCH_PREV,
@@ -433,7 +433,7 @@ namespace RENDANOR.TUI
                 .Where(x => x.EndsWith("View"))
                 .ToList();
             AllModulesLoaded = true; 
-            // The OperatorViews already loaded by MAF are copied to the local variable pages
+            // The OperatorViews already loaded by MEF are copied to the local variable pages
             // which is referenced in the view to switch between the operator views
             foreach (var view in OpViews.Where(x => x.Value != null).Select(x => x.Value).OrderBy(x => x.Position))
             {
@@ -551,7 +551,7 @@ namespace RENDANOR.TUI
                 "MAIN_EXIT_APPLICATION", 
                 Resources.CORE_TXT_Exit, 
                 (new DelegateCommand<CancelEventArgs>((CancelEventArgs args) => { this.ExitApplication(args); })), 
-                "Alt+F4", null, int.MaxValue), false);
+                "Alt+F4", null, CommandPosition.BOTTOM), false);
 
             registry.Add( new UiCommand(
                     "MAIN_HELP",

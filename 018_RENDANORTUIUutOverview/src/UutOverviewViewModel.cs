@@ -244,8 +244,7 @@ namespace RENDANOR.TUI.UutOverview
         {
             // Matches by ExecutionInfo reference; an execution not shown in the grid yields null
             // and clears the selection.
-            ExecutionInfoWrapper uut = Executions.Where(x => x.ExecutionInfo == e.ExecInfo).FirstOrDefault();
-            SelectedUut = uut;            
+            SelectedUut = Executions.Where(x => x.ExecutionInfo == e.ExecInfo).FirstOrDefault();
         }
 
         void OnTestSocketsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -256,8 +255,7 @@ namespace RENDANOR.TUI.UutOverview
                     {
                         foreach (ExecutionInfo newItem in e.NewItems)
                         {
-                            var w = new ExecutionInfoWrapper(newItem);
-                            Executions.Add(w);
+                            Executions.Add(new ExecutionInfoWrapper(newItem));
                         }
                         break;
                     }

@@ -516,8 +516,8 @@ namespace RENDANOR.TUI.Models
 			LastAction = DateTime.Now;
 
 			// exec time
-			var stsp = TimeSpan.FromSeconds(currentExecTime);
-			ExecTimeTotal = ExecTimeTotal.Add(stsp);
+			var execTimeSpan = TimeSpan.FromSeconds(currentExecTime);
+			ExecTimeTotal = ExecTimeTotal.Add(execTimeSpan);
 
 			if (totalExecutions > 0)
 				ExecTimeAvg = TimeSpan.FromSeconds(execTimeTotal.TotalSeconds / totalExecutions);

@@ -612,9 +612,9 @@ namespace RENDANOR.TUI.TestController
 					{
 						cmdReg.Add(eepCmd, false);
 					}
-					catch (Exception cancel)
+					catch (Exception ex)
 					{
-						tcLog.Error(cancel, "Could not add execution entry point '{0}'");
+						tcLog.Error(ex, "Could not add execution entry point '{0}'");
 					}
 				}
 				i++;
@@ -650,9 +650,9 @@ namespace RENDANOR.TUI.TestController
 					{
 						cmdReg.Add(ceeCmd, false);
 					}
-					catch (Exception cancel)
+					catch (Exception ex)
 					{
-						tcLog.Error(cancel, "Could not add configuration entry point '{0}'");
+						tcLog.Error(ex, "Could not add configuration entry point '{0}'");
 					}
 
 				}
@@ -1062,9 +1062,9 @@ namespace RENDANOR.TUI.TestController
 			if (execId < 0)
 			{
 				tcLog.Info("Clearing envvars of all executions by user request");
-				foreach (ExecutionInfo _e in AllExecutions)
+				foreach (ExecutionInfo execInfo in AllExecutions)
 				{
-					_e.EnvVars.Clear();
+					execInfo.EnvVars.Clear();
 				}
 
 			}
@@ -1236,7 +1236,7 @@ namespace RENDANOR.TUI.TestController
 		{
 			if (execId == 0) { return null;} 
 
-			return AllExecutions.Cast<ExecutionInfo>()
+			return AllExecutions
 							 .Where(u => u.ExecutionId == execId).FirstOrDefault();
 		}
 
@@ -2136,7 +2136,6 @@ namespace RENDANOR.TUI.TestController
 		private void InitializeComponent()
 		{
 			this.hiddenForm = new System.Windows.Forms.Form();
-			System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(System.Windows.Forms.Form));
 			this.axExecutionViewMgr = new AxExecutionViewMgr();
 			this.axSequenceFileViewMgr = new AxSequenceFileViewMgr();
 			this.axApplicationMgr = new AxApplicationMgr();
