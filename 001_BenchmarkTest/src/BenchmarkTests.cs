@@ -124,9 +124,7 @@ namespace Benchmark_Test
         /// <returns>Every drive</returns>
         public List<Drive> GetDrives()
         {
-            var drivereader = new DriveReader();
-            var drives = drivereader.GetDrives();
-            return drives;
+            return new DriveReader().GetDrives();
         }
 
         

@@ -297,9 +297,9 @@ namespace RENDANOR.LTT.Config
 
         public static LttDataRecordingConfig LoadDataRecordingConfig()
         {
-            var limitConfig = Load<LttDataRecordingConfig>(MainConfig.Paths.DataRecordingConfigFile);
-            limitConfig.Update();
-            return limitConfig;
+            var dataRecordingConfig = Load<LttDataRecordingConfig>(MainConfig.Paths.DataRecordingConfigFile);
+            dataRecordingConfig.Update();
+            return dataRecordingConfig;
         }
 
         public static LttTestConfig LoadTestConfig()

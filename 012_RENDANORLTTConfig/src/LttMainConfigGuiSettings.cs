@@ -29,7 +29,7 @@ namespace RENDANOR.LTT.Config
         {
             TestStationDisplayWidth = "300";
             NumColumnsForRuntimeValues = 1;
-            Language = "en";
+            Language = LttMainConfig.LANG_EN;
             Skin = "Base";
         }
     }

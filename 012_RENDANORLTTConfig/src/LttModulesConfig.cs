@@ -123,8 +123,8 @@ namespace RENDANOR.LTT.Config
                         {
                             // Replace removes every ".llb" occurrence in the file name, not just
                             // the one at the end.
-                            string lvuFile = modConfig.Path.Substring(lastSlash + 1).Replace(".llb", "");
-                            modConfig.Path = Path.Combine(@".\lib\RENDANOR.Mod\", lvuFile + ".lvlibp");
+                            string moduleName = modConfig.Path.Substring(lastSlash + 1).Replace(".llb", "");
+                            modConfig.Path = Path.Combine(@".\lib\RENDANOR.Mod\", moduleName + ".lvlibp");
                             // retVal is always true, so any rewritten path marks the config as
                             // changed.
                             changed |= retVal;

@@ -35,9 +35,8 @@ namespace RENDANOR.LTT.Config
             // below finds a station and thisTestStation is never null. When indices are
             // duplicated, only the first match on this side is compared.
             var matchingTestStations = otherConfig.TestStationConfig.TestStations.Where(x => thisTestStations.Contains(x.DisplayIndex));
-            foreach (var matchingTestStation in matchingTestStations)
+            foreach (var otherStationConfig in matchingTestStations)
                 {
-                var otherStationConfig = matchingTestStation;
                 LttTestStationConfig thisTestStation = TestStationConfig.TestStations.Where(x => x.DisplayIndex == otherStationConfig.DisplayIndex).FirstOrDefault();
                 string otherStr = otherStationConfig.ToString();
                 string thisStr = thisTestStation.ToString();
@@ -66,9 +65,8 @@ namespace RENDANOR.LTT.Config
                 diffList.Add(new DiffSpec(DiffSpec.Action.ADDED, "Operation Mode", "-", addedOpMode.Name));
                 }
 
-            foreach (var matchingOpModes in otherConfig.OpModeConfig.OperationModes.Where(x => thisOpModes.Contains(x.Name)))
+            foreach (var otherOpMode in otherConfig.OpModeConfig.OperationModes.Where(x => thisOpModes.Contains(x.Name)))
                 {
-                var otherOpMode = matchingOpModes;
                 LttOpMode thisOpMode = OpModeConfig.OperationModes.Where(x => x.Name == otherOpMode.Name).FirstOrDefault();
 
                 HashSet<string> thisGroups = new HashSet<string>(thisOpMode.TestGroups.Select(x => x.Name));
@@ -111,9 +109,8 @@ namespace RENDANOR.LTT.Config
                         diffList.Add(new DiffSpec(DiffSpec.Action.ADDED, $"Parameter for {thisOpMode.Name}/{thisGroup.Name}", "-", $"{addedParameter.Name}={addedParameter.Value}"));
                         }
 
-                    foreach (var matchingParameter in otherGroup.Parameters.Where(x => thisParameters.Contains(x.Name)))
+                    foreach (LttOpModeParameter otherParameter in otherGroup.Parameters.Where(x => thisParameters.Contains(x.Name)))
                         {
-                        LttOpModeParameter otherParameter = matchingParameter;
                         LttOpModeParameter thisParameter = thisGroup.Parameters.Where(x => x.Name == otherParameter.Name).FirstOrDefault();
                         if (otherParameter.Value != thisParameter.Value)
                             {

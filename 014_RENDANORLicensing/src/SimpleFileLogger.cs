@@ -39,7 +39,7 @@ namespace RENDANOR.Licensing
         /// <param name="append">whether file gets appended (true) or overwritten (false)</param>
         public SimpleFileLogger(string logName, bool append = false)
         {
-            var licensingDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData).ToString(), @"RENDANOR\Licensing\").ToString();
+            var licensingDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"RENDANOR\Licensing\");
             if (!Directory.Exists(licensingDir))
             {
                 Directory.CreateDirectory(licensingDir);

@@ -54,16 +54,16 @@ namespace RENDANOR.LTT.Config
         GlobalConfig.SaveMainConfig();
       }
       // Module Config
-      var modConfU = LoadModulesConfig();
-      if (modConfU.Update(currentConfigVersion, AppVersion))
+      var modulesConfig = LoadModulesConfig();
+      if (modulesConfig.Update(currentConfigVersion, AppVersion))
       {
-        GlobalConfig.Save<LttModulesConfig>(MainConfig.Paths.ModuleConfigFile, modConfU);
+        GlobalConfig.Save<LttModulesConfig>(MainConfig.Paths.ModuleConfigFile, modulesConfig);
       }
       // History Config
-      var histConfU = LoadHistoryConfig();
-      if (histConfU.Update(currentConfigVersion, AppVersion))
+      var historyConfig = LoadHistoryConfig();
+      if (historyConfig.Update(currentConfigVersion, AppVersion))
       {
-        GlobalConfig.Save<LttHistoryColumnConfig>(MainConfig.Paths.HistoryConfigFile, histConfU);
+        GlobalConfig.Save<LttHistoryColumnConfig>(MainConfig.Paths.HistoryConfigFile, historyConfig);
       }
     }
     #endregion
@@ -529,9 +529,9 @@ namespace RENDANOR.LTT.Config
     {
       if (System.IO.File.Exists(source))
       {
-        var source1Stream = System.IO.File.OpenRead(source);
-        source1Stream.CopyTo(targetStream);
-        source1Stream.Close();
+        var sourceStream = System.IO.File.OpenRead(source);
+        sourceStream.CopyTo(targetStream);
+        sourceStream.Close();
       }
     }
 

@@ -86,8 +86,8 @@ namespace RENDANOR.LTT.Config
                 {
                     // Limits are matched by ID within a signal, so a renamed limit with the same
                     // ID shows up only as a value change, if any.
-                    var otherLimitIds = new HashSet<int>(signal.Limits.Select(x => x.ID));
-                    foreach (var extraLimit in otherSignal.Limits.Where(x => !otherLimitIds.Contains(x.ID)))
+                    var thisLimitIds = new HashSet<int>(signal.Limits.Select(x => x.ID));
+                    foreach (var extraLimit in otherSignal.Limits.Where(x => !thisLimitIds.Contains(x.ID)))
                     {
                         diffSpecs.Add(new DiffSpec(DiffSpec.Action.REMOVED, "[" + extraLimit.ID + "]" + signal.Name + "@" + extraLimit.Name, "Min: "+extraLimit.NumVal1, "-"));
                         diffSpecs.Add(new DiffSpec(DiffSpec.Action.REMOVED, "[" + extraLimit.ID + "]" + signal.Name + "@" + extraLimit.Name, "Max: "+extraLimit.NumVal2, "-"));

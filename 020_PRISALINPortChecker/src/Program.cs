@@ -52,24 +52,24 @@ namespace PRISALIN.PortChecker
 
         private static string GetConfigPath()
         {
-            string toConfig = @"\home\us_config\us_user.ini";
-            return Directory.GetParent(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)).FullName + toConfig;
+            string relativeConfigPath = @"\home\us_config\us_user.ini";
+            return Directory.GetParent(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location)).FullName + relativeConfigPath;
         }
 
         private static void SavePort(string configPath, int Port)
         {
             var config = File.ReadAllLines(configPath);
-            var oldport = config.Where(x => x.StartsWith("AP_PORT=")).FirstOrDefault();
+            var oldPortLine = config.Where(x => x.StartsWith("AP_PORT=")).FirstOrDefault();
             // If no AP_PORT= line exists, the file is left unchanged and the exit code stays 0.
-            if (oldport == null)
+            if (oldPortLine == null)
             {
                 Console.WriteLine("Invalid Apache configuration!");
                 return;
             }
-            var newport = $"AP_PORT={Port}";
+            var newPortLine = $"AP_PORT={Port}";
             // Only the first AP_PORT= line is replaced; any later ones keep their old value.
-            var index = Array.IndexOf(config, oldport);
-            config[index] = newport;
+            var index = Array.IndexOf(config, oldPortLine);
+            config[index] = newPortLine;
             File.WriteAllLines(configPath, config);
         }
     }
