@@ -11,7 +11,7 @@ using Xunit;
 namespace RENDANOR.LTT.MesVis.Tests
 {
     /// <summary>
-    /// Chart, legend, data table and chart image (issue 9), run through the controller of the main
+    /// Chart, legend, data table and chart image, run through the controller of the main
     /// window on the CSV folder of TestData (measurement 1 "Current" with limits, voltage and
     /// temperature; measurement 2 "Leak" without; one record per minute).
     /// </summary>

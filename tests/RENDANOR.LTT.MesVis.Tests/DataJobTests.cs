@@ -11,7 +11,7 @@ using Xunit;
 namespace RENDANOR.LTT.MesVis.Tests
 {
     /// <summary>
-    /// Export, import, linking a database folder and switching the data folder (issue 10), through
+    /// Export, import, linking a database folder and switching the data folder, through
     /// the main window's menu as the user starts them.
     /// </summary>
     public class DataJobTests

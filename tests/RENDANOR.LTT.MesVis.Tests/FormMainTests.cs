@@ -8,7 +8,7 @@ using Xunit;
 namespace RENDANOR.LTT.MesVis.Tests
 {
     /// <summary>
-    /// Start, data-source browsing and the load overview (issue 8), through FormMain and FormSelect.
+    /// Start, data-source browsing and the load overview, through FormMain and FormSelect.
     /// </summary>
     public class FormMainTests
     {

@@ -28,7 +28,7 @@ namespace RENDANOR.TUI.Shared.Tests
             registry.AddMenu("FILE_MENU", "File", 0);
             registry.Add(Cmd("MAIN_OPEN_PROJECT"));
             registry.Add(Cmd("MAIN_CLOSE_PROJECT"));
-            registry.Add(Cmd("MAIN_EXIT_APPLICATION", int.MaxValue));
+            registry.Add(Cmd("MAIN_EXIT_APPLICATION", CommandPosition.BOTTOM));
             registry.AddCommandsToMenu("FILE_MENU", "MAIN_OPEN_PROJECT", "MAIN_CLOSE_PROJECT", "MAIN_OPEN_PRJ_MAN", "MENU_SEPARATOR", "MAIN_EXIT_APPLICATION");
 
             // the test controller adds its commands later

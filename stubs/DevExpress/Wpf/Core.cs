@@ -194,8 +194,8 @@ namespace DevExpress.Xpf.Core.Serialization
             if (dObj is Window w)
             {
                 root.Add(new XElement("Window",
-                    new XAttribute("Left", D(w.Left)), new XAttribute("Top", D(w.Top)),
-                    new XAttribute("Width", D(w.ActualWidth > 0 ? w.ActualWidth : w.Width)), new XAttribute("Height", D(w.ActualHeight > 0 ? w.ActualHeight : w.Height)),
+                    new XAttribute("Left", FormatDouble(w.Left)), new XAttribute("Top", FormatDouble(w.Top)),
+                    new XAttribute("Width", FormatDouble(w.ActualWidth > 0 ? w.ActualWidth : w.Width)), new XAttribute("Height", FormatDouble(w.ActualHeight > 0 ? w.ActualHeight : w.Height)),
                     new XAttribute("State", w.WindowState)));
             }
             foreach (var manager in Descendants(dObj).OfType<DockLayoutManager>())
@@ -206,8 +206,8 @@ namespace DevExpress.Xpf.Core.Serialization
                     m.Add(new XElement("Item",
                         new XAttribute("Name", item.Name),
                         new XAttribute("Closed", item.IsClosed),
-                        new XAttribute("Width", G(item.ItemWidth)),
-                        new XAttribute("Height", G(item.ItemHeight)),
+                        new XAttribute("Width", FormatGridLength(item.ItemWidth)),
+                        new XAttribute("Height", FormatGridLength(item.ItemHeight)),
                         new XAttribute("Group", (item.Parent as LayoutGroup)?.Name ?? string.Empty),
                         new XAttribute("Index", (item.Parent as LayoutGroup)?.Items.IndexOf(item) ?? -1)));
                 }
@@ -230,10 +230,10 @@ namespace DevExpress.Xpf.Core.Serialization
             var win = root.Element("Window");
             if (win != null && dObj is Window w)
             {
-                w.Left = P(win, "Left");
-                w.Top = P(win, "Top");
-                w.Width = P(win, "Width");
-                w.Height = P(win, "Height");
+                w.Left = ParseDouble(win, "Left");
+                w.Top = ParseDouble(win, "Top");
+                w.Width = ParseDouble(win, "Width");
+                w.Height = ParseDouble(win, "Height");
                 if (Enum.TryParse((string)win.Attribute("State"), out WindowState state))
                     w.WindowState = state;
             }
@@ -248,25 +248,25 @@ namespace DevExpress.Xpf.Core.Serialization
                 {
                     if (!items.TryGetValue((string)e.Attribute("Name"), out var item))
                         continue;
-                    item.ItemWidth = PG(e, "Width", item.ItemWidth);
-                    item.ItemHeight = PG(e, "Height", item.ItemHeight);
+                    item.ItemWidth = ParseGridLength(e, "Width", item.ItemWidth);
+                    item.ItemHeight = ParseGridLength(e, "Height", item.ItemHeight);
                     if ((bool)e.Attribute("Closed"))
                         manager.DockController.Close(item);
                 }
             }
         }
 
-        private static string D(double value) => value.ToString("R", CultureInfo.InvariantCulture);
+        private static string FormatDouble(double value) => value.ToString("R", CultureInfo.InvariantCulture);
 
-        private static string G(GridLength value) => new GridLengthConverter().ConvertToInvariantString(value);
+        private static string FormatGridLength(GridLength value) => new GridLengthConverter().ConvertToInvariantString(value);
 
-        private static GridLength PG(XElement e, string name, GridLength fallback)
+        private static GridLength ParseGridLength(XElement e, string name, GridLength fallback)
         {
             var s = (string)e.Attribute(name);
             return s == null ? fallback : (GridLength)new GridLengthConverter().ConvertFromInvariantString(s);
         }
 
-        private static double P(XElement e, string name)
+        private static double ParseDouble(XElement e, string name)
         {
             var s = (string)e.Attribute(name);
             return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : double.NaN;

@@ -187,13 +187,12 @@ namespace DevExpress.Xpf.Docking
                         Width = horizontal ? 4 : double.NaN,
                         Height = horizontal ? double.NaN : 4
                     };
-                    var next = item;
                     splitter.DragStarted += (s, e) =>
                     {
-                        if (!GetManager()?.RaiseDockOperationStarting(next, DockOperation.Resize) ?? false)
+                        if (!GetManager()?.RaiseDockOperationStarting(item, DockOperation.Resize) ?? false)
                             splitter.CancelDrag();
                     };
-                    splitter.DragCompleted += (s, e) => GetManager()?.RaiseDockOperationCompleted(next, DockOperation.Resize);
+                    splitter.DragCompleted += (s, e) => GetManager()?.RaiseDockOperationCompleted(item, DockOperation.Resize);
                     Place(grid, splitter, horizontal, grid.Children.Count);
                 }
                 if (horizontal)
@@ -260,8 +259,7 @@ namespace DevExpress.Xpf.Docking
                 var close = new Button { Content = "×", Margin = new Thickness(4, 0, 0, 0), Padding = new Thickness(2, 0, 2, 0) };
                 DockPanel.SetDock(close, Dock.Right);
                 close.SetBinding(UIElement.IsEnabledProperty, new Binding(nameof(AllowClose)) { Source = item });
-                var target = item;
-                close.Click += (s, e) => GetManager()?.DockController.Close(target);
+                close.Click += (s, e) => GetManager()?.DockController.Close(item);
                 header.Children.Add(close);
                 var caption = new ContentPresenter();
                 caption.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(Caption)) { Source = item });

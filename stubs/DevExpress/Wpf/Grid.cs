@@ -421,34 +421,33 @@ namespace DevExpress.Xpf.Grid
             dataGrid.Columns.Clear();
             foreach (var column in AllColumns())
             {
-                var gc = column;
                 var template = new DataTemplate();
                 var presenter = new FrameworkElementFactory(typeof(ContentPresenter));
-                if (gc.CellTemplate != null || gc.CellTemplateSelector != null)
+                if (column.CellTemplate != null || column.CellTemplateSelector != null)
                 {
-                    presenter.SetBinding(ContentPresenter.ContentProperty, new Binding { Converter = new CellDataConverter(gc) });
-                    if (gc.CellTemplate != null)
-                        presenter.SetValue(ContentPresenter.ContentTemplateProperty, gc.CellTemplate);
+                    presenter.SetBinding(ContentPresenter.ContentProperty, new Binding { Converter = new CellDataConverter(column) });
+                    if (column.CellTemplate != null)
+                        presenter.SetValue(ContentPresenter.ContentTemplateProperty, column.CellTemplate);
                     else
-                        presenter.SetValue(ContentPresenter.ContentTemplateSelectorProperty, gc.CellTemplateSelector);
+                        presenter.SetValue(ContentPresenter.ContentTemplateSelectorProperty, column.CellTemplateSelector);
                     template.VisualTree = presenter;
                 }
                 else
                 {
                     var text = new FrameworkElementFactory(typeof(TextBlock));
-                    text.SetBinding(TextBlock.TextProperty, new Binding(GridColumn.RowPath(gc.FieldName)) { Mode = BindingMode.OneWay });
+                    text.SetBinding(TextBlock.TextProperty, new Binding(GridColumn.RowPath(column.FieldName)) { Mode = BindingMode.OneWay });
                     template.VisualTree = text;
                 }
                 var dgc = new DataGridTemplateColumn
                 {
-                    Header = gc.HeaderText,
+                    Header = column.HeaderText,
                     CellTemplate = template,
-                    Visibility = gc.Visible ? Visibility.Visible : Visibility.Collapsed,
-                    CanUserSort = gc.AllowSorting ?? true,
-                    SortMemberPath = GridColumn.RowPath(gc.FieldName)
+                    Visibility = column.Visible ? Visibility.Visible : Visibility.Collapsed,
+                    CanUserSort = column.AllowSorting ?? true,
+                    SortMemberPath = GridColumn.RowPath(column.FieldName)
                 };
-                if (!double.IsNaN(gc.Width))
-                    dgc.Width = new DataGridLength(gc.Width);
+                if (!double.IsNaN(column.Width))
+                    dgc.Width = new DataGridLength(column.Width);
                 else if (autoWidth)
                     dgc.Width = new DataGridLength(1, DataGridLengthUnitType.Star);
                 dataGrid.Columns.Add(dgc);
