@@ -694,7 +694,6 @@ namespace RENDANOR.LTT.MesDat
             // Each measurement is exported to its own file: the container name, the separator,
             // then the measurement name.
             var newName = name + GlobalConfig.MainConfig.Paths.PathItemSeparator + measurementName + ext;
-            exportFile = newName;
             var newFilePath = Path.Combine(exportPath, newName);
             // The writer opens in append mode, so an old export is deleted first to avoid
             // appending to it.

@@ -92,21 +92,7 @@ namespace RENDANOR.Licensing
                 message += ex.InnerException.ToString();
             }
 
-            try
-            {
-                WriteToLogFile(message);
-            }
-            catch (IOException)
-            {
-                Thread.Sleep(50);
-                try
-                {
-                    WriteToLogFile(message);
-                }
-                catch (IOException)
-                {
-                }
-            }
+            this.Log(message);
         }
 
         /// <summary>
