@@ -23,9 +23,7 @@ namespace RENDANOR.Common
 				throw new System.ArgumentNullException("collection");
 
 			foreach (var i in collection) Items.Add(i);
-			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
-			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+			OnRangeChanged();
 		}
 
 		/// <summary>
@@ -37,9 +35,7 @@ namespace RENDANOR.Common
 				throw new System.ArgumentNullException("collection");
 
 			foreach (var i in collection.Reverse()) this.Items.Insert(startIndex, i);
-			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
-			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+			OnRangeChanged();
 		}
 
 		/// <summary>
@@ -51,9 +47,7 @@ namespace RENDANOR.Common
 				throw new System.ArgumentNullException("collection");
 
 			foreach (var i in collection) this.Items.Remove(i);
-			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
-			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+			OnRangeChanged();
 		}
 
 		/// <summary>
@@ -74,6 +68,15 @@ namespace RENDANOR.Common
 
 			Items.Clear();
 			foreach (var i in collection) this.Items.Add(i);
+			OnRangeChanged();
+		}
+
+		/// <summary>
+		/// Tells bound views that the count, the items and the whole list changed: WPF's views take no
+		/// multi-item Add or Remove events.
+		/// </summary>
+		private void OnRangeChanged()
+		{
 			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
 			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
 			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
