@@ -78,18 +78,13 @@ namespace RENDANOR.TUI.StepResults {
                 OnPropertyChanged("SelectedExecution");
                 // Switches the grid to the chosen socket's own queue instance, so new rows for
                 // that socket appear without copying.
-                if (!stepResultsDictionary.ContainsKey(selectedExecution.ExecutionId)) {
-                    stepResultsDictionary[selectedExecution.ExecutionId] = new FixedSizedQueue<StepResult>(MaxRows);
-                }
-                if (stepResultsDictionary.ContainsKey(selectedExecution.ExecutionId)) {
-                    var results = stepResultsDictionary[selectedExecution.ExecutionId] as FixedSizedQueue<StepResult>;
+                var results = HistoryOf(selectedExecution.ExecutionId);
 
-                    this.CurrentStepResults = results;
+                this.CurrentStepResults = results;
 
-                    // With auto scroll on, selecting a socket jumps to its newest row.
-                    if (_autoScroll && results.Count > 0) {
-                        CurrentStepResult = results?.Last();
-                    }
+                // With auto scroll on, selecting a socket jumps to its newest row.
+                if (_autoScroll && results.Count > 0) {
+                    CurrentStepResult = results?.Last();
                 }
 
             }
@@ -275,12 +270,7 @@ namespace RENDANOR.TUI.StepResults {
                     result.Timestamp = string.Empty;
                 }
             }
-            // Creates the history on first use for a socket that was not announced through
-            // AllTestSockets.
-            if (!stepResultsDictionary.ContainsKey(executionInfo.ExecutionId)) {
-                stepResultsDictionary[executionInfo.ExecutionId] = new FixedSizedQueue<StepResult>(MaxRows);
-            }
-            var stepResultsList = stepResultsDictionary[executionInfo.ExecutionId] as FixedSizedQueue<StepResult>;
+            var stepResultsList = HistoryOf(executionInfo.ExecutionId);
             stepResultsList.Enqueue(result);
 
             // Moves the selection only when this socket's queue is the one on screen.
@@ -292,6 +282,17 @@ namespace RENDANOR.TUI.StepResults {
             if (selectedExecution == null) {
                 SelectedExecution = executionInfo;
             }
+        }
+
+        /// <summary>
+        /// The socket's history, created on first use for a socket that was not announced through
+        /// AllTestSockets.
+        /// </summary>
+        private FixedSizedQueue<StepResult> HistoryOf(int executionId) {
+            if (!stepResultsDictionary.ContainsKey(executionId)) {
+                stepResultsDictionary[executionId] = new FixedSizedQueue<StepResult>(MaxRows);
+            }
+            return stepResultsDictionary[executionId] as FixedSizedQueue<StepResult>;
         }
 
         public FixedSizedQueue<StepResult> CurrentStepResults {
