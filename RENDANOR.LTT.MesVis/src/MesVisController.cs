@@ -323,9 +323,6 @@ namespace RENDANOR.LTT.MesVis
 		// the progress dialog shown while loading
 		private FormProgress progressDlg;
 
-		// whether the last call to ConnectToDatabaseServer succeeded
-		private bool dbConnected;
-
 		/// <summary>
 		/// Instantiates a new MesVis controller
 		/// </summary>
@@ -374,16 +371,14 @@ namespace RENDANOR.LTT.MesVis
 		}
 
 		/// <summary>
-		/// Just connects to the server with given credentials. 
+		/// Just connects to the server with given credentials. Returns whether it succeeded.
 		/// </summary>
-		public void ConnectToDatabaseServer(string server, string user, string password)
+		public bool ConnectToDatabaseServer(string server, string user, string password)
 		{
 			//try to connect with the given credentials
-			this.dbConnected = false;
 			try
 			{
 				this.DbService.Connect(server, user, password);
-				this.dbConnected = true;
 			}
 			catch (Exception ex)
 			{
@@ -401,7 +396,7 @@ namespace RENDANOR.LTT.MesVis
 				{
 					HandleException(ex);
 				}
-				return;
+				return false;
 			}
 
 			//log base dir and data dir
@@ -424,6 +419,7 @@ namespace RENDANOR.LTT.MesVis
 			{
 				AppLog.Error("Could not find INI file: " + ini);
 			}
+			return true;
 		}
 
 		/// <summary>
@@ -455,8 +451,7 @@ namespace RENDANOR.LTT.MesVis
 			}
 
 			AppLog.Debug("Initialize controller with parameters (" + model + ", " + container + ", " + dbServer + ", " + dbUser + ", ***)");
-			ConnectToDatabaseServer(dbServer, dbUser, dbPasswd);
-			if (!this.dbConnected)
+			if (!ConnectToDatabaseServer(dbServer, dbUser, dbPasswd))
 				return;
 			Initialize(model, container, queryTimeout);			
 		}
