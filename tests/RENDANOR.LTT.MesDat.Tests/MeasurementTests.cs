@@ -29,5 +29,21 @@ namespace RENDANOR.LTT.MesDat.Tests
             Assert.Equal(-6, block.MeasValMin);
             Assert.Equal(-4.5, block.MeasValAverage, 6);
         }
+
+        [Fact]
+        public void Values_KeepTheRange_WhenOptionsOrRecordsAreSetAfterIt()
+        {
+            var t0 = new DateTime(2024, 1, 1);
+            var measurement = new Measurement() { ID = 1, Name = "Volt" };
+            measurement.OriginalValues = Enumerable.Range(0, 4).Select(i => TestEnvironment.Record(t0.AddSeconds(i), 1, "Volt", i)).ToList();
+            measurement.Range = new MeasurementRange(t0.AddSeconds(1), t0.AddSeconds(2));
+
+            measurement.AggregationOptions = new DataAggregationOptions();
+            Assert.Equal(new double[] { 1, 2 }, measurement.Values.Select(x => x.MeasVal));
+
+            measurement.OriginalValues = new List<MeasurementRecordSet> { TestEnvironment.Record(t0.AddSeconds(1), 1, "Volt", 7), TestEnvironment.Record(t0.AddSeconds(3), 1, "Volt", 9) };
+            Assert.Equal(7, Assert.Single(measurement.Values).MeasVal);
+            Assert.Equal(1, measurement.Count);
+        }
     }
 }

@@ -53,9 +53,9 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
                     return;
                 }
 
-                // Only notifies; selectedValues is not recomputed here, so Values changes only
-                // when Range or AggregationOptions is set afterwards.
+                // The current Range and AggregationOptions apply to the new records at once.
                 this.originalValues = value;
+                selectedValues = this.ReduceMeasurementData(SelectMeasurementRange(value));
                 this.OnPropertyChanged(nameof(Values));
                 this.OnPropertyChanged(nameof(Count));
             }
@@ -112,9 +112,8 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
             set
             {
                 aggregationOptions = value;
-                // Reduction starts from the full original list; the current Range is not applied
-                // here.
-                selectedValues = this.ReduceMeasurementData(this.OriginalValues);
+                // Reduction starts from the records inside the current Range, as in the Range setter.
+                selectedValues = this.ReduceMeasurementData(SelectMeasurementRange(this.OriginalValues));
                 this.OnPropertyChanged(nameof(Values));
                 this.OnPropertyChanged(nameof(Count));
             }
