@@ -95,11 +95,11 @@ namespace RENDANOR.Common
 
 			if (yparts.Length > xparts.Length)
 			{
-				nComparisonResult = 1;
+				nComparisonResult = -1;
 			}
 			else if (xparts.Length > yparts.Length)
 			{
-				nComparisonResult = -1;
+				nComparisonResult = 1;
 			}
 			else
 			{

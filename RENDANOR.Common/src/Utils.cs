@@ -37,10 +37,10 @@ namespace RENDANOR.Common
         }
 
 
-        public static void BitClearOrSet(ulong value, ushort pos, bool set)
+        public static void BitClearOrSet(ref ulong value, ushort pos, bool set)
         {
-            if (set) value |= (ulong)(1 << pos);
-            else value &= ~(ulong)(1 << pos);
+            if (set) value |= 1UL << pos;
+            else value &= ~(1UL << pos);
         }
 
         public static bool BitTest(ulong value, ulong bitval)

@@ -26,9 +26,19 @@ namespace RENDANOR.Common.Tests
         [Fact]
         public void NaturalSortOrdersNumbersByValue()
         {
-            var names = new[] { "DUT10", "DUT2", "DUT1" };
-            Assert.Equal(new[] { "DUT1", "DUT2", "DUT10" }, names.OrderBy(x => x, new NaturalSortComparer()).ToArray());
-            Assert.Equal(new[] { "DUT10", "DUT2", "DUT1" }, names.OrderBy(x => x, new NaturalSortComparer(false)).ToArray());
+            var names = new[] { "DUT10", "DUT2", "DUT", "DUT1" };
+            Assert.Equal(new[] { "DUT", "DUT1", "DUT2", "DUT10" }, names.OrderBy(x => x, new NaturalSortComparer()).ToArray());
+            Assert.Equal(new[] { "DUT10", "DUT2", "DUT1", "DUT" }, names.OrderBy(x => x, new NaturalSortComparer(false)).ToArray());
+        }
+
+        [Fact]
+        public void BitClearOrSetChangesTheCallersValueAtHighPositions()
+        {
+            ulong value = 1;
+            Utils.BitClearOrSet(ref value, 40, true);
+            Assert.True(Utils.BitTest(value, (ushort)40));
+            Utils.BitClearOrSet(ref value, 0, false);
+            Assert.Equal(1UL << 40, value);
         }
     }
 }
