@@ -183,10 +183,13 @@ namespace RENDANOR.TUI.Modules
                         {
                             AppLog.Error(ex, "Could not import settings and tried to reset to previous settings file instead.");
 
-                            // Also restores on exceptions; this throws if the backup copy itself
-                            // failed earlier.
-                            File.Copy(backupFilePath, config.FilePath, true);
-                            File.Delete(backupFilePath);
+                            // Also restores on exceptions, when the backup copy was made (there is
+                            // none while the per-user config file does not exist yet).
+                            if (File.Exists(backupFilePath))
+                            {
+                                File.Copy(backupFilePath, config.FilePath, true);
+                                File.Delete(backupFilePath);
+                            }
 
                             ClonedSettings.Reload();
 
