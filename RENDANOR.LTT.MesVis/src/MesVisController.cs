@@ -435,11 +435,12 @@ namespace RENDANOR.LTT.MesVis
 		public void Initialize(string model, string container, string dbServer, string dbUser, string dbPasswd, int queryTimeout)
 		{
 			// try to grant database access - we don't care whether it suceeds or not - we just need
-			// some sort of maximum performance when reading large amounts of data from the DB
+			// some sort of maximum performance when reading large amounts of data from the DB;
+			// the administrator password comes from the appSettings key "DbAdminPassword"
 			try
 			{
-				this.DbService.Connect("127.0.0.1", "root", "<DB_ADMIN_PASSWORD>");
-				this.DbService.ExecuteNonQuery("GRANT ALL PRIVILEGES ON `ldsa`.*TO 'ltt'@'%';", 60);
+				this.DbService.Connect("127.0.0.1", "root", System.Configuration.ConfigurationManager.AppSettings["DbAdminPassword"]);
+				this.DbService.ExecuteNonQuery("GRANT ALL PRIVILEGES ON `ldsa`.*TO 'ltt'@'localhost';", 60);
 			}
 			catch (Exception)
 			{
