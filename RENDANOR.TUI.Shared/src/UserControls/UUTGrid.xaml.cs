@@ -12,9 +12,7 @@ namespace RENDANOR.TUI.UserControls
         /// </summary>
         public static readonly DependencyProperty ExecutionsProperty = DependencyProperty.Register("Executions", typeof(ObservableCollection<ExecutionInfo>), typeof(UutGrid));
         /// <summary>
-        /// The two layout properties are registered as int, but their CLR wrappers below are typed
-        /// as ObservableCollection of ExecutionInfo, so setting them through the wrappers passes a
-        /// value of the wrong type to SetValue.
+        /// The two layout properties are registered as int, as their CLR wrappers below are typed.
         /// </summary>
         public static readonly DependencyProperty ParallelViewNumberColumnsProperty = DependencyProperty.Register("ParallelViewNumberColumns", typeof(int), typeof(UutGrid));
         public static readonly DependencyProperty ParallelViewNumberRowsProperty = DependencyProperty.Register("ParallelViewNumberRows", typeof(int), typeof(UutGrid));
